@@ -1,0 +1,18 @@
+using CommunityToolkit.Mvvm.Input;
+
+namespace QuareFen.Presentation.CloudFiles;
+
+/// <summary>
+/// The commands that act on one file item.
+/// </summary>
+public interface IFileItemActions
+{
+    /// <summary>
+    /// Each command takes the file item it acts on as its parameter.
+    /// </summary>
+    IAsyncRelayCommand<FileItem> ShareCommand { get; }
+
+    IAsyncRelayCommand<FileItem> RenameCommand { get; }
+
+    IAsyncRelayCommand<FileItem> DeleteCommand { get; }
+}

@@ -1,0 +1,24 @@
+namespace QuareFen.Presentation.Dialogs;
+
+/// <summary>
+/// Binds one view model type to the surface the dialog dispatcher shows it with, so a new dialog type registers
+/// instead of growing a match.
+/// </summary>
+public interface IDialogRegistration
+{
+    /// <summary>
+    /// The view model type a registration shows.
+    /// </summary>
+    Type ViewModelType { get; }
+
+    /// <summary>
+    /// The input type the registration takes.
+    /// </summary>
+    Type InputType { get; }
+
+    /// <summary>
+    /// Builds the surface for the given input.
+    /// </summary>
+    /// <param name="input">A <see cref="InputType"/> value.</param>
+    DialogSurface Create(object input);
+}

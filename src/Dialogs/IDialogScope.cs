@@ -1,0 +1,12 @@
+namespace QuareFen.Presentation.Dialogs;
+
+/// <summary>
+/// What the dispatcher gives one dialog for its whole run; disposing it releases what the run took.
+/// </summary>
+public interface IDialogScope : IDisposable
+{
+    /// <summary>
+    /// The window the dialog is over.
+    /// </summary>
+    DialogHost Host { get; }
+}

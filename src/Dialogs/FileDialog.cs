@@ -22,12 +22,12 @@ namespace QuareFen.Presentation.Dialogs
         /// name rather than inside the picker.
         /// </summary>
         internal static OpenFileContent For<TRequest>(
-            IOpenFileWording<TRequest> wording, TRequest request, bool allowMultiple)
+            IOpenFileWording<TRequest> wording, TRequest request, bool multiSelect)
         {
             var text = wording.Word(request);
             FileDialogChecks.ThrowIfUnshowable(
                 text.FileTypes, text.DefaultFileType, typeof(TRequest), wording.GetType());
-            return new OpenFileContent(text, allowMultiple);
+            return new OpenFileContent(text, multiSelect);
         }
     }
 

@@ -22,3 +22,13 @@ public interface IDialogRegistration
     /// <param name="input">A <see cref="InputType"/> value.</param>
     DialogSurface Create(object input);
 }
+
+/// <summary>
+/// The key that names a dialog view model taking no input, for a dialog to be asked for by.
+/// </summary>
+public interface IDialogRegistration<TViewModel> where TViewModel : class, IDialogViewModel;
+
+/// <summary>
+/// The key that names a dialog view model opened with a <typeparamref name="TInput"/>.
+/// </summary>
+public interface IDialogRegistration<TViewModel, TInput> where TViewModel : class, IDialogViewModel;

@@ -1,0 +1,10 @@
+namespace QuareFen.Configuration;
+
+/// <summary>
+/// How the application was started for automated testing.
+/// </summary>
+public interface ITestConfiguration
+{
+    /// <summary>What the automation test mode lets run.</summary>
+    AutomationTestMode AutomationTestMode { get; }
+}

@@ -1,0 +1,46 @@
+namespace QuareFen.Threading.Tasks;
+
+/// <summary>
+/// Runs one operation at a time: beginning a new one cancels the one running.
+/// </summary>
+public sealed class CancelAndRestartOperation
+{
+    private readonly object gate = new();
+    private CancellationTokenSource? current;
+
+    /// <summary>Whether an operation is running.</summary>
+    public bool Processing
+    {
+        get
+        {
+            lock (gate)
+                return current is not null;
+        }
+    }
+
+    /// <summary>Cancels the running operation and begins a new one.</summary>
+    /// <returns>The new operation's source, to be handed to <see cref="EndOperation"/>.</returns>
+    public CancellationTokenSource BeginOperation()
+    {
+        lock (gate)
+        {
+            current?.Cancel();
+            current = new CancellationTokenSource();
+            return current;
+        }
+    }
+
+    /// <summary>
+    /// Ends an operation. Only ending the current one ends processing; a cancelled, older one
+    /// changes nothing.
+    /// </summary>
+    public void EndOperation(CancellationTokenSource cancellationTokenSource)
+    {
+        ArgumentNullException.ThrowIfNull(cancellationTokenSource);
+        lock (gate)
+        {
+            if (current == cancellationTokenSource)
+                current = null;
+        }
+    }
+}

@@ -1,0 +1,94 @@
+using MiraLor.AppMode;
+using QuareFen.Monetization.Premium;
+using QuareFen.MSConnect.Data;
+using QuareFen.Stubs.Monetization;
+
+namespace QuareFen.Presentation.Tests.AppMode;
+
+public sealed class ApplicationModeTests
+{
+    private static List<string?> Announced(System.ComponentModel.INotifyPropertyChanged source)
+    {
+        var names = new List<string?>();
+        source.PropertyChanged += (_, e) => names.Add(e.PropertyName);
+        return names;
+    }
+
+    [Fact]
+    public void A_premium_change_announces_what_differs_and_passes_the_mode_change_on()
+    {
+        var service = new UnpaidLicenceService();
+        var viewModel = new ApplicationModeViewModel(service);
+        var announced = Announced(viewModel);
+        ApplicationModeChangedEventArgs? serviceArgs = null;
+        service.ModeChanged += (_, e) => serviceArgs = e;
+        (object? Sender, ApplicationModeChangedEventArgs Args)? passedOn = null;
+        viewModel.ModeChanged += (s, e) => passedOn = (s, e);
+        Assert.True(viewModel.IsFree);
+        Assert.True(viewModel.SaveWithWatermark);
+
+        service.MoveTo(new PremiumSnapshot { IsPremium = true, IsOCRSupported = true, StorageSize = 10 });
+
+        Assert.Equal(
+            ["IsPremium", "IsFree", "StorageSize", "IsOCRSupported", "Purchase", "SaveWithWatermark"],
+            announced);
+        Assert.True(viewModel.IsPremium);
+        Assert.False(viewModel.IsFree);
+        Assert.True(viewModel.IsOCRSupported);
+        Assert.Equal(10, viewModel.StorageSize);
+        Assert.False(viewModel.SaveWithWatermark);
+        Assert.NotNull(passedOn);
+        Assert.Same(viewModel, passedOn.Value.Sender);
+        Assert.Same(serviceArgs, passedOn.Value.Args);
+    }
+
+    [Fact]
+    public void An_unchanged_snapshot_announces_only_the_purchase()
+    {
+        var service = new UnpaidLicenceService();
+        var viewModel = new ApplicationModeViewModel(service);
+        var announced = Announced(viewModel);
+        var modeChanges = 0;
+        viewModel.ModeChanged += (_, _) => modeChanges++;
+
+        service.MoveTo(new PremiumSnapshot());
+
+        Assert.Equal(["Purchase"], announced);
+        Assert.Equal(0, modeChanges);
+    }
+
+    [Fact]
+    public void A_view_mode_change_re_announces_all_four_flags()
+    {
+        var service = new UnpaidLicenceService();
+        var viewModel = new ApplicationModeViewModel(service);
+        var announced = Announced(viewModel.ViewMode);
+
+        service.ViewMode.IsUserViewMode = true;
+
+        Assert.Equal(["IsUserViewMode", "IsViewMode", "IsEditingRestricted", "IsEditingEnabled"], announced);
+        Assert.True(viewModel.ViewMode.IsViewMode);
+        Assert.False(viewModel.ViewMode.IsEditingEnabled);
+    }
+
+    [Fact]
+    public void Restricted_editing_puts_the_document_in_view_mode_until_lifted()
+    {
+        var viewMode = new ViewModeService();
+        var changes = 0;
+        viewMode.Changed += (_, _) => changes++;
+
+        viewMode.IsEditingRestricted = true;
+        Assert.True(viewMode.IsViewMode);
+        Assert.False(viewMode.IsEditingEnabled);
+        Assert.False(viewMode.IsUserViewMode);
+
+        viewMode.IsEditingRestricted = true;
+        Assert.Equal(1, changes);
+
+        viewMode.IsEditingRestricted = false;
+        Assert.False(viewMode.IsViewMode);
+        Assert.True(viewMode.IsEditingEnabled);
+        Assert.Equal(2, changes);
+    }
+}

@@ -6,7 +6,22 @@ namespace QuareFen.Presentation.MessageBoxes;
 /// <summary>
 /// Something went wrong and no closer account is at hand.
 /// </summary>
-public sealed record GenericError();
+/// <param name="Key">Which words the message gives; <see cref="Keys.Failed"/> unless the caller knows more.</param>
+public sealed record GenericError(GenericError.Keys Key = GenericError.Keys.Failed)
+{
+    /// <summary>The words a generic error can give.</summary>
+    public enum Keys
+    {
+        /// <summary>The action failed.</summary>
+        Failed,
+
+        /// <summary>The file name is too long.</summary>
+        InvalidFileNameTooLong,
+
+        /// <summary>The user has to sign in.</summary>
+        NotLogged,
+    }
+}
 
 /// <summary>
 /// There is no connection to the network.

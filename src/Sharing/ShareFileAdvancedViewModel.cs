@@ -15,6 +15,7 @@ using QuareFen.Telemetry;
 using QuareFen.Windows;
 using MiraLor.FileSystemIO;
 using OfficeSuite.MSConnect.Data;
+using OfficeSuite.MSConnect.Exceptions;
 using OfficeSuite.MSConnect.FileTransfer;
 
 namespace QuareFen.Presentation.Sharing
@@ -32,6 +33,9 @@ namespace QuareFen.Presentation.Sharing
         private readonly IHttpFileTransfer fileTransfer;
         private readonly INotice<DriveFileAlreadyExists> driveFileAlreadyExists;
         private readonly ITelemetry telemetry;
+
+        /// <summary>The key of the folder uploads go to: the account's root folder, whose key is empty.</summary>
+        private const string CurrentFolderId = "";
 
         /// <summary>
         /// One token source for the view model's lifetime: once cancelled it stays cancelled, so a
@@ -68,6 +72,10 @@ namespace QuareFen.Presentation.Sharing
 
         [ObservableProperty, NotifyCanExecuteChangedFor(nameof(CancelCommand))]
         public partial bool IsCancelling { get; private set; }
+
+        /// <summary>The percentage of the file uploaded so far.</summary>
+        [ObservableProperty]
+        public partial int UploadProgress { get; private set; }
 
         public bool CanSignIn => signInAvailability.CanSignIn;
 
@@ -168,7 +176,7 @@ namespace QuareFen.Presentation.Sharing
             // Length is checked on the name as typed, before characters are replaced.
             if (!Validations.IsNameLengthValid(fileName))
             {
-                OnNoticeRequested(genericError.Invoke(new GenericError(GenericError.Keys.InvalidFileNameTooLong)));
+                await genericError.ShowAsync(new GenericError(GenericError.Keys.InvalidFileNameTooLong));
                 IsSaving = false;
                 return;
             }
@@ -186,16 +194,17 @@ namespace QuareFen.Presentation.Sharing
 
             try
             {
-                // The upload path sits in the same folder as the original file, under the cleaned
-                // name.
+                // The upload copy sits in a new temporary folder, under the cleaned name, so
+                // deleting it never touches the original file.
                 tempPath = fileSystem.Combine(
-                    fileSystem.GetDirectoryPath(filePath),
+                    fileSystem.CreateTempDirectory(),
                     fileSystem.GetInvalidFileName(fileName));
+                fileSystem.CopyFile(filePath!, tempPath);
             }
             catch (Exception ex) when (ex is UnauthorizedAccessException or IOException or PathTooLongException or DirectoryNotFoundException)
             {
                 IsSaving = false;
-                OnNoticeRequested(genericError.Invoke(new GenericError(GenericError.Keys.Failed)));
+                await genericError.ShowAsync(new GenericError(GenericError.Keys.Failed));
                 return;
             }
 
@@ -203,11 +212,11 @@ namespace QuareFen.Presentation.Sharing
 
             try
             {
-                IProgress<int> progress = new Progress<int>(p => OnEvent(new ReportProgress(p)));
+                IProgress<int> progress = new Progress<int>(p => UploadProgress = p);
 
                 // ConfigureAwait(false) means the rest of this method, including the property
                 // setters that notify the view, may run off the UI thread.
-                result = await fileTransfer.UploadAsync(tempPath, CurrentFolderId.FolderId, msConnectService.User, progress, saveCts.Token).ConfigureAwait(false);
+                result = await fileTransfer.UploadAsync(tempPath, CurrentFolderId, msConnectService.User, progress, saveCts.Token).ConfigureAwait(false);
                 // A cancellation here comes after the file is already uploaded; the share step
                 // gets no token.
                 await fileTransfer.ShareInDefaultAliasAsync(result.ID, msConnectService.User).ConfigureAwait(false);
@@ -217,16 +226,13 @@ namespace QuareFen.Presentation.Sharing
                 IsSaving = false;
                 IsCancelling = false;
 
-                // Tells listeners the transfer is over; the finally block raises it once more.
-                OnEvent(CancelFileTransferRequest.Instance);
-
                 // The upload copy is only deleted for a new file, so a file that was not created
                 // here is never removed.
                 if (IsNewFile)
                 {
                     try
                     {
-                        await fileSystem.DeleteFileAsync(tempPath);
+                        await fileSystem.DeleteDirectoryAsync(fileSystem.GetDirectoryPath(tempPath));
                     }
                     catch (Exception ex) when (ex is UnauthorizedAccessException or IOException or DirectoryNotFoundException)
                     {
@@ -246,7 +252,7 @@ namespace QuareFen.Presentation.Sharing
             catch (ResponseException ex) when (ex.Code is ResponseErrorCode.DrivFileAlreadyExists)
             {
                 IsSaving = false;
-                OnNoticeRequested(driveFileAlreadyExists.Invoke(new DriveFileAlreadyExists(tempPath, CurrentFolderId)));
+                await driveFileAlreadyExists.ShowAsync(new DriveFileAlreadyExists());
                 return;
             }
             catch (ServerException ex) when (ex.ServerError is ServerError.Unauthorized or ServerError.NotLogged)
@@ -258,32 +264,33 @@ namespace QuareFen.Presentation.Sharing
                 msConnectService.User.Set(User.NotLogged);
                 IsUserLogged = false;
 
-                OnNoticeRequested(genericError.Invoke(new GenericError(GenericError.Keys.NotLogged)));
+                await genericError.ShowAsync(new GenericError(GenericError.Keys.NotLogged));
                 return;
             }
             catch (Exception ex) when (ex is ResponseException or ServerException or HttpRequestException or WebException)
             {
                 IsSaving = false;
-                OnNoticeRequested(genericError.Invoke(new GenericError(GenericError.Keys.Failed)));
+                await genericError.ShowAsync(new GenericError(GenericError.Keys.Failed));
                 return;
             }
             finally
             {
-                // Runs on every exit, including failures not caught above, so the progress view is
-                // always told the transfer ended.
-                OnEvent(CancelFileTransferRequest.Instance);
+                // Runs on every exit, including failures not caught above, so the view always
+                // learns the transfer ended.
+                IsSaving = false;
             }
 
             telemetry.Track(new SharingLinkCreated());
 
-            OnSuccessfulDataUpload(new FileLink(result.URL, result.ID.FileName));
+            // Shared in the default alias, the link lets in signed-in people, as a new link does.
+            LoadSharedData(result.ID, result.ID.Name, result.URL, ShareAccess.WhenAuthenticated);
 
             try
             {
                 // The share link is already shown at this point, so a failed cleanup is ignored.
                 if (IsNewFile)
                 {
-                    await fileSystem.DeleteFileAsync(tempPath);
+                    await fileSystem.DeleteDirectoryAsync(fileSystem.GetDirectoryPath(tempPath));
                 }
             }
             catch (Exception ex) when (ex is UnauthorizedAccessException or IOException or DirectoryNotFoundException)

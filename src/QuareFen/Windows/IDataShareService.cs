@@ -1,0 +1,10 @@
+namespace QuareFen.Windows;
+
+/// <summary>
+/// The platform's share sheet or mail client.
+/// </summary>
+public interface IDataShareService
+{
+    /// <summary>Hands a link, with the name of what it leads to, to the share sheet.</summary>
+    Task ShareUriAsync(Uri uri, string title);
+}

@@ -1,0 +1,352 @@
+using Microsoft.Extensions.Time.Testing;
+using MiraLor.FileSystemIO;
+using OfficeSuite.MSConnect.Data;
+using QuareFen.Clipboard;
+using QuareFen.Core.Contracts.Interfaces;
+using QuareFen.MSConnect;
+using QuareFen.Presentation.Dialogs;
+using QuareFen.Presentation.MessageBoxes;
+using QuareFen.Presentation.Sharing;
+using QuareFen.Stubs;
+using QuareFen.Telemetry;
+
+namespace QuareFen.Presentation.Tests.Sharing;
+
+/// <summary>
+/// The share dialogs over the account session and the in-memory drive.
+/// </summary>
+public sealed class ShareFileTests : IDisposable
+{
+    const string Account = "ann";
+    const string Root = "";
+
+    readonly string folder = Path.Combine(Path.GetTempPath(), "share-tests-" + Guid.NewGuid().ToString("N"));
+    readonly FakeTimeProvider time = new();
+    readonly List<object> notices = [];
+    readonly DialogHost host = new([]);
+    readonly KeptTelemetry telemetry = new();
+    readonly InMemoryDrive drive;
+    readonly MSConnectService session;
+    readonly DriveAccountSignIn signIn;
+    readonly OutboxShareService outbox;
+    readonly ILogger logger;
+
+    public ShareFileTests()
+    {
+        drive = new InMemoryDrive(new Uri("http://127.0.0.1/drive/"), time);
+        drive.AddAccount(Account, "Ann", "ann.alias");
+        session = new MSConnectService(drive);
+        signIn = new DriveAccountSignIn(drive, session, Account);
+        outbox = new OutboxShareService(Path.Combine(folder, "outbox"));
+        logger = new FileLogger(folder, time);
+    }
+
+    public void Dispose() => Directory.Delete(folder, recursive: true);
+
+    string TempFolder => Path.Combine(folder, "temp");
+
+    [Fact]
+    public async Task SharingADriveItemGetsChangesAndStopsItsLink()
+    {
+        await signIn.SignInAsync();
+        var file = drive.AddFile(Account, Root, "Plan.docx", [1]);
+        var dialog = Dialog(file, new MemoryClipboard());
+
+        await dialog.OpenAsync();
+        Assert.False(dialog.IsShared);
+        Assert.Equal(-1, dialog.SelectedAccessIndex);
+
+        await dialog.GetShareableLinkCommand.ExecuteAsync(null);
+        var details = await Details(file);
+        Assert.True(dialog.IsShared);
+        Assert.Equal(details.ShareInformation!.PublicShareLink, dialog.Link);
+        Assert.Equal(ShareAccess.WhenAuthenticated, dialog.SelectedAccess);
+        Assert.Equal("authenticated", details.PublicAccess);
+
+        dialog.SelectedAccessIndex = 0;
+        Assert.Equal("anyone", (await Details(file)).PublicAccess);
+
+        // A dialog opened later finds the state the drive keeps.
+        var reopened = Dialog(file, new MemoryClipboard());
+        await reopened.OpenAsync();
+        Assert.Equal(ShareAccess.AnyoneWithLink, reopened.SelectedAccess);
+        Assert.Equal(dialog.Link, reopened.Link);
+
+        await dialog.StopSharingCommand.ExecuteAsync(null);
+        Assert.False(dialog.IsShared);
+        Assert.Equal(string.Empty, dialog.Link);
+        Assert.Null((await Details(file)).ShareInformation);
+    }
+
+    [Fact]
+    public async Task AFailedLoadOrChangeSetsHasErrorAndRetryRepeatsIt()
+    {
+        await signIn.SignInAsync();
+        var file = drive.AddFile(Account, Root, "Plan.docx", [1]);
+        var dialog = Dialog(file, new MemoryClipboard());
+
+        drive.RevokeTokens(Account);
+        await dialog.OpenAsync();
+        Assert.True(dialog.HasError);
+
+        await signIn.SignInAsync();
+        await dialog.RetryCommand.ExecuteAsync(null);
+        Assert.False(dialog.HasError);
+
+        drive.RevokeTokens(Account);
+        await dialog.ChangeAccessCommand.ExecuteAsync(ShareAccess.AnyoneWithLink);
+        Assert.True(dialog.HasError);
+        Assert.False(dialog.IsShared);
+
+        await signIn.SignInAsync();
+        await dialog.RetryCommand.ExecuteAsync(null);
+        Assert.False(dialog.HasError);
+        Assert.True(dialog.IsShared);
+        Assert.Equal("anyone", (await Details(file)).PublicAccess);
+    }
+
+    [Theory]
+    [InlineData(3, true)]
+    [InlineData(4, false)]
+    public Task CopyingTheLinkAsksARefusingClipboardThreeTimesMore(int refusals, bool copied) =>
+        // Off xunit's synchronization context, the dialog's waits go on as soon as the fake clock fires.
+        Task.Run(async () =>
+        {
+            var clipboard = new RefusingClipboard(refusals);
+            var dialog = await SharedDialogAsync(clipboard);
+
+            var copying = dialog.CopyLinkToClipboardCommand.ExecuteAsync(null);
+            for (var wait = 0; wait < 3; wait++)
+                time.Advance(TimeSpan.FromMilliseconds(200));
+            await copying;
+
+            Assert.Equal(4, clipboard.Writes);
+            Assert.Equal(copied ? dialog.Link : null, clipboard.Text);
+            Assert.Equal(copied, dialog.ShareableLinkCopiedToClipboard);
+            Assert.Equal(copied ? [] : [new GenericError()], notices);
+
+            time.Advance(TimeSpan.FromSeconds(1));
+            Assert.False(dialog.ShareableLinkCopiedToClipboard);
+        });
+
+    [Fact]
+    public async Task SendingTheLinkHandsItToTheShareService()
+    {
+        var dialog = await SharedDialogAsync(new MemoryClipboard());
+
+        await dialog.SendEmailCommand.ExecuteAsync(null);
+
+        var message = File.ReadAllText(Assert.Single(Directory.GetFiles(outbox.Outbox)));
+        Assert.Contains(dialog.Link, message);
+        Assert.Contains("Plan.docx", message);
+    }
+
+    [Fact]
+    public async Task SavingALocalFileUploadsACopySharesItAndShowsItsLink()
+    {
+        await signIn.SignInAsync();
+        var path = LocalFile("Report.docx");
+        var dialog = Advanced(ShareFileRequest.ForLocalFile(path));
+        await dialog.OpenAsync();
+
+        await dialog.SaveCommand.ExecuteAsync(null);
+
+        var uploaded = drive.Find(Account, Root, "Report.docx")!;
+        Assert.Equal([1, 2, 3], drive.ReadFile(uploaded));
+        // The user's document stays, and the upload copy is gone.
+        Assert.True(File.Exists(path));
+        Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
+        var details = await Details(uploaded);
+        Assert.True(dialog.IsShared);
+        Assert.Equal(details.ShareInformation!.PublicShareLink, dialog.Link);
+        Assert.Equal(ShareAccessFactory.FromMSConnectString(details.PublicAccess), dialog.SelectedAccess);
+        Assert.IsType<SharingLinkCreated>(Assert.Single(telemetry.Events));
+        Assert.False(dialog.IsSaving);
+
+        await dialog.SendEmailCommand.ExecuteAsync(null);
+        Assert.Contains(dialog.Link, File.ReadAllText(Assert.Single(Directory.GetFiles(outbox.Outbox))));
+        Assert.True(host.IsClosed);
+        Assert.Equal(ShareFileAnswer.None, host.Result);
+    }
+
+    [Theory]
+    [InlineData("My  Report", "My_Report")]
+    [InlineData("Q3: \"draft\" v2?", "Q3___draft__v2_")]
+    public async Task TheFileIsUploadedUnderTheCleanedName(string typed, string cleaned)
+    {
+        await signIn.SignInAsync();
+        var dialog = Advanced(ShareFileRequest.ForLocalFile(LocalFile("Report.docx")));
+
+        dialog.FileNameWithoutExtension = typed;
+        await dialog.SaveCommand.ExecuteAsync(null);
+
+        Assert.Equal(cleaned, dialog.FileNameWithoutExtension);
+        Assert.NotNull(drive.Find(Account, Root, cleaned + ".docx"));
+    }
+
+    public static TheoryData<string, object> Failures => new()
+    {
+        { "name too long", new GenericError(GenericError.Keys.InvalidFileNameTooLong) },
+        { "already in the drive", new DriveFileAlreadyExists() },
+        { "session rejected", new GenericError(GenericError.Keys.NotLogged) },
+        { "file gone", new GenericError(GenericError.Keys.Failed) },
+    };
+
+    [Theory]
+    [MemberData(nameof(Failures))]
+    public async Task AFailedSaveShowsItsNotice(string failure, object notice)
+    {
+        await signIn.SignInAsync();
+        var path = LocalFile("Report.docx");
+        var dialog = Advanced(ShareFileRequest.ForLocalFile(path));
+        var signedOut = 0;
+        session.SignedOut += (_, _) => signedOut++;
+        switch (failure)
+        {
+            case "name too long": dialog.FileNameWithoutExtension = new string('a', 251); break;
+            case "already in the drive": drive.AddFile(Account, Root, "Report.docx", [9]); break;
+            case "session rejected": drive.RevokeTokens(Account); break;
+            case "file gone": File.Delete(path); break;
+        }
+
+        await dialog.SaveCommand.ExecuteAsync(null);
+
+        Assert.Equal(notice, Assert.Single(notices));
+        Assert.False(dialog.IsSaving);
+        Assert.False(dialog.IsShared);
+        Assert.False(host.IsClosed);
+        var rejected = failure == "session rejected";
+        Assert.Equal(!rejected, session.User.IsLogged);
+        Assert.Equal(!rejected, dialog.IsUserLogged);
+        Assert.Equal(rejected ? 1 : 0, signedOut);
+    }
+
+    [Fact]
+    public async Task CancelStopsTheUploadAndClosesTheDialog()
+    {
+        await signIn.SignInAsync();
+        drive.UploadTime = TimeSpan.FromSeconds(5);
+        var path = LocalFile("Report.docx");
+        var dialog = Advanced(ShareFileRequest.ForLocalFile(path));
+
+        var saving = dialog.SaveCommand.ExecuteAsync(null);
+        dialog.CancelCommand.Execute(null);
+        await saving;
+
+        Assert.True(host.IsClosed);
+        Assert.Equal(ShareFileAnswer.None, host.Result);
+        Assert.Null(drive.Find(Account, Root, "Report.docx"));
+        Assert.True(File.Exists(path));
+        Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
+    }
+
+    [Theory]
+    [InlineData(ShareFileAnswer.Email)]
+    [InlineData(ShareFileAnswer.ZipAndEmail)]
+    [InlineData(ShareFileAnswer.SignIn)]
+    public void AnAnswerClosesTheDialogWithIt(ShareFileAnswer answer)
+    {
+        var dialog = Advanced(ShareFileRequest.ForLocalFile(LocalFile("Report.docx")));
+
+        var command = answer switch
+        {
+            ShareFileAnswer.Email => dialog.EmailCommand,
+            ShareFileAnswer.ZipAndEmail => dialog.ZipAndEmailCommand,
+            _ => dialog.SignInCommand,
+        };
+        command.Execute(null);
+
+        Assert.True(host.IsClosed);
+        Assert.Equal(answer, host.Result);
+    }
+
+    [Fact]
+    public async Task ADriveFileRequestLoadsItsShareState()
+    {
+        await signIn.SignInAsync();
+        var file = drive.AddFile(Account, Root, "Plan.docx", [1]);
+        var link = await drive.SharePubliclyWithAccess(Account, session.User.Token, file, ShareAccess.AnyoneWithLink);
+        var dialog = Advanced(ShareFileRequest.ForDriveFile(file));
+
+        await dialog.OpenAsync();
+
+        Assert.False(dialog.IsNewFile);
+        Assert.True(dialog.IsShared);
+        Assert.Equal(link, dialog.Link);
+        Assert.Equal(ShareAccess.AnyoneWithLink, dialog.SelectedAccess);
+    }
+
+    [Fact]
+    public async Task TheSignInStateFollowsSigningIn()
+    {
+        var dialog = Advanced(ShareFileRequest.ForLocalFile(LocalFile("Report.docx")));
+        Assert.False(dialog.IsUserLogged);
+
+        await signIn.SignInAsync();
+
+        Assert.True(dialog.IsUserLogged);
+        Assert.Equal("Ann", dialog.UserName);
+        Assert.Equal("ann.alias", dialog.CurrentAlias);
+    }
+
+    [Theory]
+    [InlineData("anyone", ShareAccess.AnyoneWithLink)]
+    [InlineData("authenticated", ShareAccess.WhenAuthenticated)]
+    [InlineData("private", ShareAccess.None)]
+    [InlineData(null, ShareAccess.None)]
+    public void TheServersAccessNamesMapToShareAccess(string? name, ShareAccess access) =>
+        Assert.Equal(access, ShareAccessFactory.FromMSConnectString(name));
+
+    ShareFileViewModel Dialog(FileId file, IClipboard clipboard) =>
+        new(new ShareCloudItemRequest(file, "Plan.docx", false), session, outbox, clipboard, new Notices<GenericError>(notices), time, logger);
+
+    ShareFileAdvancedViewModel Advanced(ShareFileRequest request) =>
+        new(request, new DialogSession<ShareFileAnswer>(host), session, signIn, new FileSystem(TempFolder), drive, outbox,
+            new MemoryClipboard(), new Notices<GenericError>(notices), new Notices<DriveFileAlreadyExists>(notices), time, logger, telemetry);
+
+    async Task<ShareFileViewModel> SharedDialogAsync(IClipboard clipboard)
+    {
+        await signIn.SignInAsync();
+        var file = drive.AddFile(Account, Root, "Plan.docx", [1]);
+        var dialog = Dialog(file, clipboard);
+        await dialog.OpenAsync();
+        await dialog.GetShareableLinkCommand.ExecuteAsync(null);
+        return dialog;
+    }
+
+    Task<FileDetailsResult> Details(FileId file) => drive.FileDetails(Account, session.User.Token, file.Account, file.Key);
+
+    string LocalFile(string name)
+    {
+        Directory.CreateDirectory(folder);
+        var path = Path.Combine(folder, name);
+        File.WriteAllBytes(path, [1, 2, 3]);
+        return path;
+    }
+
+    /// <summary>The application's notices: it keeps each one shown.</summary>
+    sealed class Notices<T>(List<object> shown) : INotice<T>
+    {
+        public Task ShowAsync(T notice)
+        {
+            shown.Add(notice!);
+            return Task.CompletedTask;
+        }
+    }
+
+    /// <summary>A clipboard another program holds for the first writes.</summary>
+    sealed class RefusingClipboard(int refusals) : IClipboard
+    {
+        public int Writes { get; private set; }
+
+        public string? Text { get; private set; }
+
+        public Task<ClipboardOutcome> WriteAsync(ClipboardContent content)
+        {
+            if (++Writes <= refusals)
+                return Task.FromResult(ClipboardOutcome.Busy);
+            Text = content.Text;
+            return Task.FromResult(ClipboardOutcome.Ok);
+        }
+    }
+}

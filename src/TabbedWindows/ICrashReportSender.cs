@@ -1,5 +1,3 @@
-using QuareFen.IssueReporting;
-
 namespace QuareFen.Presentation.TabbedWindows;
 
 /// <summary>

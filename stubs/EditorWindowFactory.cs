@@ -86,7 +86,6 @@ public sealed class EditorWindowFactory : IDockableWindowFactory
     public void Exit(int processId, int exitCode, TimeSpan uptime)
     {
         var (token, editor) = running.Single(entry => entry.Value.Window.ProcessId == processId);
-        running.Remove(token);
         if (exitCode != 0)
         {
             var folder = Directory.CreateDirectory(Path.Combine(crashReportsFolder, processId.ToString()));
@@ -98,6 +97,8 @@ public sealed class EditorWindowFactory : IDockableWindowFactory
             recoveryFiles.Remove(fileKey);
         }
 
+        // The launch stays registered while the host hears of the exit, so that it can cancel it.
         ContentProcessExited?.Invoke(this, new ContentProcessExitedEventArgs(token, exitCode, processId, uptime));
+        running.Remove(token);
     }
 }

@@ -22,8 +22,8 @@ public sealed class DocumentRecoveryTests : IDisposable
 
     public void Dispose() => host.Dispose();
 
-    private static FileKey? DocumentOf(string commandLine) =>
-        new CommandLineFileKeyExtractor().TryExtract(CommandLineArguments.Split(commandLine), out var key) ? key : null;
+    private static FileKey DocumentOf(string commandLine) =>
+        new CommandLineFileKeyExtractor().TryExtract(CommandLineArguments.Split(commandLine), out var key) ? key : null!;
 
     private DateTime Hours(int hours) => host.Time.GetUtcNow().UtcDateTime.AddHours(hours);
 

@@ -1,7 +1,8 @@
 // Stands in for the cloud drive's server and its HTTP client (MSConnect), which cannot be had
 // here: accounts and their session tokens, each account's folder tree with keys and dates, the
 // items' links and whom they let in, uploads of local files, and exchange codes, all kept in
-// memory and worked on as the server would.
+// memory and worked on as the server would; folders listed in pages with cursors (hidden names
+// included, as the server lists them), items shared with other accounts, renames and deletes.
 using OfficeSuite.MSConnect.Contracts;
 using OfficeSuite.MSConnect.Data;
 using OfficeSuite.MSConnect.Exceptions;
@@ -32,6 +33,9 @@ public sealed class InMemoryDrive : IMSConnect, IHttpFileTransfer
         this.address = address;
         this.timeProvider = timeProvider;
     }
+
+    /// <summary>While set, the server cannot be reached: every request fails.</summary>
+    public bool Unreachable { get; set; }
 
     /// <summary>How long an upload takes on the drive's clock; zero, the default, takes none.</summary>
     public TimeSpan UploadTime { get; set; }
@@ -68,6 +72,23 @@ public sealed class InMemoryDrive : IMSConnect, IHttpFileTransfer
     /// <summary>The item of that name in a folder of <paramref name="account"/>, or null.</summary>
     public FileId? Find(string account, string folderKey, string name) =>
         Child(accounts[account], folderKey, name)?.Id(account);
+
+    /// <summary>Shares an item of <paramref name="owner"/> with <paramref name="account"/>, from now on.</summary>
+    public void ShareWith(string owner, string key, string account) =>
+        accounts[owner].Items[key].SharedWith[account] = timeProvider.GetUtcNow();
+
+    /// <summary>The names of the folders from the root down to the item, and its own; null for a key the account does not have.</summary>
+    public IReadOnlyList<string>? PathOf(string account, string key)
+    {
+        var items = accounts[account].Items;
+        if (key == RootKey || !items.ContainsKey(key))
+            return null;
+
+        var names = new List<string>();
+        for (var item = items[key]; item.ParentKey is { } parent; item = items[parent])
+            names.Insert(0, item.Name.TrimEnd('/'));
+        return names;
+    }
 
     /// <summary>The content of a file.</summary>
     public byte[] ReadFile(FileId file) =>
@@ -143,11 +164,132 @@ public sealed class InMemoryDrive : IMSConnect, IHttpFileTransfer
         return true;
     });
 
+    /// <inheritdoc />
+    public Task<IPager<FileResult>> FilesList(string account, string token, string fileAccount, string key, int pageSize, string? cursor, CancellationToken cancellationToken) => Answer(() =>
+    {
+        cancellationToken.ThrowIfCancellationRequested();
+        Authorize(account, token);
+        var owner = accounts.TryGetValue(fileAccount, out var found) ? found : throw new ServerCodeErrorException(ApiErrorCode.FileNotFound);
+        var folder = Listed(owner, key);
+
+        // Another account's folder is listed only inside an item shared with the caller.
+        if (fileAccount != account && SharedRoot(owner, folder, account) is null)
+            throw new ServerCodeErrorException(ApiErrorCode.AccessDenied);
+
+        var children = owner.Items.Values.Where(item => item.ParentKey == folder.Key).OrderBy(item => item.Name, StringComparer.Ordinal);
+        return Page<FileResult>(children.Select(item => item.Result(fileAccount)).ToList(), pageSize, cursor);
+    });
+
+    /// <inheritdoc />
+    public Task<IPager<SharedFileResult>> FilesListSharedWithMe(string account, string token, ListSharedFilesRequest request, CancellationToken cancellationToken) =>
+        ListShared(account, token, request, recursive: false, cancellationToken);
+
+    /// <inheritdoc />
+    public Task<IPager<SharedFileResult>> FilesListSharedWithMeRecursive(string account, string token, ListSharedFilesRequest request, CancellationToken cancellationToken) =>
+        ListShared(account, token, request, recursive: true, cancellationToken);
+
+    /// <inheritdoc />
+    public Task Delete(string account, string token, string key, CancellationToken cancellationToken) => Answer(() =>
+    {
+        cancellationToken.ThrowIfCancellationRequested();
+        var owner = Authorize(account, token);
+        var item = Own(owner, key);
+
+        // A folder goes with everything in it.
+        var gone = new Queue<Item>([item]);
+        while (gone.TryDequeue(out var next))
+        {
+            owner.Items.Remove(next.Key);
+            foreach (var child in owner.Items.Values.Where(child => child.ParentKey == next.Key))
+                gone.Enqueue(child);
+        }
+
+        owner.Items[item.ParentKey!].Modified = timeProvider.GetUtcNow();
+        return true;
+    });
+
+    /// <inheritdoc />
+    public Task Rename(string account, string token, string key, string name, CancellationToken cancellationToken) => Answer(() =>
+    {
+        cancellationToken.ThrowIfCancellationRequested();
+        var owner = Authorize(account, token);
+        var item = Own(owner, key);
+        if (name.EndsWith('/') != item.IsFolder)
+            throw new ServerCodeErrorException(ApiErrorCode.Undefined);
+        if (Child(owner, item.ParentKey!, name) is { } other && other != item)
+            throw new ServerCodeErrorException(ApiErrorCode.FileAlreadyExists);
+
+        item.Name = name;
+        return true;
+    });
+
+    private Task<IPager<SharedFileResult>> ListShared(string account, string token, ListSharedFilesRequest request, bool recursive, CancellationToken cancellationToken) => Answer(() =>
+    {
+        cancellationToken.ThrowIfCancellationRequested();
+        Authorize(account, token);
+        var shared = new List<SharedFileResult>();
+        foreach (var (ownerAccount, owner) in accounts.Where(entry => entry.Key != account))
+        {
+            foreach (var item in owner.Items.Values)
+            {
+                // A shared item comes as the root of a share, or, listed recursively, as anything inside one.
+                var root = recursive ? SharedRoot(owner, item, account) : item.SharedWith.ContainsKey(account) ? item : null;
+                if (root is null || item.IsFolder != (request.DirsOrFiles == DirsOrFiles.Dirs))
+                    continue;
+                if (request.Filter is { } filter && !filter.Suffixes.Any(suffix => item.Name.EndsWith(suffix, StringComparison.OrdinalIgnoreCase)))
+                    continue;
+
+                shared.Add(new SharedFileResult
+                {
+                    Account = ownerAccount, Key = item.Key, Name = item.Name, URL = item.Link, Modified = item.Modified.ToUnixTimeMilliseconds(),
+                    SharedWithMeDate = root.SharedWith[account].ToUnixTimeMilliseconds(),
+                    Owner = new FileOwner(owner.Name, ownerAccount),
+                });
+            }
+        }
+
+        // Without an order asked for, the newest share comes first.
+        var ordered = request.SortOrder is null
+            ? shared.OrderByDescending(item => item.SharedWithMeDate).ThenBy(item => item.Name, StringComparer.Ordinal)
+            : shared.OrderBy(item => item.Name, StringComparer.Ordinal);
+        return Page<SharedFileResult>(ordered.ToList(), request.Options.Size, request.Options.Cursor);
+    });
+
+    /// <summary>The item, or the nearest folder above it, that is shared with <paramref name="account"/>; null when none is.</summary>
+    private static Item? SharedRoot(DriveAccount owner, Item item, string account)
+    {
+        for (Item? at = item; at is not null; at = at.ParentKey is { } parent ? owner.Items[parent] : null)
+        {
+            if (at.SharedWith.ContainsKey(account))
+                return at;
+        }
+
+        return null;
+    }
+
+    /// <summary>The folder a listing asks for.</summary>
+    private static Item Listed(DriveAccount owner, string key) =>
+        owner.Items.TryGetValue(key, out var folder) && folder.IsFolder ? folder : throw new ServerCodeErrorException(ApiErrorCode.FileNotFound);
+
+    /// <summary>An item of the caller's drive other than its root.</summary>
+    private static Item Own(DriveAccount owner, string key) =>
+        key != RootKey && owner.Items.TryGetValue(key, out var item) ? item : throw new ServerCodeErrorException(ApiErrorCode.FileNotFound);
+
+    /// <summary>The page of <paramref name="all"/> that starts at the cursor, an index; the next page's cursor is null after the last.</summary>
+    private static IPager<T> Page<T>(IReadOnlyList<T> all, int size, string? cursor)
+    {
+        var start = string.IsNullOrEmpty(cursor) ? 0 : int.Parse(cursor);
+        var end = Math.Min(start + size, all.Count);
+        return new Pager<T>(all.Skip(start).Take(end - start).ToList(), end < all.Count ? end.ToString() : null);
+    }
+
     /// <summary>Runs a request, its failure given back as a failed task, as a server's would be.</summary>
-    private static Task<T> Answer<T>(Func<T> request)
+    private Task<T> Answer<T>(Func<T> request)
     {
         try
         {
+            if (Unreachable)
+                throw new ServerUnavailableException();
             return Task.FromResult(request());
         }
         catch (Exception exception)
@@ -193,6 +335,9 @@ public sealed class InMemoryDrive : IMSConnect, IHttpFileTransfer
     private string Link(string account, string key) =>
         new Uri(address, $"s/{Uri.EscapeDataString(account)}/{key}").ToString();
 
+    /// <summary>One page of a listing.</summary>
+    private sealed record Pager<T>(IReadOnlyList<T> Items, string? Cursor) : IPager<T>;
+
     /// <summary>An account: its holder, the alias it shares under, its sessions and its items by key.</summary>
     private sealed record DriveAccount(string Name, string Alias)
     {
@@ -224,6 +369,12 @@ public sealed class InMemoryDrive : IMSConnect, IHttpFileTransfer
 
         /// <summary>The alias the owner shared the item under.</summary>
         public string? SharedAlias { get; set; }
+
+        /// <summary>The accounts the item is shared with, and since when.</summary>
+        public Dictionary<string, DateTimeOffset> SharedWith { get; } = new();
+
+        public FileResult Result(string account) =>
+            new() { Account = account, Key = Key, Name = Name, URL = Link, Modified = Modified.ToUnixTimeMilliseconds() };
 
         public FileId Id(string account) => new() { Account = account, Key = Key, Name = Name };
     }

@@ -6,4 +6,4 @@ using OfficeSuite.MSConnect.Data;
 /// A failed cloud file load: what failed, and for server failures the error code the server
 /// sent back.
 /// </summary>
-public sealed record CloudFilesFailure(CloudFailureKind Kind, ApiErrorCode? Code);
+public sealed record CloudFilesFailure(CloudFailureKind Kind, ApiErrorCode? Code = null);

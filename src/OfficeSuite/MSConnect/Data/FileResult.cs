@@ -17,6 +17,12 @@ public class FileResult
     /// <summary>The item's link, which lets people in once the item is shared.</summary>
     public string URL { get; init; } = string.Empty;
 
+    /// <summary>When the item last changed, in milliseconds since 1970 (UTC).</summary>
+    public long Modified { get; init; }
+
+    /// <summary>Whether the item is a folder: its name ends with "/".</summary>
+    public bool IsDirectory => Name.EndsWith('/');
+
     /// <summary>The id of the item.</summary>
     public FileId ID => new() { Account = Account, Key = Key, Name = Name };
 }

@@ -1,0 +1,7 @@
+namespace OfficeSuite.MSConnect.Exceptions;
+
+/// <summary>
+/// The drive's server could not be reached.
+/// </summary>
+public sealed class ServerUnavailableException()
+    : Exception("The drive's server could not be reached.");

@@ -82,6 +82,9 @@ public sealed class EditorWindowFactory : IDockableWindowFactory
         }
     }
 
+    /// <summary>Whether the editor with the process id still runs.</summary>
+    public bool IsRunning(int processId) => running.Values.Any(editor => editor.Window.ProcessId == processId);
+
     /// <summary>Ends the editor process with the exit code after it ran for <paramref name="uptime"/>.</summary>
     public void Exit(int processId, int exitCode, TimeSpan uptime)
     {

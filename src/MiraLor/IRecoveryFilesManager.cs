@@ -17,7 +17,7 @@ public interface IRecoveryFilesManager
     /// <summary>True when a record of the document is kept.</summary>
     bool Contains(FileKey fileKey);
 
-    /// <summary>False while an editor holds a record of the document, so it cannot be saved over.</summary>
+    /// <summary>False while a running editor holds a record of the document, so it cannot be saved over.</summary>
     bool CanSaveAs(FileKey fileKey);
 
     /// <summary>The process the document's record was kept by; -1 when there is none.</summary>

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Xml.Linq;
 using MiraLor.FileSystemInteractions.Recovery;
 using MiraLor.FileSystemInteractions.XmlSerialization;
@@ -10,13 +11,19 @@ namespace MiraLor;
 public sealed class RecoveryFilesManager : IRecoveryFilesManager
 {
     private readonly string folder;
+    private readonly Func<int, bool> isProcessRunning;
 
     /// <summary>Keeps the records in <paramref name="folder"/>, creating it.</summary>
-    public RecoveryFilesManager(string folder)
+    /// <param name="folder">The folder of the records.</param>
+    /// <param name="isProcessRunning">
+    /// Whether the editor process with the given id still runs; the operating system is asked when none is given.
+    /// </param>
+    public RecoveryFilesManager(string folder, Func<int, bool>? isProcessRunning = null)
     {
         ArgumentException.ThrowIfNullOrEmpty(folder);
         Directory.CreateDirectory(folder);
         this.folder = folder;
+        this.isProcessRunning = isProcessRunning ?? IsProcessRunning;
     }
 
     /// <inheritdoc />
@@ -36,7 +43,8 @@ public sealed class RecoveryFilesManager : IRecoveryFilesManager
     public bool Contains(FileKey fileKey) => RecordsOf(fileKey).Any();
 
     /// <inheritdoc />
-    public bool CanSaveAs(FileKey fileKey) => !Contains(fileKey);
+    /// <remarks>A record left by an editor that no longer runs, as after a crash, holds nothing open.</remarks>
+    public bool CanSaveAs(FileKey fileKey) => !RecordsOf(fileKey).Any(record => isProcessRunning(record.File.ProcessId));
 
     /// <inheritdoc />
     public int GetProcessId(FileKey fileKey) =>
@@ -70,6 +78,20 @@ public sealed class RecoveryFilesManager : IRecoveryFilesManager
                 FileKeyXml.Read(element.Elements().Single()),
                 (DateTime?)element.Attribute("LastAccess"),
                 (int)element.Attribute("ProcessId")!));
+        }
+    }
+
+    private static bool IsProcessRunning(int processId)
+    {
+        try
+        {
+            using var process = Process.GetProcessById(processId);
+            return !process.HasExited;
+        }
+        catch (ArgumentException)
+        {
+            // No process has that id.
+            return false;
         }
     }
 }

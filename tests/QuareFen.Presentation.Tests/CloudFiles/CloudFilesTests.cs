@@ -109,8 +109,10 @@ public sealed class CloudFilesTests : IDisposable
         await list.DeleteCommand.ExecuteAsync(item);
         Assert.Equal([new RenameBlockedByOpenDocument("Plan.docx"), new DeleteCloudItem("Plan.docx", false), new CloudItemInUse("Plan.docx")], host.Shown);
 
-        // Once the editor has closed, the dialog refuses a name the folder holds and takes a new one.
-        host.Editors.Exit(host.Editors.Launched[0].ProcessId, 0, TimeSpan.FromMinutes(1));
+        // Once the editor has crashed, its record holds nothing open: the dialog refuses a name the
+        // folder holds and takes a new one.
+        host.Editors.Exit(host.Editors.Launched[0].ProcessId, 1, TimeSpan.FromMinutes(1));
+        var record = Assert.Single(host.Records.GetRecoverableFiles()).FileKey;
         NameProblem? problem = null;
         host.User = shown =>
         {
@@ -140,6 +142,7 @@ public sealed class CloudFilesTests : IDisposable
         await list.DeleteCommand.ExecuteAsync(renamed);
         Assert.Null(host.Drive.Find(Ann, Root, "Final.docx"));
         Assert.DoesNotContain(renamed, list.Items);
+        Assert.False(host.Records.Contains(record));
     }
 
     [Fact]

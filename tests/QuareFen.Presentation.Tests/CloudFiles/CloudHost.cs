@@ -40,7 +40,7 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
         Session = new MSConnectService(Drive);
         SignIn = new DriveAccountSignIn(Drive, Session, Ann);
         TelreZo = new TelreZoApp(Drive);
-        Records = new RecoveryFilesManager(Path.Combine(Folder, "recovery"));
+        Records = new RecoveryFilesManager(Path.Combine(Folder, "recovery"), processId => Editors!.IsRunning(processId));
         Editors = new EditorWindowFactory(Records, Path.Combine(Folder, "crashes"), Time);
         Opener = new LocalFileOpener(new WindowsListViewModelBase(Editors, Logger), new CloudFilesStore(Path.Combine(Folder, "cloud-files.xml")));
 

@@ -21,7 +21,7 @@ internal sealed class TabsHost : IDisposable
     {
         Folder = Directory.CreateTempSubdirectory("tabs-").FullName;
         Logger = new FileLogger(Path.Combine(Folder, "logs"), Time);
-        Records = new RecoveryFilesManager(Path.Combine(Folder, "recovery"));
+        Records = new RecoveryFilesManager(Path.Combine(Folder, "recovery"), processId => Editors!.IsRunning(processId));
         Editors = new EditorWindowFactory(Records, Path.Combine(Folder, "crashes"), Time);
         Windows = new CrashAwareWindowsListViewModel(Editors, Logger, Sender);
         List = (CrashAwareTabsListViewModel)Windows.AddWindow(Window);

@@ -1,3 +1,5 @@
+using QuareFen.IssueReporting;
+
 namespace QuareFen.Presentation.TabbedWindows;
 
 /// <summary>

@@ -1,6 +1,7 @@
 // Stands in for the support server that takes issue reports: an HTTP receiver on a loopback port
 // that stores each upload in a folder and answers success.
 using System.Net;
+using System.Net.Sockets;
 
 namespace QuareFen.Stubs.IssueReporting;
 
@@ -14,12 +15,24 @@ public sealed class SupportReportReceiver : IDisposable
     private readonly string folder;
     private int received;
 
-    /// <summary>Starts listening on 127.0.0.1 at <paramref name="port"/>, storing into <paramref name="folder"/>.</summary>
+    /// <summary>
+    /// Starts listening on 127.0.0.1 at <paramref name="port"/>, or at a free port for 0, storing
+    /// into <paramref name="folder"/>.
+    /// </summary>
     public SupportReportReceiver(int port, string folder)
     {
         ArgumentException.ThrowIfNullOrEmpty(folder);
         Directory.CreateDirectory(folder);
         this.folder = folder;
+        if (port == 0)
+        {
+            // The listener needs a port of its own; a loopback socket is handed a free one.
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+        }
+
         Address = new Uri($"http://127.0.0.1:{port}/reports/");
         listener.Prefixes.Add(Address.ToString());
         listener.Start();

@@ -7,4 +7,7 @@ public enum IssueReportEntryPoint
 {
     /// <summary>The help menu.</summary>
     HelpMenu,
+
+    /// <summary>A crashed tab or pinned guest.</summary>
+    CrashedContent,
 }

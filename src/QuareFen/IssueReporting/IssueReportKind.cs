@@ -7,4 +7,7 @@ public enum IssueReportKind
 {
     /// <summary>The report sends the diagnostic logs.</summary>
     SendingLogs,
+
+    /// <summary>The report sends the crash reports a crashed process left.</summary>
+    Crash,
 }

@@ -1,7 +1,5 @@
 using System.Collections.Concurrent;
 using System.IO.Compression;
-using System.Net;
-using System.Net.Sockets;
 using Microsoft.Extensions.Time.Testing;
 using QuareFen.Configuration;
 using QuareFen.Core.Contracts.Interfaces;
@@ -27,7 +25,7 @@ public sealed class IssueReportTests : IDisposable
     public IssueReportTests()
     {
         new FileLogger(Logs, time).LogInfo("started");
-        receiver = new SupportReportReceiver(FreePort(), Inbox);
+        receiver = new SupportReportReceiver(0, Inbox);
         throttle = new IssueReportThrottle(time);
         picker = new Picker(Path.Combine(root, "copies"));
     }
@@ -270,15 +268,6 @@ public sealed class IssueReportTests : IDisposable
             }
         };
         return reached.Task;
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 
     /// <summary>

@@ -107,7 +107,7 @@ public sealed class CrashAwareTabsTests : IDisposable
     }
 
     [Fact]
-    public async Task A_crashed_tab_sends_or_exports_its_crash_report_through_the_sender()
+    public async Task A_crashed_tab_sends_or_exports_its_crash_report()
     {
         var tab = await host.OpenAsync("Report.docx");
         var crashed = tab.DockableWindow!.ProcessId;
@@ -121,8 +121,9 @@ public sealed class CrashAwareTabsTests : IDisposable
         tab.SendCrashReportCommand.Execute(null);
 
         Assert.Equal([new CrashReportFile(crashed), new CrashReportFile(crashed)], host.Asker.Asked);
-        Assert.Equal([(crashed, archive)], host.Sender.Saved);
-        Assert.Equal([crashed], host.Sender.Sent);
+        Assert.Equal(["crash.txt"], TabsHost.Entries(archive));
+        host.WaitUntilSent(crashed);
+        Assert.Equal(["crash.txt"], TabsHost.Entries(Path.Combine(host.Folder, "inbox", "1.zip")));
         Assert.Null(tab.CrashProcessId);
         Assert.DoesNotContain("/crashed-guest-pid=", tab.CommandLine);
         Assert.False(tab.SendCrashReportCommand.CanExecute(null));
@@ -137,7 +138,9 @@ public sealed class CrashAwareTabsTests : IDisposable
         host.Editors.Exit(host.Editors.Launched[0].ProcessId, 0, Minimum);
         host.Editors.Exit(host.Editors.Launched[1].ProcessId, 7, Minimum);
 
-        Assert.Equal([host.Editors.Launched[1].ProcessId], host.Sender.Sent);
+        host.WaitUntilSent(host.Editors.Launched[1].ProcessId);
+        Assert.Contains("kind=Crash", File.ReadAllLines(Path.Combine(host.Folder, "inbox", "1.txt")));
+        Assert.False(File.Exists(Path.Combine(host.Folder, "inbox", "2.txt")));
         Assert.Empty(host.List.Tabs);
     }
 

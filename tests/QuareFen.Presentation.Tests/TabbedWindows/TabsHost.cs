@@ -1,19 +1,24 @@
+using System.IO.Compression;
 using Microsoft.Extensions.Time.Testing;
 using MiraLor;
+using QuareFen.Configuration;
 using QuareFen.Core.Contracts.Interfaces;
+using QuareFen.IssueReporting;
 using QuareFen.DockHost.Presentation;
 using QuareFen.Docking.Shared;
 using QuareFen.Presentation.Dialogs;
+using QuareFen.Presentation.IssueReporting;
 using QuareFen.Presentation.TabbedWindows;
 using QuareFen.Stubs;
+using QuareFen.Stubs.IssueReporting;
 using QuareFen.Windows.CommandLine;
 
 namespace QuareFen.Presentation.Tests.TabbedWindows;
 
 /// <summary>
 /// The tabs composed as the program composes them, over the stand-in editors and a temporary
-/// folder of recovery records; the host window, the crashed-tab questions and the crash report
-/// sender are the small doubles below.
+/// folder of recovery records, with the crash reports sent through the issue report service to the
+/// support server's stand-in; the host window and the crashed-tab questions are the small doubles below.
 /// </summary>
 internal sealed class TabsHost : IDisposable
 {
@@ -23,17 +28,22 @@ internal sealed class TabsHost : IDisposable
         Logger = new FileLogger(Path.Combine(Folder, "logs"), Time);
         Records = new RecoveryFilesManager(Path.Combine(Folder, "recovery"), processId => Editors!.IsRunning(processId));
         Editors = new EditorWindowFactory(Records, Path.Combine(Folder, "crashes"), Time);
-        Windows = new CrashAwareWindowsListViewModel(Editors, Logger, Sender);
+        Receiver = new SupportReportReceiver(0, Path.Combine(Folder, "inbox"));
+        var reports = new IssueReportService(Path.Combine(Folder, "logs"), Path.Combine(Folder, "work"), Receiver.Address,
+            http, new IssueReportTestHooks(TestConfiguration.Off), Time);
+        Windows = new CrashAwareWindowsListViewModel(Editors, Logger, new CrashReportSender(reports, Path.Combine(Folder, "crashes"), Logger));
         List = (CrashAwareTabsListViewModel)Windows.AddWindow(Window);
         List.Questions = new CrashedTabQuestions(Asker, Asker);
     }
+
+    private readonly HttpClient http = new();
 
     public string Folder { get; }
     public FakeTimeProvider Time { get; } = new(new DateTimeOffset(2026, 3, 1, 9, 0, 0, TimeSpan.Zero));
     public ILogger Logger { get; }
     public RecoveryFilesManager Records { get; }
     public EditorWindowFactory Editors { get; }
-    public RecordingSender Sender { get; } = new();
+    public SupportReportReceiver Receiver { get; }
     public HostWindow Window { get; } = new();
     public Asker Asker { get; } = new();
     public CrashAwareWindowsListViewModel Windows { get; }
@@ -47,7 +57,27 @@ internal sealed class TabsHost : IDisposable
         return (CrashAwareTabContentViewModel)List.Tabs[^1];
     }
 
-    public void Dispose() => Directory.Delete(Folder, recursive: true);
+    /// <summary>The files of the archive at <paramref name="path"/>.</summary>
+    public static string[] Entries(string path)
+    {
+        using var archive = ZipFile.OpenRead(path);
+        return archive.Entries.Select(entry => entry.FullName).ToArray();
+    }
+
+    /// <summary>Waits, a few seconds at most, until the crash reports of the process are sent and no longer kept.</summary>
+    public void WaitUntilSent(int processId)
+    {
+        var folder = Path.Combine(Folder, "crashes", processId.ToString());
+        for (var tries = 0; Directory.Exists(folder) && tries < 500; tries++)
+            Thread.Sleep(10);
+    }
+
+    public void Dispose()
+    {
+        Receiver.Dispose();
+        http.Dispose();
+        Directory.Delete(Folder, recursive: true);
+    }
 }
 
 internal sealed class HostWindow : IDockableWindowHost
@@ -75,15 +105,4 @@ internal sealed class Asker : IQuestion<CrashedTabClose, CrashedContentCloseChoi
         Asked.Add(request);
         return Task.FromResult(SavePath);
     }
-}
-
-/// <summary>Keeps the processes whose crash reports it was handed.</summary>
-internal sealed class RecordingSender : ICrashReportSender
-{
-    public List<int> Sent { get; } = new();
-    public List<(int ProcessId, string Path)> Saved { get; } = new();
-
-    public void SendReportsForProcess(int processId) => Sent.Add(processId);
-
-    public void SaveReportsForProcess(int processId, string archivePath) => Saved.Add((processId, archivePath));
 }

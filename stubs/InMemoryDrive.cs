@@ -2,7 +2,9 @@
 // here: accounts and their session tokens, each account's folder tree with keys and dates, the
 // items' links and whom they let in, uploads of local files, and exchange codes, all kept in
 // memory and worked on as the server would; folders listed in pages with cursors (hidden names
-// included, as the server lists them), items shared with other accounts, renames and deletes.
+// included, as the server lists them), items shared with other accounts, renames and deletes;
+// each account's recent and favourite files, listed in pages with the lists' change stamps, and
+// downloads of files.
 using OfficeSuite.MSConnect.Contracts;
 using OfficeSuite.MSConnect.Data;
 using OfficeSuite.MSConnect.Exceptions;
@@ -16,7 +18,7 @@ namespace QuareFen.Stubs;
 /// with "/"; every item has a link under the drive's address, which lets people in once the item
 /// is shared.
 /// </summary>
-public sealed class InMemoryDrive : IMSConnect, IHttpFileTransfer
+public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransfer
 {
     private const string RootKey = "";
 
@@ -39,6 +41,12 @@ public sealed class InMemoryDrive : IMSConnect, IHttpFileTransfer
 
     /// <summary>How long an upload takes on the drive's clock; zero, the default, takes none.</summary>
     public TimeSpan UploadTime { get; set; }
+
+    /// <summary>How long listing recent or favourite files takes on the drive's clock; zero, the default, takes none.</summary>
+    public TimeSpan ListTime { get; set; }
+
+    /// <inheritdoc />
+    public IMSConnectFiles Files => this;
 
     /// <summary>Opens an account with an empty root folder.</summary>
     public void AddAccount(string account, string name, string alias)
@@ -88,6 +96,15 @@ public sealed class InMemoryDrive : IMSConnect, IHttpFileTransfer
         for (var item = items[key]; item.ParentKey is { } parent; item = items[parent])
             names.Insert(0, item.Name.TrimEnd('/'));
         return names;
+    }
+
+    /// <summary>Records that <paramref name="account"/> opened <paramref name="file"/> now, in an application of <paramref name="category"/>, as the editors tell the drive.</summary>
+    public void RecordOpened(string account, FileId file, string category)
+    {
+        var owner = accounts[account];
+        owner.Recents.RemoveAll(recent => recent.Category == category && recent.Account == file.Account && recent.Key == file.Key);
+        owner.Recents.Add(new Recent(category, file.Account, file.Key, timeProvider.GetUtcNow()));
+        owner.RecentsStamp++;
     }
 
     /// <summary>The content of a file.</summary>
@@ -223,6 +240,137 @@ public sealed class InMemoryDrive : IMSConnect, IHttpFileTransfer
         return true;
     });
 
+    /// <inheritdoc />
+    public async Task<ChangedListPager<RecentFileResult>> ListRecentsOpt(string account, string token, string category, ListOptions options, long? lastUpdate, CancellationToken cancellationToken)
+    {
+        if (ListTime > TimeSpan.Zero)
+            await Task.Delay(ListTime, timeProvider, cancellationToken);
+        return await Answer(() =>
+        {
+            var caller = Authorize(account, token);
+            var recents = caller.Recents.Where(recent => recent.Category == category).OrderByDescending(recent => recent.Date)
+                .Select(recent => Visible(account, recent.Account, recent.Key) is { } item
+                    ? new RecentFileResult
+                    {
+                        Date = recent.Date.ToUnixTimeMilliseconds(),
+                        Result = Listed(account, recent.Account, item),
+                        Owner = new FileOwner(accounts[recent.Account].Name, recent.Account),
+                        Favorite = caller.Favorites.Any(favorite => favorite.Account == recent.Account && favorite.Key == recent.Key),
+                    }
+                    : null);
+            return ChangedPage(recents.OfType<RecentFileResult>().ToList(), options, caller.RecentsStamp, lastUpdate);
+        });
+    }
+
+    /// <inheritdoc />
+    public async Task<ChangedListPager<FavoriteFileResult>> ListFavorites(string account, string token, ListOptions options, IReadOnlyList<string> extensions, long? lastUpdate, CancellationToken cancellationToken)
+    {
+        if (ListTime > TimeSpan.Zero)
+            await Task.Delay(ListTime, timeProvider, cancellationToken);
+        return await Answer(() =>
+        {
+            var caller = Authorize(account, token);
+            var favorites = caller.Favorites.OrderByDescending(favorite => favorite.Created)
+                .Select(favorite => Visible(account, favorite.Account, favorite.Key) is { } item
+                    && (extensions.Count == 0 || extensions.Any(extension => item.Name.EndsWith(extension, StringComparison.OrdinalIgnoreCase)))
+                    ? new FavoriteFileResult
+                    {
+                        Created = favorite.Created.ToUnixTimeMilliseconds(),
+                        FileResult = Listed(account, favorite.Account, item),
+                        Owner = new FileOwner(accounts[favorite.Account].Name, favorite.Account),
+                    }
+                    : null);
+            return ChangedPage(favorites.OfType<FavoriteFileResult>().ToList(), options, caller.FavoritesStamp, lastUpdate);
+        });
+    }
+
+    /// <inheritdoc />
+    public Task MarkFavorite(string account, string token, FileId file, CancellationToken cancellationToken) => Answer(() =>
+    {
+        var caller = Authorize(account, token);
+        if (Visible(account, file.Account, file.Key) is null)
+            throw new ServerCodeErrorException(ApiErrorCode.FileNotFound);
+        if (!caller.Favorites.Any(favorite => favorite.Account == file.Account && favorite.Key == file.Key))
+        {
+            caller.Favorites.Add(new Favorite(file.Account, file.Key, timeProvider.GetUtcNow()));
+            caller.FavoritesStamp++;
+        }
+
+        return true;
+    });
+
+    /// <inheritdoc />
+    public Task UnmarkFavorite(string account, string token, FileId file, CancellationToken cancellationToken) => Answer(() =>
+    {
+        var caller = Authorize(account, token);
+        caller.Favorites.RemoveAll(favorite => favorite.Account == file.Account && favorite.Key == file.Key);
+        caller.FavoritesStamp++;
+        return true;
+    });
+
+    /// <inheritdoc />
+    public Task RemoveRecent(string account, string token, FileId file, string category, CancellationToken cancellationToken) => Answer(() =>
+    {
+        var caller = Authorize(account, token);
+        caller.Recents.RemoveAll(recent => recent.Category == category && recent.Account == file.Account && recent.Key == file.Key);
+        caller.RecentsStamp++;
+        return true;
+    });
+
+    /// <inheritdoc />
+    public async Task DownloadAsync(FileId file, User? user, string path, CancellationToken cancellationToken)
+    {
+        var content = await Answer(() =>
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+            // Without a session, only a file whose public link lets people in can be had.
+            if (user is not null)
+                Authorize(user.Account, user.Token);
+            var item = Visible(user?.Account ?? string.Empty, file.Account, file.Key);
+            if (user is null && item?.Access == ShareAccess.None)
+                item = null;
+            return item?.Content ?? throw new ResponseException(ResponseErrorCode.FileNotFound);
+        });
+        await File.WriteAllBytesAsync(path, content, cancellationToken);
+    }
+
+    /// <summary>A file of <paramref name="fileAccount"/> that <paramref name="account"/> may see: its own, one shared with it, or one whose link lets people in; null otherwise.</summary>
+    private Item? Visible(string account, string fileAccount, string key)
+    {
+        if (!accounts.TryGetValue(fileAccount, out var owner) || !owner.Items.TryGetValue(key, out var item) || item.IsFolder)
+            return null;
+        return fileAccount == account || SharedRoot(owner, item, account) is not null || item.Access != ShareAccess.None ? item : null;
+    }
+
+    /// <summary>A file as the recent and favourite lists give it to <paramref name="account"/>.</summary>
+    private ListedFileResult Listed(string account, string fileAccount, Item item)
+    {
+        var items = accounts[fileAccount].Items;
+        FolderResult? Folder(string? key) => key is null ? null : new FolderResult(items[key].Name, Folder(items[key].ParentKey));
+        var shared = false;
+        for (Item? at = item; at is not null; at = at.ParentKey is { } parent ? items[parent] : null)
+            shared |= at.SharedWith.Count > 0;
+
+        return new ListedFileResult
+        {
+            Account = fileAccount, Key = item.Key, Name = item.Name, URL = item.Link, Modified = item.Modified.ToUnixTimeMilliseconds(),
+            Parent = Folder(item.ParentKey),
+            PublicAccess = ShareAccessFactory.ToMSConnectString(item.Access),
+            IsShared = shared,
+            Access = fileAccount == account ? "write" : "read",
+        };
+    }
+
+    /// <summary>A page of a list whose change stamp is <paramref name="stamp"/>; without items when the caller holds the list as of that stamp.</summary>
+    private static ChangedListPager<T> ChangedPage<T>(IReadOnlyList<T> all, ListOptions options, long stamp, long? lastUpdate)
+    {
+        if (lastUpdate == stamp)
+            return new ChangedListPager<T> { Changed = stamp };
+
+        var page = Page(all, options.Size, options.Cursor);
+        return new ChangedListPager<T> { Items = page.Items, Cursor = page.Cursor, Changed = stamp };
+    }
+
     private Task<IPager<SharedFileResult>> ListShared(string account, string token, ListSharedFilesRequest request, bool recursive, CancellationToken cancellationToken) => Answer(() =>
     {
         cancellationToken.ThrowIfCancellationRequested();
@@ -338,13 +486,27 @@ public sealed class InMemoryDrive : IMSConnect, IHttpFileTransfer
     /// <summary>One page of a listing.</summary>
     private sealed record Pager<T>(IReadOnlyList<T> Items, string? Cursor) : IPager<T>;
 
-    /// <summary>An account: its holder, the alias it shares under, its sessions and its items by key.</summary>
+    /// <summary>An account: its holder, the alias it shares under, its sessions, its items by key, and its recent and favourite files with their lists' change stamps.</summary>
     private sealed record DriveAccount(string Name, string Alias)
     {
         public HashSet<string> Tokens { get; } = new();
 
         public Dictionary<string, Item> Items { get; } = new();
+
+        public List<Recent> Recents { get; } = new();
+
+        public List<Favorite> Favorites { get; } = new();
+
+        public long RecentsStamp { get; set; } = 1;
+
+        public long FavoritesStamp { get; set; } = 1;
     }
+
+    /// <summary>A file of <paramref name="Account"/> opened in an application of <paramref name="Category"/>, last at <paramref name="Date"/>.</summary>
+    private sealed record Recent(string Category, string Account, string Key, DateTimeOffset Date);
+
+    /// <summary>A file of <paramref name="Account"/> marked as a favourite at <paramref name="Created"/>.</summary>
+    private sealed record Favorite(string Account, string Key, DateTimeOffset Created);
 
     /// <summary>A file or folder; the root folder has no parent.</summary>
     private sealed class Item(string key, string name, string? parentKey, bool isFolder, DateTimeOffset created, string link)

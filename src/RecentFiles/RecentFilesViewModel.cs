@@ -9,24 +9,21 @@ using QuareFen.RecentFiles;
 using QuareFen.RecentFiles.DataFilters;
 using QuareFen.RecentFiles.JsonSerialization;
 using QuareFen.RecentFiles.Scheduling;
-using QuareFen.RecentFiles.ViewModels;
 using QuareFen.Core.Contracts.Interfaces;
-using OfficeSuite.MSConnect.Conversions;
 using OfficeSuite.MSConnect.Data;
 using OfficeSuite.MSConnect.Exceptions;
 using OfficeSuite.MSConnect.Extensions;
 using MiraLor;
-using MiraLor.Block;
 using MiraLor.Cloud;
 using MiraLor.Controls.FileMenuWindow.Home;
 using MiraLor.FileSystemInteractions.XmlSerialization;
-using MiraLor.FileSystemInteractions.XmlSerialization.Base;
-using MiraLor.RecentFiles.ViewModels;
 using MiraLor.ShareFiles;
-using MiraLor.Telemetry;
 using System.Net;
 using QuareFen.Presentation.Sharing;
 using QuareFen.RecentFiles.Extensions;
+using MiraLor.Utils;
+// The drive server's id; a DriveFile's MiraLor.Cloud.FileId converts to it.
+using FileId = OfficeSuite.MSConnect.Data.FileId;
 
 namespace QuareFen.Presentation.RecentFiles;
 
@@ -583,12 +580,12 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
                 if (favorite)
                 {
                     var recentAsFavorite = new RecentCloudFileViewModel(
-                        driveFileInfo: fileItem.DriveFile.Account,
-                        isFavourite: false,
-                        isRecent: true,
-                        date: dateTimeProvider.Now,
+                        account: fileItem.DriveFile.Account,
+                        isFavourite: true,
+                        isRecent: false,
+                        lastAcessDate: dateTimeProvider.Now,
                         shareOwnerName: fileItem.ShareOwnerName!,
-                        file: fileItem.GetCloudFile());
+                        cloudFile: fileItem.GetCloudFile());
 
                     // Pinning a recent cloud file adds a second entry for the same file instead of
                     // changing the recent one. Because its id goes into favoriteIds, the recent

@@ -1,6 +1,7 @@
 using Microsoft.Extensions.Time.Testing;
 using MiraLor;
 using MiraLor.Controls.FileMenuWindow.Home;
+using MiraLor.FileSystemIO;
 using MiraLor.OfficeSuiteUrl;
 using QuareFen.Configuration.LocalStorageSettings;
 using QuareFen.Core.Contracts;
@@ -11,6 +12,7 @@ using QuareFen.Presentation.CloudFiles;
 using QuareFen.Presentation.Dialogs;
 using QuareFen.Presentation.MessageBoxes;
 using QuareFen.Presentation.Sharing;
+using QuareFen.RecentFiles;
 using QuareFen.Stubs;
 using QuareFen.Windows.FileSystemInteractions;
 
@@ -29,6 +31,7 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
     readonly DialogKey<ShareFileViewModel, ShareCloudItemRequest> shareKey = new();
     readonly DialogKey<RenameCloudItemViewModel, RenameCloudItemRequest> renameKey = new();
     readonly DialogKey<TelreZoSetupTipViewModel> tipKey = new();
+    readonly DialogKey<ShareFileAdvancedViewModel, ShareFileRequest> advancedKey = new();
     readonly DialogService dialogs;
 
     public CloudHost()
@@ -42,7 +45,8 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
         TelreZo = new TelreZoApp(Drive);
         Records = new RecoveryFilesManager(Path.Combine(Folder, "recovery"));
         Editors = new EditorWindowFactory(Records, Path.Combine(Folder, "crashes"), Time);
-        Opener = new LocalFileOpener(new WindowsListViewModelBase(Editors, Logger), new CloudFilesStore(Path.Combine(Folder, "cloud-files.xml")));
+        RecentFiles = new RecentFilesStore(Path.Combine(Folder, "recent"));
+        Opener = new LocalFileOpener(new WindowsListViewModelBase(Editors, Logger), new CloudFilesStore(Path.Combine(Folder, "cloud-files.xml")), RecentFiles, Session, Time);
 
         // The recording command stands where the browser and the file manager would.
         var command = Path.Combine(Folder, "record.sh");
@@ -56,6 +60,7 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
         dialogs = new DialogService(() => new Scope(NewHost()), NewHost(), this);
         FileDialogs = new CloudFileDialogs(new Dialog<ShareFileViewModel, ShareCloudItemRequest>(dialogs, shareKey),
             new AnsweringDialog<RenameCloudItemViewModel, string, RenameCloudItemRequest>(dialogs, renameKey), this, this, this, this, this);
+        AdvancedShare = new AnsweringDialog<ShareFileAdvancedViewModel, ShareFileAnswer, ShareFileRequest>(dialogs, advancedKey);
 
         // Made on a context that runs what is posted at once, as the test's own thread would run it.
         var previous = SynchronizationContext.Current;
@@ -74,7 +79,11 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
     public InstalledProducts Installed { get; } = new();
     public RecoveryFilesManager Records { get; }
     public EditorWindowFactory Editors { get; }
+    public RecentFilesStore RecentFiles { get; }
     public ILocalFileOpener Opener { get; }
+    public OutboxShareService Outbox => new(Path.Combine(Folder, "outbox"));
+    public FileSystem Temp => new(Path.Combine(Folder, "temp"));
+    public IAnsweringDialog<ShareFileAdvancedViewModel, ShareFileAnswer, ShareFileRequest> AdvancedShare { get; }
     public OfficeSuiteUrlBuilder Urls { get; } = new(new Uri("http://127.0.0.1/suite/"));
     public ShellBrowserLauncher Browser { get; }
     public TelreZoWebsite Website { get; }
@@ -135,13 +144,19 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
         registrations.Add(new DialogRegistration<ShareFileViewModel, View<ShareFileViewModel>, ShareCloudItemRequest>(shareKey, request =>
         {
             Shown.Add(request);
-            var viewModel = new ShareFileViewModel(request, Session, new OutboxShareService(Path.Combine(Folder, "outbox")), new MemoryClipboard(), this, Time, Logger);
+            var viewModel = new ShareFileViewModel(request, Session, Outbox, new MemoryClipboard(), this, Time, Logger);
             return new Owned<ShareFileViewModel>(viewModel, new DialogSession(host));
         }, () => new()));
         registrations.Add(new DialogRegistration<RenameCloudItemViewModel, View<RenameCloudItemViewModel>, RenameCloudItemRequest>(renameKey, request =>
         {
             var session = new DialogSession<string>(host);
             return new Owned<RenameCloudItemViewModel>(new(request, session), session);
+        }, () => new()));
+        registrations.Add(new DialogRegistration<ShareFileAdvancedViewModel, View<ShareFileAdvancedViewModel>, ShareFileRequest>(advancedKey, request =>
+        {
+            var session = new DialogSession<ShareFileAnswer>(host);
+            return new Owned<ShareFileAdvancedViewModel>(new(request, session, Session, SignIn, Temp, Drive, Outbox, new MemoryClipboard(),
+                this, this, Time, Logger, new KeptTelemetry()), session);
         }, () => new()));
         registrations.Add(new DialogRegistration<TelreZoSetupTipViewModel, View<TelreZoSetupTipViewModel>>(tipKey, () =>
         {

@@ -1,8 +1,11 @@
 using MiraLor.Controls.FileMenuWindow.Home;
 using MiraLor.FileOpening;
 using MiraLor.FileSystemInteractions.XmlSerialization;
+using QuareFen.MSConnect;
 using QuareFen.Presentation.Recovery;
 using QuareFen.Presentation.Tests.TabbedWindows;
+using QuareFen.RecentFiles;
+using QuareFen.Stubs;
 using QuareFen.Windows.CommandLine;
 using QuareFen.Windows.FileSystemInteractions;
 
@@ -18,7 +21,7 @@ public sealed class FileOpeningTests : IDisposable
     public async Task The_opener_opens_documents_in_tabs_and_records_cloud_names_for_recovery()
     {
         var store = new CloudFilesStore(Path.Combine(host.Folder, "cloud-files.xml"));
-        ILocalFileOpener opener = new LocalFileOpener(host.Windows, store);
+        ILocalFileOpener opener = new LocalFileOpener(host.Windows, store, new RecentFilesStore(Path.Combine(host.Folder, "recent")), new MSConnectService(new InMemoryDrive(new Uri("http://127.0.0.1/"), host.Time)), host.Time);
         var local = Path.Combine(host.Folder, "Notes.docx");
 
         Assert.True(await opener.OpenOrRecoverLocalFile(local));

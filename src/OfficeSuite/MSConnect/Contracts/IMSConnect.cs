@@ -7,6 +7,9 @@ namespace OfficeSuite.MSConnect.Contracts;
 /// </summary>
 public interface IMSConnect
 {
+    /// <summary>The lists of the files the caller opened lately and marked as favourites.</summary>
+    IMSConnectFiles Files { get; }
+
     /// <summary>Reads an item and its share state.</summary>
     /// <param name="account">The signed-in account.</param>
     /// <param name="token">The account's session token.</param>

@@ -18,4 +18,11 @@ public interface IHttpFileTransfer
 
     /// <summary>Shares the user's item through its link, under the account's default alias, with the access a new link gets.</summary>
     Task ShareInDefaultAliasAsync(FileId file, User user);
+
+    /// <summary>Downloads a file of the drive to <paramref name="path"/>.</summary>
+    /// <param name="file">The file.</param>
+    /// <param name="user">The signed-in user; null downloads through the file's public link.</param>
+    /// <param name="path">Where the copy is written; no file is there yet.</param>
+    /// <param name="cancellationToken">Stops the download.</param>
+    Task DownloadAsync(FileId file, User? user, string path, CancellationToken cancellationToken);
 }

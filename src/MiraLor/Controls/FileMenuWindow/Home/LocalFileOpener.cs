@@ -2,6 +2,8 @@ using MiraLor.FileOpening;
 using MiraLor.FileSystemInteractions.XmlSerialization;
 using QuareFen.DockHost.Presentation;
 using QuareFen.Docking.Shared;
+using QuareFen.MSConnect;
+using QuareFen.RecentFiles;
 using QuareFen.Windows.CommandLine;
 using QuareFen.Windows.FileSystemInteractions;
 
@@ -10,26 +12,39 @@ namespace MiraLor.Controls.FileMenuWindow.Home;
 /// <summary>
 /// Opens documents through the windows list, with the command lines <see cref="ArgumentsBuilder"/>
 /// builds, and records a drive file's name in the cloud files store, so that recovery can name it.
+/// A local file or shared link that opened is recorded among the session user's recent files.
 /// </summary>
 public sealed class LocalFileOpener : ILocalFileOpener
 {
     private readonly IDockDestination windows;
     private readonly CloudFilesStore cloudFiles;
+    private readonly RecentFilesStore recentFiles;
+    private readonly IUserProvider users;
+    private readonly TimeProvider timeProvider;
 
-    /// <summary>Opens documents in <paramref name="windows"/>.</summary>
-    public LocalFileOpener(IDockDestination windows, CloudFilesStore cloudFiles)
+    /// <summary>Opens documents in <paramref name="windows"/>, recording them in <paramref name="recentFiles"/> for the user of <paramref name="users"/>.</summary>
+    public LocalFileOpener(IDockDestination windows, CloudFilesStore cloudFiles, RecentFilesStore recentFiles, IUserProvider users, TimeProvider timeProvider)
     {
         ArgumentNullException.ThrowIfNull(windows);
         ArgumentNullException.ThrowIfNull(cloudFiles);
+        ArgumentNullException.ThrowIfNull(recentFiles);
+        ArgumentNullException.ThrowIfNull(users);
+        ArgumentNullException.ThrowIfNull(timeProvider);
         this.windows = windows;
         this.cloudFiles = cloudFiles;
+        this.recentFiles = recentFiles;
+        this.users = users;
+        this.timeProvider = timeProvider;
     }
 
     /// <inheritdoc />
-    public Task<bool> OpenOrRecoverLocalFile(string path)
+    public async Task<bool> OpenOrRecoverLocalFile(string path)
     {
         ArgumentException.ThrowIfNullOrEmpty(path);
-        return Open(ArgumentsBuilder.GetOpenLocalFileArguments(path), Path.GetFileName(path));
+        var opened = await Open(ArgumentsBuilder.GetOpenLocalFileArguments(path), Path.GetFileName(path));
+        if (opened)
+            recentFiles.RecordLocalFile(users.User.Account, path, timeProvider.GetUtcNow().UtcDateTime);
+        return opened;
     }
 
     /// <inheritdoc />
@@ -43,11 +58,14 @@ public sealed class LocalFileOpener : ILocalFileOpener
     }
 
     /// <inheritdoc />
-    /// <remarks>The owner's name and the access are the recent files panel's to show; the link opens by its key.</remarks>
-    public Task<bool> OpenOrRecoverSharedLink(string account, string fileKey, string name, string ownerName, string access)
+    /// <remarks>The owner's name and the access are kept for the recent files panel; the link opens by its key.</remarks>
+    public async Task<bool> OpenOrRecoverSharedLink(string account, string fileKey, string name, string ownerName, string access)
     {
         cloudFiles.Add(new SharedLinkKey(new CloudFileId(account, fileKey)), name, null);
-        return Open(ArgumentsBuilder.GetOpenSharedLinkArguments(account, fileKey, name), name);
+        var opened = await Open(ArgumentsBuilder.GetOpenSharedLinkArguments(account, fileKey, name), name);
+        if (opened)
+            recentFiles.RecordSharedLink(users.User.Account, account, fileKey, name, ownerName, access, timeProvider.GetUtcNow().UtcDateTime);
+        return opened;
     }
 
     private Task<bool> Open(string commandLine, string title) =>

@@ -223,12 +223,14 @@ public sealed class CloudFilesTests : IDisposable
     }
 
     [Fact]
-    public async Task ThePaneListsWhileShownTheWebListOncePerAccountAndOffersSetupAfterSigningIn()
+    public async Task ThePaneListsWhileShownTheSyncFolderOnlyOfTheSyncedAccountTheWebListOncePerAccountAndOffersSetup()
     {
         using var pane = host.Pane();
         host.Session.Initialize();
         Assert.Equal(TelreZoPaneState.SignedOut, pane.State);
+        // The app syncs another account, so Ann's My files is the web list and setup is offered.
         host.TelreZo.IsInstalled = true;
+        host.TelreZo.Profile = new TelreZoProfile(Bob, host.Folder);
         host.Drive.AddFile(Ann, Root, "Plan.docx", [1]);
         host.User = shown => ((TelreZoSetupTipViewModel)shown).NotNowCommand.Execute(null);
 
@@ -254,24 +256,6 @@ public sealed class CloudFilesTests : IDisposable
         await local.LoadCommand.ExecutionTask!;
         Assert.Equal("Local.docx", Assert.Single(local.Items).Name);
         Assert.False(pane.Cards.IsSetupCardShown);
-    }
-
-    [Theory]
-    [InlineData(Ann, true, true)]
-    [InlineData(Bob, true, false)]
-    [InlineData(Ann, false, false)]
-    public async Task MyFilesIsTheSyncFolderOnlyWhenTheAppSyncsTheSignedInAccount(string synced, bool installed, bool local)
-    {
-        host.TelreZo.IsInstalled = installed;
-        host.TelreZo.Profile = new TelreZoProfile(synced, host.Folder);
-        using var pane = host.Pane();
-        host.Session.Initialize();
-        await host.SignIn.SignInAsync();
-
-        pane.Show();
-
-        Assert.Equal(local, pane.MyFiles is OpenLocalMyFilesViewModel);
-        await pane.MyFiles.LoadCommand.ExecutionTask!;
     }
 
     [Fact]

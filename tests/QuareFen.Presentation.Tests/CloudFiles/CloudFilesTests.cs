@@ -122,6 +122,10 @@ public sealed class CloudFilesTests : IDisposable
             rename.Name = "Final";
             rename.RenameCommand.Execute(null);
         };
+        host.Drive.Unreachable = true;
+        await list.RenameCommand.ExecuteAsync(item);
+        Assert.Equal(new GenericError(), host.Shown[^1]);
+        host.Drive.Unreachable = false;
         await list.RenameCommand.ExecuteAsync(item);
         Assert.Equal(NameProblem.AlreadyExists, problem);
         Assert.Equal(plan.Key, host.Drive.Find(Ann, Root, "Final.docx")?.Key);
@@ -327,8 +331,8 @@ public sealed class CloudFilesTests : IDisposable
         Assert.Null(list.WebsiteFailure);
 
         var missing = new ShellBrowserLauncher(new NoticeUriOpenFailureDisplay(host, host, host.Logger), Path.Combine(host.Folder, "no-browser"));
-        missing.Open("http://127.0.0.1/page");
-        Assert.Equal("http://127.0.0.1/page", Assert.IsType<UriOpenError>(Assert.Single(host.Shown)).Url);
+        await new TelreZoWebsite(host.Session, host.Urls, missing).OpenAsync(default);
+        Assert.StartsWith("http://127.0.0.1/suite/drive/", Assert.IsType<UriOpenError>(Assert.Single(host.Shown)).Url);
     }
 
     [Fact]

@@ -122,6 +122,10 @@ public sealed class CloudFilesTests : IDisposable
             rename.Name = "Final";
             rename.RenameCommand.Execute(null);
         };
+        host.Drive.Unreachable = true;
+        await list.RenameCommand.ExecuteAsync(item);
+        Assert.Equal(new GenericError(), host.Shown[^1]);
+        host.Drive.Unreachable = false;
         await list.RenameCommand.ExecuteAsync(item);
         Assert.Equal(NameProblem.AlreadyExists, problem);
         Assert.Equal(plan.Key, host.Drive.Find(Ann, Root, "Final.docx")?.Key);
@@ -223,12 +227,14 @@ public sealed class CloudFilesTests : IDisposable
     }
 
     [Fact]
-    public async Task ThePaneListsWhileShownTheWebListOncePerAccountAndOffersSetupAfterSigningIn()
+    public async Task ThePaneListsWhileShownTheSyncFolderOnlyOfTheSyncedAccountTheWebListOncePerAccountAndOffersSetup()
     {
         using var pane = host.Pane();
         host.Session.Initialize();
         Assert.Equal(TelreZoPaneState.SignedOut, pane.State);
+        // The app syncs another account, so Ann's My files is the web list and setup is offered.
         host.TelreZo.IsInstalled = true;
+        host.TelreZo.Profile = new TelreZoProfile(Bob, host.Folder);
         host.Drive.AddFile(Ann, Root, "Plan.docx", [1]);
         host.User = shown => ((TelreZoSetupTipViewModel)shown).NotNowCommand.Execute(null);
 
@@ -254,24 +260,6 @@ public sealed class CloudFilesTests : IDisposable
         await local.LoadCommand.ExecutionTask!;
         Assert.Equal("Local.docx", Assert.Single(local.Items).Name);
         Assert.False(pane.Cards.IsSetupCardShown);
-    }
-
-    [Theory]
-    [InlineData(Ann, true, true)]
-    [InlineData(Bob, true, false)]
-    [InlineData(Ann, false, false)]
-    public async Task MyFilesIsTheSyncFolderOnlyWhenTheAppSyncsTheSignedInAccount(string synced, bool installed, bool local)
-    {
-        host.TelreZo.IsInstalled = installed;
-        host.TelreZo.Profile = new TelreZoProfile(synced, host.Folder);
-        using var pane = host.Pane();
-        host.Session.Initialize();
-        await host.SignIn.SignInAsync();
-
-        pane.Show();
-
-        Assert.Equal(local, pane.MyFiles is OpenLocalMyFilesViewModel);
-        await pane.MyFiles.LoadCommand.ExecutionTask!;
     }
 
     [Fact]
@@ -343,8 +331,8 @@ public sealed class CloudFilesTests : IDisposable
         Assert.Null(list.WebsiteFailure);
 
         var missing = new ShellBrowserLauncher(new NoticeUriOpenFailureDisplay(host, host, host.Logger), Path.Combine(host.Folder, "no-browser"));
-        missing.Open("http://127.0.0.1/page");
-        Assert.Equal("http://127.0.0.1/page", Assert.IsType<UriOpenError>(Assert.Single(host.Shown)).Url);
+        await new TelreZoWebsite(host.Session, host.Urls, missing).OpenAsync(default);
+        Assert.StartsWith("http://127.0.0.1/suite/drive/", Assert.IsType<UriOpenError>(Assert.Single(host.Shown)).Url);
     }
 
     [Fact]

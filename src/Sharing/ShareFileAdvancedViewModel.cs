@@ -252,6 +252,7 @@ namespace QuareFen.Presentation.Sharing
             catch (ResponseException ex) when (ex.Code is ResponseErrorCode.DrivFileAlreadyExists)
             {
                 IsSaving = false;
+                await DeleteUploadCopyAsync(tempPath);
                 await driveFileAlreadyExists.ShowAsync(new DriveFileAlreadyExists());
                 return;
             }
@@ -263,6 +264,7 @@ namespace QuareFen.Presentation.Sharing
                 // before the notice asks the user to sign in.
                 msConnectService.User.Set(User.NotLogged);
                 IsUserLogged = false;
+                await DeleteUploadCopyAsync(tempPath);
 
                 await genericError.ShowAsync(new GenericError(GenericError.Keys.NotLogged));
                 return;
@@ -270,6 +272,7 @@ namespace QuareFen.Presentation.Sharing
             catch (Exception ex) when (ex is ResponseException or ServerException or HttpRequestException or WebException)
             {
                 IsSaving = false;
+                await DeleteUploadCopyAsync(tempPath);
                 await genericError.ShowAsync(new GenericError(GenericError.Keys.Failed));
                 return;
             }
@@ -296,6 +299,26 @@ namespace QuareFen.Presentation.Sharing
             catch (Exception ex) when (ex is UnauthorizedAccessException or IOException or DirectoryNotFoundException)
             {
                 // nothing to do here
+            }
+        }
+
+        /// <summary>
+        /// Deletes the upload copy's folder after the drive refused the upload: the notice takes no
+        /// path and each Save makes a new copy, so nothing would use it again.
+        /// </summary>
+        private async Task DeleteUploadCopyAsync(string tempPath)
+        {
+            try
+            {
+                // Only a new file's copy was made here, as on the cancel and success paths.
+                if (IsNewFile)
+                {
+                    await fileSystem.DeleteDirectoryAsync(fileSystem.GetDirectoryPath(tempPath));
+                }
+            }
+            catch (Exception ex) when (ex is UnauthorizedAccessException or IOException or DirectoryNotFoundException)
+            {
+                // The notice still tells what went wrong, so a failed cleanup is ignored.
             }
         }
 

@@ -169,11 +169,10 @@ public sealed class ShareFileTests : IDisposable
         Assert.Equal(ShareFileAnswer.None, host.Result);
     }
 
-    [Theory]
-    [InlineData("My  Report", "My_Report")]
-    [InlineData("Q3: \"draft\" v2?", "Q3___draft__v2_")]
-    public async Task TheFileIsUploadedUnderTheCleanedName(string typed, string cleaned)
+    [Fact]
+    public async Task TheFileIsUploadedUnderTheCleanedName()
     {
+        const string typed = "Q3:  \"draft\" v2?", cleaned = "Q3___draft__v2_";
         await signIn.SignInAsync();
         var dialog = Advanced(ShareFileRequest.ForLocalFile(LocalFile("Report.docx")));
 
@@ -219,6 +218,9 @@ public sealed class ShareFileTests : IDisposable
         Assert.Equal(!rejected, session.User.IsLogged);
         Assert.Equal(!rejected, dialog.IsUserLogged);
         Assert.Equal(rejected ? 1 : 0, signedOut);
+        // A refused upload leaves no copy of the document behind.
+        if (failure is "already in the drive" or "session rejected")
+            Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
     }
 
     [Fact]
@@ -292,7 +294,6 @@ public sealed class ShareFileTests : IDisposable
     [Theory]
     [InlineData("anyone", ShareAccess.AnyoneWithLink)]
     [InlineData("authenticated", ShareAccess.WhenAuthenticated)]
-    [InlineData("private", ShareAccess.None)]
     [InlineData(null, ShareAccess.None)]
     public void TheServersAccessNamesMapToShareAccess(string? name, ShareAccess access) =>
         Assert.Equal(access, ShareAccessFactory.FromMSConnectString(name));

@@ -294,6 +294,8 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
         {
             caller.Favorites.Add(new Favorite(file.Account, file.Key, timeProvider.GetUtcNow()));
             caller.FavoritesStamp++;
+            // A recent file's entry tells whether it is a favourite, so that list changed too.
+            caller.RecentsStamp++;
         }
 
         return true;
@@ -305,6 +307,7 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
         var caller = Authorize(account, token);
         caller.Favorites.RemoveAll(favorite => favorite.Account == file.Account && favorite.Key == file.Key);
         caller.FavoritesStamp++;
+        caller.RecentsStamp++;
         return true;
     });
 

@@ -199,7 +199,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
 
             if (service.User.IsLogged)
             {
-                // The Changed lists from the stored data are passed as the pending edits to sync.
+                // The stored change stamps are passed, so the sync brings only the lists changed since.
                 // Both cloud sections are assumed non-null here, since the user is signed in.
                 var syncResult = await service.SyncData(data.CloudFavoriteFiles!.Changed, data.CloudRecentFiles!.Changed, CancellationToken.None);
                 if (syncResult)

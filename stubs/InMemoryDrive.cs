@@ -157,6 +157,8 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
     public async Task<FileResult> UploadAsync(string path, string folderKey, User user, IProgress<int> progress, CancellationToken cancellationToken)
     {
         cancellationToken.ThrowIfCancellationRequested();
+        if (Unreachable)
+            throw new ServerUnavailableException();
         var owner = Authorize(user.Account, user.Token);
         var content = await File.ReadAllBytesAsync(path, cancellationToken);
         progress.Report(0);

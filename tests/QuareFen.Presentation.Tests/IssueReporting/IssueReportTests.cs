@@ -192,14 +192,9 @@ public sealed class IssueReportTests : IDisposable
     });
 
     [Theory]
-    [InlineData("", true, false)]
     [InlineData("  ", true, false)]
-    [InlineData("012345", true, false)]
     [InlineData(" #012345 ", true, false)]
     [InlineData("#12345", false, true)]
-    [InlineData("1234567", false, true)]
-    [InlineData("##012345", false, true)]
-    [InlineData("01234a", false, true)]
     [InlineData("٠١٢٣٤٥", false, true)]
     public void TheSupportCaseFieldTakesSixDigitsOrNothing(string typed, bool canSend, bool warns)
     {

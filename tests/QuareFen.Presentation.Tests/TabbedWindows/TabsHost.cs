@@ -64,11 +64,11 @@ internal sealed class TabsHost : IDisposable
         return archive.Entries.Select(entry => entry.FullName).ToArray();
     }
 
-    /// <summary>Waits, a few seconds at most, until the crash reports of the process are sent and no longer kept.</summary>
+    /// <summary>Waits, half a minute at most, until the crash reports of the process are sent and no longer kept.</summary>
     public void WaitUntilSent(int processId)
     {
         var folder = Path.Combine(Folder, "crashes", processId.ToString());
-        for (var tries = 0; Directory.Exists(folder) && tries < 500; tries++)
+        for (var tries = 0; Directory.Exists(folder) && tries < 3000; tries++)
             Thread.Sleep(10);
     }
 

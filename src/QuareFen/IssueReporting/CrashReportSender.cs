@@ -33,8 +33,16 @@ public sealed class CrashReportSender : ICrashReportSender
     public void SaveReportsForProcess(int processId, string archivePath)
     {
         ArgumentException.ThrowIfNullOrEmpty(archivePath);
-        File.Delete(archivePath);
-        ZipFile.CreateFromDirectory(ReportsFolder(processId), archivePath);
+        try
+        {
+            File.Delete(archivePath);
+            ZipFile.CreateFromDirectory(ReportsFolder(processId), archivePath);
+        }
+        catch (Exception e) when (e is IOException or UnauthorizedAccessException)
+        {
+            // The command that asked has no way to show a failure; the log keeps it.
+            logger.LogWarn($"[CrashReports] The crash reports of process {processId} could not be saved to {archivePath}.", e);
+        }
     }
 
     private async Task SendAsync(int processId)

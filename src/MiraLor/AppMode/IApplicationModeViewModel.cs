@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using QuareFen.MSConnect.Data;
+using QuareFen.Monetization;
 
 namespace MiraLor.AppMode;
 

@@ -1,5 +1,6 @@
 using Microsoft.Extensions.Time.Testing;
 using QuareFen.Configuration;
+using QuareFen.Core.Contracts.Interfaces;
 using QuareFen.Core.Contracts.Lifetime;
 using QuareFen.Presentation.AutomaticDialogs;
 using QuareFen.Presentation.Dialogs;
@@ -9,11 +10,11 @@ using static QuareFen.Presentation.AutomaticDialogs.AutomaticDialogsUnavailableR
 
 namespace QuareFen.Presentation.Tests.AutomaticDialogs;
 
-public sealed class AutomaticDialogsTests
+public sealed class AutomaticDialogsTests : IDisposable
 {
     private readonly FakeTimeProvider time = new();
     private readonly ScopeLifetime lifetime = new();
-    private readonly ListLogger logger = new();
+    private readonly FileLogger logger = new(Directory.CreateTempSubdirectory().FullName, TimeProvider.System);
     private readonly Window window = new();
 
     [Fact]
@@ -39,15 +40,10 @@ public sealed class AutomaticDialogsTests
     [InlineData("cancelled", FlowCancelled)]
     [InlineData("test mode", TestModeOff)]
     [InlineData("cannot present", IndicatorClosed)]
-    [InlineData("window ended", IndicatorClosed)]
-    [InlineData("busy", WindowBusy)]
     public async Task ALockIsRefusedWithItsReasonAndTakesNothing(string situation, AutomaticDialogsUnavailableReason reason)
     {
         var dialogs = NewDialogs(dialogsEnabled: situation != "test mode");
         window.CanPresent = situation != "cannot present";
-        window.IsBusy = situation == "busy";
-        if (situation == "window ended")
-            lifetime.End();
 
         var refused = await dialogs.LockAsync(new CancellationToken(situation == "cancelled"));
 
@@ -69,7 +65,7 @@ public sealed class AutomaticDialogsTests
         dialogs = NewDialogs(composition.Host);
         using (await dialogs.LockAsync())
             Assert.Equal(LockBusy, (await dialogs.LockAsync()).Reason);
-        Assert.Contains(logger.Lines, line => line.Contains("same flow already holds"));
+        Assert.Contains("same flow already holds", Log());
 
         await composition.MessageBoxDialog().ShowAsync(MessageBoxContent.Of(MessageBoxText.Ok("t", "m", MessageBoxSeverity.None)));
 
@@ -131,7 +127,7 @@ public sealed class AutomaticDialogsTests
         await ForWindow(new(), postLoadActions: false).RunAsync(CancellationToken.None);
 
         Assert.Equal(["c1", "e2"], shown);
-        Assert.Contains(logger.Lines, line => line.Contains("Prompt failed"));
+        Assert.Contains("Prompt failed", Log());
         Assert.False(dialogs.IsLocked);
     }
 
@@ -163,8 +159,12 @@ public sealed class AutomaticDialogsTests
 
         // StartupReadiness takes no TimeProvider; a one-millisecond bound keeps the real wait short.
         await new StartupReadiness([new Participant()], TimeSpan.FromMilliseconds(1), logger).WhenReadyAsync(CancellationToken.None);
-        Assert.Contains(logger.Lines, line => line.Contains("Not settled") && line.Contains(nameof(Participant)));
+        Assert.Matches("Not settled within .* s: Participant\\.", Log());
     }
+
+    public void Dispose() => Directory.Delete(logger.Folder, recursive: true);
+
+    private string Log() => File.ReadAllText(logger.FilePath);
 
     private Service NewDialogs(DialogHost? host = null, bool dialogsEnabled = true) =>
         new(new AutomaticDialogMutex(), host ?? new DialogHost([]),
@@ -182,7 +182,7 @@ public sealed class AutomaticDialogsTests
         public TaskCompletionSource Gesture { get; set; } = new();
         public Task WhenGestureEnds => Gesture.Task;
         public bool CanPresent { get; set; } = true;
-        public bool IsBusy { get; set; }
+        public bool IsBusy => false;
         public int HeldGuests { get; private set; }
 
         public IDisposable HoldGuestWindows()

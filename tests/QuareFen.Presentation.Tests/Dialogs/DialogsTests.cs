@@ -28,6 +28,8 @@ public sealed class DialogsTests
         Assert.All(composition.Scopes, scope => Assert.True(scope.Disposed));
         // The session ended with its showing, so a late answer cannot close a later one.
         Assert.Throws<ObjectDisposedException>(() => ((DialogSession<MessageBoxAnswer>)composition.Sessions[0]).Close());
+        // The one registration takes the content as input, so a dialog asking for none is refused when composed.
+        Assert.Throws<InvalidOperationException>(() => new Dialog<MessageBoxViewModel>(composition.Service, new DialogKey<MessageBoxViewModel>()));
     }
 
     [Fact]

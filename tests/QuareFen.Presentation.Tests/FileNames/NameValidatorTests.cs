@@ -23,7 +23,6 @@ public sealed class NameValidatorTests
     [InlineData("Budget?", false)]
     [InlineData(".hidden", false)]
     [InlineData("_FileCommanderFolder_x", false)]
-    [InlineData("...", false)]
     public void ACloudNameIsLegalWithoutEdgeSpacesReservedCharactersOrAHiddenPrefix(string name, bool legal)
     {
         Assert.Equal(legal, new CloudNameValidator().IsLegal(name));

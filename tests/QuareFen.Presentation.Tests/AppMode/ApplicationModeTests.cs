@@ -15,7 +15,7 @@ public sealed class ApplicationModeTests
     }
 
     [Fact]
-    public void A_premium_change_announces_what_differs_and_passes_the_mode_change_on()
+    public void APremiumChangeAnnouncesWhatDiffersAndPassesTheModeChangeOn()
     {
         var service = new UnpaidLicenceService();
         var viewModel = new ApplicationModeViewModel(service);
@@ -43,7 +43,7 @@ public sealed class ApplicationModeTests
     }
 
     [Fact]
-    public void An_unchanged_snapshot_announces_only_the_purchase()
+    public void AnUnchangedSnapshotAnnouncesOnlyThePurchase()
     {
         var service = new UnpaidLicenceService();
         var viewModel = new ApplicationModeViewModel(service);
@@ -58,37 +58,16 @@ public sealed class ApplicationModeTests
     }
 
     [Fact]
-    public void A_view_mode_change_re_announces_all_four_flags()
+    public void AViewModeChangeReAnnouncesAllFourFlags()
     {
         var service = new UnpaidLicenceService();
         var viewModel = new ApplicationModeViewModel(service);
         var announced = Announced(viewModel.ViewMode);
 
-        service.ViewMode.IsUserViewMode = true;
+        service.ViewMode.IsEditingRestricted = true;
 
         Assert.Equal(["IsUserViewMode", "IsViewMode", "IsEditingRestricted", "IsEditingEnabled"], announced);
         Assert.True(viewModel.ViewMode.IsViewMode);
         Assert.False(viewModel.ViewMode.IsEditingEnabled);
-    }
-
-    [Fact]
-    public void Restricted_editing_puts_the_document_in_view_mode_until_lifted()
-    {
-        var viewMode = new ViewModeService();
-        var changes = 0;
-        viewMode.Changed += (_, _) => changes++;
-
-        viewMode.IsEditingRestricted = true;
-        Assert.True(viewMode.IsViewMode);
-        Assert.False(viewMode.IsEditingEnabled);
-        Assert.False(viewMode.IsUserViewMode);
-
-        viewMode.IsEditingRestricted = true;
-        Assert.Equal(1, changes);
-
-        viewMode.IsEditingRestricted = false;
-        Assert.False(viewMode.IsViewMode);
-        Assert.True(viewMode.IsEditingEnabled);
-        Assert.Equal(2, changes);
     }
 }

@@ -21,7 +21,7 @@ public sealed class FunctionalitySupportTests
     ];
 
     [Fact]
-    public void An_edition_offers_what_its_mode_grants_and_refreshes_every_property_on_a_mode_change()
+    public void AnEditionOffersWhatItsModeGrantsAndRefreshesEveryPropertyOnAModeChange()
     {
         var service = new UnpaidLicenceService();
         var support = new FunctionalitySupport(service);
@@ -38,7 +38,7 @@ public sealed class FunctionalitySupportTests
     }
 
     [Fact]
-    public void An_offered_upgrade_makes_every_feature_supported()
+    public void AnOfferedUpgradeMakesEveryFeatureSupported()
     {
         var service = new UnpaidLicenceService();
         var support = new FunctionalitySupport(service);
@@ -52,7 +52,7 @@ public sealed class FunctionalitySupportTests
     [InlineData(true, false, true)]
     [InlineData(true, true, false)]
     [InlineData(false, false, false)]
-    public void A_retail_key_edition_offers_account_sync_and_monetization_only_when_premium_and_not_one_off(
+    public void ARetailKeyEditionOffersAccountSyncAndMonetizationOnlyWhenPremiumAndNotOneOff(
         bool premium, bool oneOff, bool offered)
     {
         var service = new UnpaidLicenceService();
@@ -66,7 +66,7 @@ public sealed class FunctionalitySupportTests
     }
 
     [Fact]
-    public void A_one_off_upsell_edition_hides_the_paraphraser_even_when_an_upgrade_is_offered()
+    public void AOneOffUpsellEditionHidesTheParaphraserEvenWhenAnUpgradeIsOffered()
     {
         var service = new UnpaidLicenceService();
         var support = new OneOffUpsellFunctionalitySupport(service);

@@ -157,8 +157,9 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
     public async Task<FileResult> UploadAsync(string path, string folderKey, User user, IProgress<int> progress, CancellationToken cancellationToken)
     {
         cancellationToken.ThrowIfCancellationRequested();
+        // The upload is an HTTP transfer: a server it cannot reach fails it as an HTTP client does.
         if (Unreachable)
-            throw new ServerUnavailableException();
+            throw new HttpRequestException("The drive cannot be reached.");
         var owner = Authorize(user.Account, user.Token);
         var content = await File.ReadAllBytesAsync(path, cancellationToken);
         progress.Report(0);
@@ -179,7 +180,6 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
         var owner = Authorize(user.Account, user.Token);
         var item = OwnItem(owner, user.Account, file);
         item.Access = ShareAccess.WhenAuthenticated;
-        item.SharedAlias = owner.Alias;
         return true;
     });
 
@@ -328,11 +328,12 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
         var content = await Answer(() =>
         {
             cancellationToken.ThrowIfCancellationRequested();
-            // Without a session, only a file whose public link lets people in can be had.
+            // Without a session, only a file whose link lets in anyone can be had; one for
+            // signed-in people lets in signed-in accounts only.
             if (user is not null)
                 Authorize(user.Account, user.Token);
             var item = Visible(user?.Account ?? string.Empty, file.Account, file.Key);
-            if (user is null && item?.Access == ShareAccess.None)
+            if (user is null && item?.Access != ShareAccess.AnyoneWithLink)
                 item = null;
             return item?.Content ?? throw new ResponseException(ResponseErrorCode.FileNotFound);
         });
@@ -533,9 +534,6 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
         public byte[]? Content { get; set; }
 
         public ShareAccess Access { get; set; }
-
-        /// <summary>The alias the owner shared the item under.</summary>
-        public string? SharedAlias { get; set; }
 
         /// <summary>The accounts the item is shared with, and since when.</summary>
         public Dictionary<string, DateTimeOffset> SharedWith { get; } = new();

@@ -189,6 +189,7 @@ public sealed class ShareFileTests : IDisposable
         { "already in the drive", new DriveFileAlreadyExists() },
         { "session rejected", new GenericError(GenericError.Keys.NotLogged) },
         { "file gone", new GenericError(GenericError.Keys.Failed) },
+        { "drive unreachable", new GenericError(GenericError.Keys.Failed) },
     };
 
     [Theory]
@@ -206,6 +207,7 @@ public sealed class ShareFileTests : IDisposable
             case "already in the drive": drive.AddFile(Account, Root, "Report.docx", [9]); break;
             case "session rejected": drive.RevokeTokens(Account); break;
             case "file gone": File.Delete(path); break;
+            case "drive unreachable": drive.Unreachable = true; break;
         }
 
         await dialog.SaveCommand.ExecuteAsync(null);
@@ -218,9 +220,12 @@ public sealed class ShareFileTests : IDisposable
         Assert.Equal(!rejected, session.User.IsLogged);
         Assert.Equal(!rejected, dialog.IsUserLogged);
         Assert.Equal(rejected ? 1 : 0, signedOut);
-        // A refused upload leaves no copy of the document behind.
-        if (failure is "already in the drive" or "session rejected")
+        // A refused or failed upload leaves no copy of the document behind, and the document as it was.
+        if (failure is "already in the drive" or "session rejected" or "drive unreachable")
+        {
             Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
+            Assert.Equal([1, 2, 3], File.ReadAllBytes(path));
+        }
     }
 
     [Fact]

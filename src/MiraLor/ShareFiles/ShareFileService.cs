@@ -2,6 +2,7 @@ using System.IO.Compression;
 using MiraLor.FileSystemIO;
 using OfficeSuite.MSConnect.Data;
 using OfficeSuite.MSConnect.FileTransfer;
+using QuareFen.MSConnect;
 using QuareFen.MSConnect.Login;
 using QuareFen.Windows;
 
@@ -10,20 +11,25 @@ namespace MiraLor.ShareFiles;
 /// <summary>
 /// Hands documents to the mail client: a local file as it is, or a zip of it, or a drive file
 /// first downloaded into a new temporary folder, which is deleted once the mail client has it.
+/// A drive file passed without a user is downloaded with the rights of whoever is signed in to
+/// the session, or through its public link when nobody is.
 /// </summary>
 public sealed class ShareFileService : IShareFileService
 {
     private readonly IHttpFileTransfer fileTransfer;
+    private readonly IUserProvider session;
     private readonly IDataShareService mailClient;
     private readonly IFileSystem fileSystem;
 
-    /// <summary>Downloads through <paramref name="fileTransfer"/> and mails through <paramref name="mailClient"/>.</summary>
-    public ShareFileService(IHttpFileTransfer fileTransfer, IDataShareService mailClient, IFileSystem fileSystem)
+    /// <summary>Downloads through <paramref name="fileTransfer"/> for the user of <paramref name="session"/> and mails through <paramref name="mailClient"/>.</summary>
+    public ShareFileService(IHttpFileTransfer fileTransfer, IUserProvider session, IDataShareService mailClient, IFileSystem fileSystem)
     {
         ArgumentNullException.ThrowIfNull(fileTransfer);
+        ArgumentNullException.ThrowIfNull(session);
         ArgumentNullException.ThrowIfNull(mailClient);
         ArgumentNullException.ThrowIfNull(fileSystem);
         this.fileTransfer = fileTransfer;
+        this.session = session;
         this.mailClient = mailClient;
         this.fileSystem = fileSystem;
     }
@@ -70,6 +76,8 @@ public sealed class ShareFileService : IShareFileService
     {
         ArgumentNullException.ThrowIfNull(fileId);
         var path = fileSystem.Combine(folder, fileSystem.GetInvalidFileName(name));
+        // The file id carries its own account; without a user, the session's signed-in one asks for it.
+        user ??= session.User is { IsLogged: true } signedIn ? signedIn : null;
         await fileTransfer.DownloadAsync(fileId, user, path, CancellationToken.None);
         return path;
     }

@@ -260,6 +260,21 @@ public sealed class RecentFilesTests : IDisposable
     }
 
     [Fact]
+    public async Task AnotherAccountsFileSharedWithTheUserIsMailedWithTheUsersRights()
+    {
+        await host.SignIn.SignInAsync();
+        // Bob shares it with Ann alone: it has no public link.
+        Opened(Bob, "Private.docx");
+        var panel = Panel();
+        await panel.LoadAsync();
+
+        panel.EmailDriveFileCommand.Execute(Cloud(panel, "Private.docx"));
+
+        await Eventually(() => Mailed().ContainsKey("Private.docx"));
+        Assert.Equal([4, 5], Mailed()["Private.docx"]);
+    }
+
+    [Fact]
     public async Task TheSignInAnswerSignsInAndFailuresShowTheirNotices()
     {
         host.RecentFiles.RecordLocalFile("", Local("Notes.docx"), Now);
@@ -328,7 +343,7 @@ public sealed class RecentFilesTests : IDisposable
     DateTime Now => host.Time.GetUtcNow().UtcDateTime;
 
     RecentFilesViewModel Panel() => new(host.Session, filter, user => new RecentFilesService(user, host.RecentFiles, host.Drive, filter),
-        host.TelreZo, new ShareFileService(host.Drive, host.Outbox, host.Temp), host.Opener,
+        host.TelreZo, new ShareFileService(host.Drive, host.Session, host.Outbox, host.Temp), host.Opener,
         new RecentFilesDialogOpener(host.AdvancedShare, host, host, host.SignIn), host.Logger, new DateTimeProvider(host.Time), host.Dispatcher);
 
     /// <summary>A file of <paramref name="owner"/>, shared with Ann when it is another's, that Ann opened a minute ago.</summary>

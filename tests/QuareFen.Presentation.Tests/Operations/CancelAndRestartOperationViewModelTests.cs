@@ -23,4 +23,22 @@ public sealed class CancelAndRestartOperationViewModelTests
         Assert.False(viewModel.Syncing);
         Assert.Equal([true, false], changes);
     }
+
+    [Fact]
+    public void AnOperationThatEndsAsItIsCancelledLeavesTheNewOneSyncing()
+    {
+        var viewModel = new CancelAndRestartOperationViewModel();
+        var alice = viewModel.BeginOperation();
+        // Alice's work ends in a finally that runs inline with the cancel.
+        alice.Token.Register(() => viewModel.EndOperation(alice));
+        var changes = new List<bool>();
+        viewModel.PropertyChanged += (_, e) => changes.Add(viewModel.Syncing);
+
+        var bob = viewModel.BeginOperation();
+        Assert.True(alice.IsCancellationRequested);
+        Assert.True(viewModel.Syncing);
+        viewModel.EndOperation(bob);
+
+        Assert.Equal([false], changes);
+    }
 }

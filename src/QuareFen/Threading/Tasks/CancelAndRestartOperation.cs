@@ -22,12 +22,18 @@ public sealed class CancelAndRestartOperation
     /// <returns>The new operation's source, to be handed to <see cref="EndOperation"/>.</returns>
     public CancellationTokenSource BeginOperation()
     {
+        // The new one is current before the old one is cancelled, so an old one that ends as it is
+        // cancelled does not end processing.
+        var next = new CancellationTokenSource();
+        CancellationTokenSource? previous;
         lock (gate)
         {
-            current?.Cancel();
-            current = new CancellationTokenSource();
-            return current;
+            previous = current;
+            current = next;
         }
+
+        previous?.Cancel();
+        return next;
     }
 
     /// <summary>

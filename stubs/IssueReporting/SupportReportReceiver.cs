@@ -60,16 +60,29 @@ public sealed class SupportReportReceiver : IDisposable
                 return;
             }
 
-            string name = Path.Combine(folder, Interlocked.Increment(ref received).ToString());
-            var fields = context.Request.QueryString;
-            await File.WriteAllLinesAsync(name + ".txt", fields.AllKeys.Select(key => key + "=" + fields[key])).ConfigureAwait(false);
-            await using (FileStream upload = File.Create(name + ".zip"))
+            // Requests are served one at a time; a number is taken by a report received whole.
+            string name = Path.Combine(folder, (received + 1).ToString());
+            try
             {
-                await context.Request.InputStream.CopyToAsync(upload).ConfigureAwait(false);
-            }
+                var fields = context.Request.QueryString;
+                await File.WriteAllLinesAsync(name + ".txt", fields.AllKeys.Select(key => key + "=" + fields[key])).ConfigureAwait(false);
+                await using (FileStream upload = File.Create(name + ".zip"))
+                {
+                    await context.Request.InputStream.CopyToAsync(upload).ConfigureAwait(false);
+                }
 
-            context.Response.StatusCode = (int)HttpStatusCode.OK;
-            context.Response.Close();
+                context.Response.StatusCode = (int)HttpStatusCode.OK;
+                context.Response.Close();
+                received++;
+            }
+            catch (Exception e) when (e is HttpListenerException or IOException or ObjectDisposedException)
+            {
+                // The sender went away while the request was read: what came of it is dropped,
+                // and the next request is served.
+                context.Response.Abort();
+                File.Delete(name + ".txt");
+                File.Delete(name + ".zip");
+            }
         }
     }
 }

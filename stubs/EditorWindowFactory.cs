@@ -1,5 +1,5 @@
 // Stands in for the editor processes that the tabs host, and their windows: launching an editor
-// for a command line, its window attaching, its exit or crash, and a failed launch.
+// for a command line, its window attaching, and its exit or crash.
 using MiraLor;
 using MiraLor.FileSystemInteractions.Recovery;
 using QuareFen.DockHost.Presentation;
@@ -42,20 +42,12 @@ public sealed class EditorWindowFactory : IDockableWindowFactory
     /// <summary>While set, editors start but their windows do not attach.</summary>
     public bool HoldsWindows { get; set; }
 
-    /// <summary>While set, launches fail: no editor starts.</summary>
-    public bool FailsLaunches { get; set; }
-
     /// <summary>Every editor launched, in order.</summary>
     public IReadOnlyList<EditorWindow> Launched => launched;
 
     /// <inheritdoc />
     public Task<IDockableWindow?> LaunchAsync(Guid token, string commandLine, TabLoadPhase phase)
     {
-        if (FailsLaunches)
-        {
-            return Task.FromResult<IDockableWindow?>(null);
-        }
-
         var window = new EditorWindow(++nextProcessId, commandLine, phase);
         launched.Add(window);
         if (fileKeyExtractor.TryExtract(CommandLineArguments.Split(commandLine), out var fileKey))

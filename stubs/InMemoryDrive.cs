@@ -92,10 +92,8 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
         if (key == RootKey || !items.ContainsKey(key))
             return null;
 
-        var names = new List<string>();
-        for (var item = items[key]; item.ParentKey is { } parent; item = items[parent])
-            names.Insert(0, item.Name.TrimEnd('/'));
-        return names;
+        return SelfAndAncestors(items, items[key]).Where(item => item.ParentKey is not null)
+            .Select(item => item.Name.TrimEnd('/')).Reverse().ToList();
     }
 
     /// <summary>Records that <paramref name="account"/> opened <paramref name="file"/> now, in an application of <paramref name="category"/>, as the editors tell the drive.</summary>
@@ -353,16 +351,12 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
     {
         var items = accounts[fileAccount].Items;
         FolderResult? Folder(string? key) => key is null ? null : new FolderResult(items[key].Name, Folder(items[key].ParentKey));
-        var shared = false;
-        for (Item? at = item; at is not null; at = at.ParentKey is { } parent ? items[parent] : null)
-            shared |= at.SharedWith.Count > 0;
-
         return new ListedFileResult
         {
             Account = fileAccount, Key = item.Key, Name = item.Name, URL = item.Link, Modified = item.Modified.ToUnixTimeMilliseconds(),
             Parent = Folder(item.ParentKey),
             PublicAccess = ShareAccessFactory.ToMSConnectString(item.Access),
-            IsShared = shared,
+            IsShared = SelfAndAncestors(items, item).Any(at => at.SharedWith.Count > 0),
             Access = fileAccount == account ? "write" : "read",
         };
     }
@@ -410,15 +404,14 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
     });
 
     /// <summary>The item, or the nearest folder above it, that is shared with <paramref name="account"/>; null when none is.</summary>
-    private static Item? SharedRoot(DriveAccount owner, Item item, string account)
-    {
-        for (Item? at = item; at is not null; at = at.ParentKey is { } parent ? owner.Items[parent] : null)
-        {
-            if (at.SharedWith.ContainsKey(account))
-                return at;
-        }
+    private static Item? SharedRoot(DriveAccount owner, Item item, string account) =>
+        SelfAndAncestors(owner.Items, item).FirstOrDefault(at => at.SharedWith.ContainsKey(account));
 
-        return null;
+    /// <summary>The item and the folders above it, up to the root.</summary>
+    private static IEnumerable<Item> SelfAndAncestors(Dictionary<string, Item> items, Item item)
+    {
+        for (Item? at = item; at is not null; at = at.ParentKey is { } parent ? items[parent] : null)
+            yield return at;
     }
 
     /// <summary>The folder a listing asks for.</summary>
@@ -521,11 +514,9 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
 
         public string Name { get; set; } = name;
 
-        public string? ParentKey { get; set; } = parentKey;
+        public string? ParentKey { get; } = parentKey;
 
         public bool IsFolder { get; } = isFolder;
-
-        public DateTimeOffset Created { get; } = created;
 
         public DateTimeOffset Modified { get; set; } = created;
 

@@ -35,12 +35,10 @@ sealed class SaveChangesWording : IMessageBoxWording<string, YesNo>
         MessageBoxText.YesNo("Save changes", $"Save the changes to {document}?", MessageBoxSeverity.Question);
 }
 
-/// <summary>The view: it only holds its view model.</summary>
+/// <summary>The view: the presenter reads the view model from the surface, so the view keeps nothing.</summary>
 sealed class ConsoleView : IDialogView<MessageBoxViewModel>
 {
-    public MessageBoxViewModel? Model { get; private set; }
-
-    public MessageBoxViewModel ViewModel { set => Model = value; }
+    public MessageBoxViewModel ViewModel { set { } }
 }
 
 /// <summary>A scope that owns nothing but its host.</summary>

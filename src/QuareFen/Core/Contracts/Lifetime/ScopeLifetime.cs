@@ -11,11 +11,7 @@ public sealed class ScopeLifetime : IScopeLifetime, IDisposable
     public CancellationToken Ended => ended.Token;
 
     /// <summary>Ends the scope; later calls do nothing.</summary>
-    public void End()
-    {
-        if (!ended.IsCancellationRequested)
-            ended.Cancel();
-    }
+    public void End() => ended.Cancel();
 
     /// <summary>Ends the scope.</summary>
     public void Dispose() => End();

@@ -52,29 +52,22 @@ public sealed class IssueReportService : IIssueReportService
     }
 
     /// <inheritdoc />
-    public async Task<IssueReportRun> SendAsync(
+    public Task<IssueReportRun> SendAsync(
         IssueReport report,
         IssueReportPackage? collected,
         IProgress<IssueReportProgress>? progress,
         CancellationToken cancellationToken)
     {
         ArgumentNullException.ThrowIfNull(report);
-        IssueReportPackage package = collected ?? await CollectAsync(report, progress, cancellationToken).ConfigureAwait(false);
-        try
+        return RunAsync(report, collected, progress, async package =>
         {
             bool sent = await TransmitAsync(report, package, progress, cancellationToken).ConfigureAwait(false);
-            return new IssueReportRun(package, new IssueReportResult(sent ? IssueReportOutcome.Completed : IssueReportOutcome.Failed, null));
-        }
-        catch (OperationCanceledException) when (collected is null)
-        {
-            // The caller never got this package, so it is thrown away here.
-            Discard(package);
-            throw;
-        }
+            return new IssueReportResult(sent ? IssueReportOutcome.Completed : IssueReportOutcome.Failed, null);
+        }, cancellationToken);
     }
 
     /// <inheritdoc />
-    public async Task<IssueReportRun> SaveAsync(
+    public Task<IssueReportRun> SaveAsync(
         IssueReport report,
         string destination,
         IssueReportPackage? collected,
@@ -83,19 +76,11 @@ public sealed class IssueReportService : IIssueReportService
     {
         ArgumentNullException.ThrowIfNull(report);
         ArgumentException.ThrowIfNullOrEmpty(destination);
-        IssueReportPackage package = collected ?? await CollectAsync(report, progress, cancellationToken).ConfigureAwait(false);
-        try
+        return RunAsync(report, collected, progress, async package =>
         {
             bool saved = await StoreAsync(package, destination, progress, cancellationToken).ConfigureAwait(false);
-            return new IssueReportRun(
-                package,
-                new IssueReportResult(saved ? IssueReportOutcome.Completed : IssueReportOutcome.Failed, saved ? destination : null));
-        }
-        catch (OperationCanceledException) when (collected is null)
-        {
-            Discard(package);
-            throw;
-        }
+            return new IssueReportResult(saved ? IssueReportOutcome.Completed : IssueReportOutcome.Failed, saved ? destination : null);
+        }, cancellationToken);
     }
 
     /// <inheritdoc />
@@ -157,6 +142,29 @@ public sealed class IssueReportService : IIssueReportService
         }
 
         return package;
+    }
+
+    /// <summary>
+    /// Collects a package unless one is given, and sends or saves it through <paramref name="finish"/>.
+    /// </summary>
+    private async Task<IssueReportRun> RunAsync(
+        IssueReport report,
+        IssueReportPackage? collected,
+        IProgress<IssueReportProgress>? progress,
+        Func<IssueReportPackage, Task<IssueReportResult>> finish,
+        CancellationToken cancellationToken)
+    {
+        IssueReportPackage package = collected ?? await CollectAsync(report, progress, cancellationToken).ConfigureAwait(false);
+        try
+        {
+            return new IssueReportRun(package, await finish(package).ConfigureAwait(false));
+        }
+        catch (OperationCanceledException) when (collected is null)
+        {
+            // The caller never got this package, so it is thrown away here.
+            Discard(package);
+            throw;
+        }
     }
 
     /// <summary>Packs the log files, and the document when the report includes it.</summary>

@@ -22,7 +22,7 @@ using System.Net;
 using QuareFen.Presentation.Sharing;
 using QuareFen.RecentFiles.Extensions;
 using MiraLor.Utils;
-// The drive server's id; a DriveFile's MiraLor.Cloud.FileId converts to it.
+// The drive server's id, which a DriveFile holds; MiraLor.Cloud has a FileId of its own.
 using FileId = OfficeSuite.MSConnect.Data.FileId;
 
 namespace QuareFen.Presentation.RecentFiles;

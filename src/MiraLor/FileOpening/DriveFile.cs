@@ -1,4 +1,4 @@
-using MiraLor.Cloud;
+using OfficeSuite.MSConnect.Data;
 
 namespace MiraLor.FileOpening;
 
@@ -17,7 +17,7 @@ public sealed class DriveFile
     public DriveFile(string account, string fileAccount, string key, string name, string filePath, string? previousVersion = null)
     {
         Account = account;
-        FileId = new FileId(fileAccount, key);
+        FileId = new FileId { Account = fileAccount, Key = key, Name = name };
         Name = name;
         FilePath = filePath;
         PreviousVersion = previousVersion;
@@ -26,7 +26,7 @@ public sealed class DriveFile
     /// <summary>The signed-in account the file is opened under.</summary>
     public string Account { get; }
 
-    /// <summary>The file's owner and key.</summary>
+    /// <summary>The drive server's id of the file: its owner, key and name.</summary>
     public FileId FileId { get; }
 
     /// <summary>The file's name.</summary>

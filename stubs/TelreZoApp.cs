@@ -86,5 +86,5 @@ public sealed class TelreZoApp : ITelreZoIntegration
         IsInstalled && Profile is { } profile && profile.Account == account ? profile.SyncRoot : null;
 
     private static Task<TelreZoResult<T>> Answer<T>(T? found) where T : class =>
-        Task.FromResult(new TelreZoResult<T>(found is not null, found));
+        Task.FromResult(new TelreZoResult<T>(found));
 }

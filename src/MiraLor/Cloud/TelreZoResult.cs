@@ -3,10 +3,13 @@ namespace MiraLor.Cloud;
 /// <summary>
 /// What the TelreZo app answered: <see cref="Response"/> when <see cref="IsSuccess"/>.
 /// </summary>
-/// <param name="IsSuccess">Whether the app found what was asked.</param>
 /// <param name="Response">What it found; null when it found nothing.</param>
-public sealed record TelreZoResult<T>(bool IsSuccess, T? Response)
-    where T : class;
+public sealed record TelreZoResult<T>(T? Response)
+    where T : class
+{
+    /// <summary>Whether the app found what was asked.</summary>
+    public bool IsSuccess => Response is not null;
+}
 
 /// <summary>
 /// The account the TelreZo app syncs and the folder it syncs it to.

@@ -7,7 +7,8 @@ namespace QuareFen.Presentation.Tests.AppMode;
 
 public sealed class ApplicationModeTests
 {
-    private static List<string?> Announced(System.ComponentModel.INotifyPropertyChanged source)
+    /// <summary>The names of the properties <paramref name="source"/> announces from now on.</summary>
+    internal static List<string?> Announced(System.ComponentModel.INotifyPropertyChanged source)
     {
         var names = new List<string?>();
         source.PropertyChanged += (_, e) => names.Add(e.PropertyName);

@@ -25,8 +25,7 @@ public sealed class FunctionalitySupportTests
     {
         var service = new UnpaidLicenceService();
         var support = new FunctionalitySupport(service);
-        var announced = new List<string?>();
-        support.PropertyChanged += (_, e) => announced.Add(e.PropertyName);
+        var announced = ApplicationModeTests.Announced(support);
         Assert.All(Features(support), Assert.False);
         Assert.True(support.IsMonetizationEnabled && support.SupportsTelreZo && support.SupportsAccount);
 

@@ -15,6 +15,7 @@ using QuareFen.Presentation.Sharing;
 using QuareFen.RecentFiles;
 using QuareFen.Stubs;
 using QuareFen.Windows.FileSystemInteractions;
+using static QuareFen.Presentation.Tests.Dialogs.DialogComposition;
 
 namespace QuareFen.Presentation.Tests.CloudFiles;
 
@@ -53,8 +54,7 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
         File.WriteAllText(command, $"#!/bin/sh\necho \"$1\" >> '{Path.Combine(Folder, "opened.txt")}'\n");
         File.SetUnixFileMode(command, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
         Browser = new ShellBrowserLauncher(new NoticeUriOpenFailureDisplay(this, this, Logger), command);
-        Website = new TelreZoWebsite(Session, Urls, Browser);
-        Factory = new CloudBrowserViewModelFactory(Session, Website, new ShellFolderOpener(command), Time,
+        Factory = new CloudBrowserViewModelFactory(Session, new TelreZoWebsite(Session, Urls, Browser), new ShellFolderOpener(command), Time,
             new RecordedOpenDocuments(Records, Logger), Records, TelreZo, Logger);
 
         dialogs = new DialogService(() => new Scope(NewHost()), NewHost(), this);
@@ -86,7 +86,6 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
     public IAnsweringDialog<ShareFileAdvancedViewModel, ShareFileAnswer, ShareFileRequest> AdvancedShare { get; }
     public OfficeSuiteUrlBuilder Urls { get; } = new(new Uri("http://127.0.0.1/suite/"));
     public ShellBrowserLauncher Browser { get; }
-    public TelreZoWebsite Website { get; }
     public CloudBrowserViewModelFactory Factory { get; }
     public CloudFileDialogs FileDialogs { get; }
     public IDispatcher Dispatcher { get; }
@@ -105,6 +104,14 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
         for (var wait = 0; wait < 200 && (!File.Exists(path) || File.ReadAllLines(path).Length < count); wait++)
             Thread.Sleep(25);
         return File.Exists(path) ? File.ReadAllLines(path) : [];
+    }
+
+    /// <summary>A local document in the host's folder, holding 1, 2, 3.</summary>
+    public string LocalFile(string name)
+    {
+        var path = Path.Combine(Folder, name);
+        File.WriteAllBytes(path, [1, 2, 3]);
+        return path;
     }
 
     public OpenCloudMyFilesViewModel MyFiles() => Factory.CreateMyFiles(Kinds, Opener, FileDialogs);
@@ -164,17 +171,6 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
             return new Owned<TelreZoSetupTipViewModel>(new(session), session);
         }, () => new()));
         return host;
-    }
-
-    sealed class View<T> : IDialogView<T> where T : class, IDialogViewModel
-    {
-        public T ViewModel { set { } }
-    }
-
-    sealed class Scope(DialogHost host) : IDialogScope
-    {
-        public DialogHost Host => host;
-        public void Dispose() { }
     }
 
     sealed class InlineContext : SynchronizationContext

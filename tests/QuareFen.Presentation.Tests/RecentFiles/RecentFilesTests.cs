@@ -32,7 +32,7 @@ public sealed class RecentFilesTests : IDisposable
     public async Task LoadingShowsTheDrivesListsAndTheStoreNewestFirstInGroups()
     {
         await host.SignIn.SignInAsync();
-        Assert.True(await host.Opener.OpenOrRecoverLocalFile(Local("Notes.docx")));
+        Assert.True(await host.Opener.OpenOrRecoverLocalFile(host.LocalFile("Notes.docx")));
         host.Time.Advance(TimeSpan.FromMinutes(1));
         Opened(Bob, "Shared.docx");
         await host.Drive.MarkFavorite(Ann, host.Session.User.Token, host.Drive.AddFile(Ann, Root, "Fav.docx", [1]), default);
@@ -65,7 +65,7 @@ public sealed class RecentFilesTests : IDisposable
         await host.SignIn.SignInAsync();
         Assert.Equal(["Plan.docx"], Names(panel));
 
-        Assert.True(await host.Opener.OpenOrRecoverLocalFile(Local("Notes.docx")));
+        Assert.True(await host.Opener.OpenOrRecoverLocalFile(host.LocalFile("Notes.docx")));
         Assert.Equal(["Notes.docx", "Plan.docx"], Names(panel));
 
         host.Session.User.Set(User.NotLogged);
@@ -78,7 +78,7 @@ public sealed class RecentFilesTests : IDisposable
         Task.Run(async () =>
         {
             await host.SignIn.SignInAsync();
-            host.RecentFiles.RecordLocalFile(Ann, Local("Notes.docx"), Now);
+            host.RecentFiles.RecordLocalFile(Ann, host.LocalFile("Notes.docx"), Now);
             var panel = Panel();
             var loads = 0;
             panel.PropertyChanged += (_, e) => loads += e.PropertyName == nameof(panel.IsCloudFilesUpdating) && panel.IsCloudFilesUpdating ? 1 : 0;
@@ -144,7 +144,7 @@ public sealed class RecentFilesTests : IDisposable
     [Fact]
     public async Task PinningUnpinningAndRemovingLocalFilesAndLinksChangeTheStore()
     {
-        Assert.True(await host.Opener.OpenOrRecoverLocalFile(Local("Notes.docx")));
+        Assert.True(await host.Opener.OpenOrRecoverLocalFile(host.LocalFile("Notes.docx")));
         Assert.True(await host.Opener.OpenOrRecoverSharedLink(Bob, "k1", "Link.docx", "Bob", "read"));
         var panel = Panel();
         await panel.LoadAsync();
@@ -210,7 +210,7 @@ public sealed class RecentFilesTests : IDisposable
         var syncRoot = Directory.CreateDirectory(Path.Combine(host.Folder, "sync")).FullName;
         File.WriteAllBytes(Path.Combine(syncRoot, "Synced.docx"), [1]);
         (host.TelreZo.IsInstalled, host.TelreZo.Profile) = (true, new(Ann, syncRoot));
-        var notes = Local("Notes.docx");
+        var notes = host.LocalFile("Notes.docx");
         host.RecentFiles.RecordLocalFile(Ann, notes, Now.AddDays(-1));
         host.RecentFiles.RecordSharedLink(Ann, Bob, "k1", "Link.docx", "Bob", "read", Now.AddDays(-1));
         var panel = Panel();
@@ -238,7 +238,7 @@ public sealed class RecentFilesTests : IDisposable
     public async Task SharingMailsTheItemOrItsZipThroughTheShareDialogAndTheMailClient()
     {
         await host.SignIn.SignInAsync();
-        host.RecentFiles.RecordLocalFile(Ann, Local("Notes.docx"), Now);
+        host.RecentFiles.RecordLocalFile(Ann, host.LocalFile("Notes.docx"), Now);
         Opened(Ann, "Plan.docx");
         var link = host.Drive.AddFile(Bob, Root, "Link.docx", [6]);
         await host.Drive.SharePubliclyWithAccess(Bob, host.Drive.SignIn(Bob).Token, link, ShareAccess.AnyoneWithLink);
@@ -277,7 +277,7 @@ public sealed class RecentFilesTests : IDisposable
     [Fact]
     public async Task TheSignInAnswerSignsInAndFailuresShowTheirNotices()
     {
-        host.RecentFiles.RecordLocalFile("", Local("Notes.docx"), Now);
+        host.RecentFiles.RecordLocalFile("", host.LocalFile("Notes.docx"), Now);
         var panel = Panel();
         await panel.LoadAsync();
         host.User = dialog => ((ShareFileAdvancedViewModel)dialog).SignInCommand.Execute(null);
@@ -355,13 +355,6 @@ public sealed class RecentFilesTests : IDisposable
         host.Drive.RecordOpened(Ann, file, Docs);
         host.Time.Advance(TimeSpan.FromMinutes(1));
         return file;
-    }
-
-    string Local(string name)
-    {
-        var path = Path.Combine(host.Folder, name);
-        File.WriteAllBytes(path, [1, 2, 3]);
-        return path;
     }
 
     Task<ChangedListPager<FavoriteFileResult>> DriveFavorites() =>

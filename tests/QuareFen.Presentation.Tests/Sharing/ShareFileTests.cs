@@ -1,55 +1,33 @@
-using Microsoft.Extensions.Time.Testing;
-using MiraLor.FileSystemIO;
 using OfficeSuite.MSConnect.Data;
 using QuareFen.Clipboard;
-using QuareFen.Core.Contracts.Interfaces;
-using QuareFen.MSConnect;
 using QuareFen.Presentation.Dialogs;
 using QuareFen.Presentation.MessageBoxes;
 using QuareFen.Presentation.Sharing;
+using QuareFen.Presentation.Tests.CloudFiles;
 using QuareFen.Stubs;
 using QuareFen.Telemetry;
+using static QuareFen.Presentation.Tests.CloudFiles.CloudHost;
 
 namespace QuareFen.Presentation.Tests.Sharing;
 
 /// <summary>
-/// The share dialogs over the account session and the in-memory drive.
+/// The share dialogs over the account session and the in-memory drive, composed on the cloud pane's host.
 /// </summary>
 public sealed class ShareFileTests : IDisposable
 {
-    const string Account = "ann";
-    const string Root = "";
-
-    readonly string folder = Path.Combine(Path.GetTempPath(), "share-tests-" + Guid.NewGuid().ToString("N"));
-    readonly FakeTimeProvider time = new();
-    readonly List<object> notices = [];
+    readonly CloudHost cloud = new();
     readonly DialogHost host = new([]);
     readonly KeptTelemetry telemetry = new();
-    readonly InMemoryDrive drive;
-    readonly MSConnectService session;
-    readonly DriveAccountSignIn signIn;
-    readonly OutboxShareService outbox;
-    readonly ILogger logger;
 
-    public ShareFileTests()
-    {
-        drive = new InMemoryDrive(new Uri("http://127.0.0.1/drive/"), time);
-        drive.AddAccount(Account, "Ann", "ann.alias");
-        session = new MSConnectService(drive);
-        signIn = new DriveAccountSignIn(drive, session, Account);
-        outbox = new OutboxShareService(Path.Combine(folder, "outbox"));
-        logger = new FileLogger(folder, time);
-    }
+    public void Dispose() => cloud.Dispose();
 
-    public void Dispose() => Directory.Delete(folder, recursive: true);
-
-    string TempFolder => Path.Combine(folder, "temp");
+    string TempFolder => Path.Combine(cloud.Folder, "temp");
 
     [Fact]
     public async Task SharingADriveItemGetsChangesAndStopsItsLink()
     {
-        await signIn.SignInAsync();
-        var file = drive.AddFile(Account, Root, "Plan.docx", [1]);
+        await cloud.SignIn.SignInAsync();
+        var file = cloud.Drive.AddFile(Ann, Root, "Plan.docx", [1]);
         var dialog = Dialog(file, new MemoryClipboard());
 
         await dialog.OpenAsync();
@@ -81,24 +59,24 @@ public sealed class ShareFileTests : IDisposable
     [Fact]
     public async Task AFailedLoadOrChangeSetsHasErrorAndRetryRepeatsIt()
     {
-        await signIn.SignInAsync();
-        var file = drive.AddFile(Account, Root, "Plan.docx", [1]);
+        await cloud.SignIn.SignInAsync();
+        var file = cloud.Drive.AddFile(Ann, Root, "Plan.docx", [1]);
         var dialog = Dialog(file, new MemoryClipboard());
 
-        drive.RevokeTokens(Account);
+        cloud.Drive.RevokeTokens(Ann);
         await dialog.OpenAsync();
         Assert.True(dialog.HasError);
 
-        await signIn.SignInAsync();
+        await cloud.SignIn.SignInAsync();
         await dialog.RetryCommand.ExecuteAsync(null);
         Assert.False(dialog.HasError);
 
-        drive.RevokeTokens(Account);
+        cloud.Drive.RevokeTokens(Ann);
         await dialog.ChangeAccessCommand.ExecuteAsync(ShareAccess.AnyoneWithLink);
         Assert.True(dialog.HasError);
         Assert.False(dialog.IsShared);
 
-        await signIn.SignInAsync();
+        await cloud.SignIn.SignInAsync();
         await dialog.RetryCommand.ExecuteAsync(null);
         Assert.False(dialog.HasError);
         Assert.True(dialog.IsShared);
@@ -117,15 +95,15 @@ public sealed class ShareFileTests : IDisposable
 
             var copying = dialog.CopyLinkToClipboardCommand.ExecuteAsync(null);
             for (var wait = 0; wait < 3; wait++)
-                time.Advance(TimeSpan.FromMilliseconds(200));
+                cloud.Time.Advance(TimeSpan.FromMilliseconds(200));
             await copying;
 
             Assert.Equal(4, clipboard.Writes);
             Assert.Equal(copied ? dialog.Link : null, clipboard.Text);
             Assert.Equal(copied, dialog.ShareableLinkCopiedToClipboard);
-            Assert.Equal(copied ? [] : [new GenericError()], notices);
+            Assert.Equal(copied ? [] : [new GenericError()], cloud.Shown);
 
-            time.Advance(TimeSpan.FromSeconds(1));
+            cloud.Time.Advance(TimeSpan.FromSeconds(1));
             Assert.False(dialog.ShareableLinkCopiedToClipboard);
         });
 
@@ -136,7 +114,7 @@ public sealed class ShareFileTests : IDisposable
 
         await dialog.SendEmailCommand.ExecuteAsync(null);
 
-        var message = File.ReadAllText(Assert.Single(Directory.GetFiles(outbox.Outbox)));
+        var message = File.ReadAllText(Assert.Single(Directory.GetFiles(cloud.Outbox.Outbox)));
         Assert.Contains(dialog.Link, message);
         Assert.Contains("Plan.docx", message);
     }
@@ -144,15 +122,15 @@ public sealed class ShareFileTests : IDisposable
     [Fact]
     public async Task SavingALocalFileUploadsACopySharesItAndShowsItsLink()
     {
-        await signIn.SignInAsync();
-        var path = LocalFile("Report.docx");
+        await cloud.SignIn.SignInAsync();
+        var path = cloud.LocalFile("Report.docx");
         var dialog = Advanced(ShareFileRequest.ForLocalFile(path));
         await dialog.OpenAsync();
 
         await dialog.SaveCommand.ExecuteAsync(null);
 
-        var uploaded = drive.Find(Account, Root, "Report.docx")!;
-        Assert.Equal([1, 2, 3], drive.ReadFile(uploaded));
+        var uploaded = cloud.Drive.Find(Ann, Root, "Report.docx")!;
+        Assert.Equal([1, 2, 3], cloud.Drive.ReadFile(uploaded));
         // The user's document stays, and the upload copy is gone.
         Assert.True(File.Exists(path));
         Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
@@ -164,7 +142,7 @@ public sealed class ShareFileTests : IDisposable
         Assert.False(dialog.IsSaving);
 
         await dialog.SendEmailCommand.ExecuteAsync(null);
-        Assert.Contains(dialog.Link, File.ReadAllText(Assert.Single(Directory.GetFiles(outbox.Outbox))));
+        Assert.Contains(dialog.Link, File.ReadAllText(Assert.Single(Directory.GetFiles(cloud.Outbox.Outbox))));
         Assert.True(host.IsClosed);
         Assert.Equal(ShareFileAnswer.None, host.Result);
     }
@@ -173,14 +151,14 @@ public sealed class ShareFileTests : IDisposable
     public async Task TheFileIsUploadedUnderTheCleanedName()
     {
         const string typed = "Q3:  \"draft\" v2?", cleaned = "Q3___draft__v2_";
-        await signIn.SignInAsync();
-        var dialog = Advanced(ShareFileRequest.ForLocalFile(LocalFile("Report.docx")));
+        await cloud.SignIn.SignInAsync();
+        var dialog = Advanced(ShareFileRequest.ForLocalFile(cloud.LocalFile("Report.docx")));
 
         dialog.FileNameWithoutExtension = typed;
         await dialog.SaveCommand.ExecuteAsync(null);
 
         Assert.Equal(cleaned, dialog.FileNameWithoutExtension);
-        Assert.NotNull(drive.Find(Account, Root, cleaned + ".docx"));
+        Assert.NotNull(cloud.Drive.Find(Ann, Root, cleaned + ".docx"));
     }
 
     public static TheoryData<string, object> Failures => new()
@@ -196,28 +174,28 @@ public sealed class ShareFileTests : IDisposable
     [MemberData(nameof(Failures))]
     public async Task AFailedSaveShowsItsNotice(string failure, object notice)
     {
-        await signIn.SignInAsync();
-        var path = LocalFile("Report.docx");
+        await cloud.SignIn.SignInAsync();
+        var path = cloud.LocalFile("Report.docx");
         var dialog = Advanced(ShareFileRequest.ForLocalFile(path));
         var signedOut = 0;
-        session.SignedOut += (_, _) => signedOut++;
+        cloud.Session.SignedOut += (_, _) => signedOut++;
         switch (failure)
         {
             case "name too long": dialog.FileNameWithoutExtension = new string('a', 251); break;
-            case "already in the drive": drive.AddFile(Account, Root, "Report.docx", [9]); break;
-            case "session rejected": drive.RevokeTokens(Account); break;
+            case "already in the drive": cloud.Drive.AddFile(Ann, Root, "Report.docx", [9]); break;
+            case "session rejected": cloud.Drive.RevokeTokens(Ann); break;
             case "file gone": File.Delete(path); break;
-            case "drive unreachable": drive.Unreachable = true; break;
+            case "drive unreachable": cloud.Drive.Unreachable = true; break;
         }
 
         await dialog.SaveCommand.ExecuteAsync(null);
 
-        Assert.Equal(notice, Assert.Single(notices));
+        Assert.Equal(notice, Assert.Single(cloud.Shown));
         Assert.False(dialog.IsSaving);
         Assert.False(dialog.IsShared);
         Assert.False(host.IsClosed);
         var rejected = failure == "session rejected";
-        Assert.Equal(!rejected, session.User.IsLogged);
+        Assert.Equal(!rejected, cloud.Session.User.IsLogged);
         Assert.Equal(!rejected, dialog.IsUserLogged);
         Assert.Equal(rejected ? 1 : 0, signedOut);
         // A refused or failed upload leaves no copy of the document behind, and the document as it was.
@@ -231,9 +209,9 @@ public sealed class ShareFileTests : IDisposable
     [Fact]
     public async Task CancelStopsTheUploadAndClosesTheDialog()
     {
-        await signIn.SignInAsync();
-        drive.UploadTime = TimeSpan.FromSeconds(5);
-        var path = LocalFile("Report.docx");
+        await cloud.SignIn.SignInAsync();
+        cloud.Drive.UploadTime = TimeSpan.FromSeconds(5);
+        var path = cloud.LocalFile("Report.docx");
         var dialog = Advanced(ShareFileRequest.ForLocalFile(path));
 
         var saving = dialog.SaveCommand.ExecuteAsync(null);
@@ -242,7 +220,7 @@ public sealed class ShareFileTests : IDisposable
 
         Assert.True(host.IsClosed);
         Assert.Equal(ShareFileAnswer.None, host.Result);
-        Assert.Null(drive.Find(Account, Root, "Report.docx"));
+        Assert.Null(cloud.Drive.Find(Ann, Root, "Report.docx"));
         Assert.True(File.Exists(path));
         Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
     }
@@ -253,7 +231,7 @@ public sealed class ShareFileTests : IDisposable
     [InlineData(ShareFileAnswer.SignIn)]
     public void AnAnswerClosesTheDialogWithIt(ShareFileAnswer answer)
     {
-        var dialog = Advanced(ShareFileRequest.ForLocalFile(LocalFile("Report.docx")));
+        var dialog = Advanced(ShareFileRequest.ForLocalFile(cloud.LocalFile("Report.docx")));
 
         var command = answer switch
         {
@@ -270,9 +248,9 @@ public sealed class ShareFileTests : IDisposable
     [Fact]
     public async Task ADriveFileRequestLoadsItsShareState()
     {
-        await signIn.SignInAsync();
-        var file = drive.AddFile(Account, Root, "Plan.docx", [1]);
-        var link = await drive.SharePubliclyWithAccess(Account, session.User.Token, file, ShareAccess.AnyoneWithLink);
+        await cloud.SignIn.SignInAsync();
+        var file = cloud.Drive.AddFile(Ann, Root, "Plan.docx", [1]);
+        var link = await cloud.Drive.SharePubliclyWithAccess(Ann, cloud.Session.User.Token, file, ShareAccess.AnyoneWithLink);
         var dialog = Advanced(ShareFileRequest.ForDriveFile(file));
 
         await dialog.OpenAsync();
@@ -286,10 +264,10 @@ public sealed class ShareFileTests : IDisposable
     [Fact]
     public async Task TheSignInStateFollowsSigningIn()
     {
-        var dialog = Advanced(ShareFileRequest.ForLocalFile(LocalFile("Report.docx")));
+        var dialog = Advanced(ShareFileRequest.ForLocalFile(cloud.LocalFile("Report.docx")));
         Assert.False(dialog.IsUserLogged);
 
-        await signIn.SignInAsync();
+        await cloud.SignIn.SignInAsync();
 
         Assert.True(dialog.IsUserLogged);
         Assert.Equal("Ann", dialog.UserName);
@@ -304,41 +282,23 @@ public sealed class ShareFileTests : IDisposable
         Assert.Equal(access, ShareAccessFactory.FromMSConnectString(name));
 
     ShareFileViewModel Dialog(FileId file, IClipboard clipboard) =>
-        new(new ShareCloudItemRequest(file, "Plan.docx", false), session, outbox, clipboard, new Notices<GenericError>(notices), time, logger);
+        new(new ShareCloudItemRequest(file, "Plan.docx", false), cloud.Session, cloud.Outbox, clipboard, cloud, cloud.Time, cloud.Logger);
 
     ShareFileAdvancedViewModel Advanced(ShareFileRequest request) =>
-        new(request, new DialogSession<ShareFileAnswer>(host), session, signIn, new FileSystem(TempFolder), drive, outbox,
-            new MemoryClipboard(), new Notices<GenericError>(notices), new Notices<DriveFileAlreadyExists>(notices), time, logger, telemetry);
+        new(request, new DialogSession<ShareFileAnswer>(host), cloud.Session, cloud.SignIn, cloud.Temp, cloud.Drive, cloud.Outbox,
+            new MemoryClipboard(), cloud, cloud, cloud.Time, cloud.Logger, telemetry);
 
     async Task<ShareFileViewModel> SharedDialogAsync(IClipboard clipboard)
     {
-        await signIn.SignInAsync();
-        var file = drive.AddFile(Account, Root, "Plan.docx", [1]);
+        await cloud.SignIn.SignInAsync();
+        var file = cloud.Drive.AddFile(Ann, Root, "Plan.docx", [1]);
         var dialog = Dialog(file, clipboard);
         await dialog.OpenAsync();
         await dialog.GetShareableLinkCommand.ExecuteAsync(null);
         return dialog;
     }
 
-    Task<FileDetailsResult> Details(FileId file) => drive.FileDetails(Account, session.User.Token, file.Account, file.Key);
-
-    string LocalFile(string name)
-    {
-        Directory.CreateDirectory(folder);
-        var path = Path.Combine(folder, name);
-        File.WriteAllBytes(path, [1, 2, 3]);
-        return path;
-    }
-
-    /// <summary>The application's notices: it keeps each one shown.</summary>
-    sealed class Notices<T>(List<object> shown) : INotice<T>
-    {
-        public Task ShowAsync(T notice)
-        {
-            shown.Add(notice!);
-            return Task.CompletedTask;
-        }
-    }
+    Task<FileDetailsResult> Details(FileId file) => cloud.Drive.FileDetails(Ann, cloud.Session.User.Token, file.Account, file.Key);
 
     /// <summary>A clipboard another program holds for the first writes.</summary>
     sealed class RefusingClipboard(int refusals) : IClipboard

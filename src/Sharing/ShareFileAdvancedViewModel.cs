@@ -214,12 +214,12 @@ namespace QuareFen.Presentation.Sharing
             {
                 IProgress<int> progress = new Progress<int>(p => UploadProgress = p);
 
-                // ConfigureAwait(false) means the rest of this method, including the property
-                // setters that notify the view, may run off the UI thread.
-                result = await fileTransfer.UploadAsync(tempPath, CurrentFolderId, msConnectService.User, progress, saveCts.Token).ConfigureAwait(false);
+                // Each await resumes on the caller's context, so the rest of this method, including
+                // the property setters that notify the view, runs on the UI thread.
+                result = await fileTransfer.UploadAsync(tempPath, CurrentFolderId, msConnectService.User, progress, saveCts.Token);
                 // A cancellation here comes after the file is already uploaded; the share step
                 // gets no token.
-                await fileTransfer.ShareInDefaultAliasAsync(result.ID, msConnectService.User).ConfigureAwait(false);
+                await fileTransfer.ShareInDefaultAliasAsync(result.ID, msConnectService.User);
             }
             catch (OperationCanceledException)
             {

@@ -269,7 +269,7 @@ public sealed class IssueReportTests : IDisposable
     /// Runs <paramref name="body"/> on this thread as a window's thread would, so the progress the
     /// dialog is told reaches it, in order, before the run it belongs to ends.
     /// </summary>
-    private static void OnOneThread(Func<Task> body)
+    internal static void OnOneThread(Func<Task> body)
     {
         SynchronizationContext? previous = SynchronizationContext.Current;
         var context = new QueueContext();

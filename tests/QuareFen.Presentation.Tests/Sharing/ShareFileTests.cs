@@ -1,9 +1,12 @@
 using OfficeSuite.MSConnect.Data;
+using OfficeSuite.MSConnect.FileTransfer;
 using QuareFen.Clipboard;
+using QuareFen.MSConnect.Login;
 using QuareFen.Presentation.Dialogs;
 using QuareFen.Presentation.MessageBoxes;
 using QuareFen.Presentation.Sharing;
 using QuareFen.Presentation.Tests.CloudFiles;
+using QuareFen.Presentation.Tests.IssueReporting;
 using QuareFen.Stubs;
 using QuareFen.Telemetry;
 using static QuareFen.Presentation.Tests.CloudFiles.CloudHost;
@@ -225,6 +228,28 @@ public sealed class ShareFileTests : IDisposable
         Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
     }
 
+    [Fact]
+    public void ASaveWhoseTransferEndsOnAPoolThreadTellsTheViewOnItsOwnThread()
+    {
+        var window = Environment.CurrentManagedThreadId;
+        List<int> told = [];
+        var transfer = new PoolTransfer(cloud.Drive);
+        IssueReportTests.OnOneThread(async () =>
+        {
+            await cloud.SignIn.SignInAsync();
+            var dialog = Advanced(ShareFileRequest.ForLocalFile(cloud.LocalFile("Report.docx")), transfer);
+            dialog.PropertyChanged += (_, _) => told.Add(Environment.CurrentManagedThreadId);
+
+            var saving = dialog.SaveCommand.ExecuteAsync(null);
+            await Task.Run(transfer.Started.SetResult);
+            await saving;
+
+            Assert.True(dialog.IsShared);
+        });
+
+        Assert.All(told, thread => Assert.Equal(window, thread));
+    }
+
     [Theory]
     [InlineData(ShareFileAnswer.Email)]
     [InlineData(ShareFileAnswer.ZipAndEmail)]
@@ -284,8 +309,8 @@ public sealed class ShareFileTests : IDisposable
     ShareFileViewModel Dialog(FileId file, IClipboard clipboard) =>
         new(new ShareCloudItemRequest(file, "Plan.docx", false), cloud.Session, cloud.Outbox, clipboard, cloud, cloud.Time, cloud.Logger);
 
-    ShareFileAdvancedViewModel Advanced(ShareFileRequest request) =>
-        new(request, new DialogSession<ShareFileAnswer>(host), cloud.Session, cloud.SignIn, cloud.Temp, cloud.Drive, cloud.Outbox,
+    ShareFileAdvancedViewModel Advanced(ShareFileRequest request, IHttpFileTransfer? transfer = null) =>
+        new(request, new DialogSession<ShareFileAnswer>(host), cloud.Session, cloud.SignIn, cloud.Temp, transfer ?? cloud.Drive, cloud.Outbox,
             new MemoryClipboard(), cloud, cloud, cloud.Time, cloud.Logger, telemetry);
 
     async Task<ShareFileViewModel> SharedDialogAsync(IClipboard clipboard)
@@ -299,6 +324,23 @@ public sealed class ShareFileTests : IDisposable
     }
 
     Task<FileDetailsResult> Details(FileId file) => cloud.Drive.FileDetails(Ann, cloud.Session.User.Token, file.Account, file.Key);
+
+    /// <summary>The drive's transfer, started on a pool thread once <see cref="Started"/> is set, as an HTTP client ends its calls there.</summary>
+    sealed class PoolTransfer(IHttpFileTransfer drive) : IHttpFileTransfer
+    {
+        public TaskCompletionSource Started { get; } = new();
+
+        public async Task<FileResult> UploadAsync(string path, string folderKey, User user, IProgress<int> progress, CancellationToken cancellationToken)
+        {
+            await Started.Task.ConfigureAwait(false);
+            return await drive.UploadAsync(path, folderKey, user, progress, cancellationToken);
+        }
+
+        public Task ShareInDefaultAliasAsync(FileId file, User user) => drive.ShareInDefaultAliasAsync(file, user);
+
+        public Task DownloadAsync(FileId file, User? user, string path, CancellationToken cancellationToken) =>
+            drive.DownloadAsync(file, user, path, cancellationToken);
+    }
 
     /// <summary>A clipboard another program holds for the first writes.</summary>
     sealed class RefusingClipboard(int refusals) : IClipboard

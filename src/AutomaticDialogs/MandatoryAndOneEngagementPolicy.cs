@@ -70,11 +70,11 @@ public sealed class MandatoryAndOneEngagementPolicy : IStartupPromptPolicy
 	{
 		try
 		{
-			// Only the candidate's own cancellation passes through; any other exception counts as
-			// not due.
+			// Only the selection's cancellation passes through; any other exception, a cancellation
+			// of the candidate's own included, counts as not due.
 			return await candidate.IsDueAsync(cancellation);
 		}
-		catch (OperationCanceledException)
+		catch (OperationCanceledException) when (cancellation.IsCancellationRequested)
 		{
 			// the selection, not this dialog, has to propagate the cancellation
 			throw;

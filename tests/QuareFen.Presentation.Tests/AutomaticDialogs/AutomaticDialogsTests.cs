@@ -135,6 +135,7 @@ public sealed class AutomaticDialogsTests : IDisposable
     [InlineData("c1 e2 m3 c4", "c1 m3", "c1 e2 m3")]
     [InlineData("e1- e2 e3 n4", "e2 n4", "e1- e2 n4")]
     [InlineData("e1? c2", "c2", "e1? c2")]
+    [InlineData("e1~ e2", "e2", "e1~ e2")]
     public async Task ThePolicyKeepsTheCriticalPromptsAndEitherTheFirstMandatoryOrOneEngagement(string candidates, string selected, string asked)
     {
         List<string> askedNames = [];
@@ -199,7 +200,7 @@ public sealed class AutomaticDialogsTests : IDisposable
 
     /// <summary>
     /// Its kind is the first letter's (none, critical, mandatory, engagement); a trailing "-" makes
-    /// it not due, "?" makes deciding fail, "!" makes showing fail.
+    /// it not due, "?" makes deciding fail, "~" makes deciding time out, "!" makes showing fail.
     /// </summary>
     private sealed class Prompt(string name, List<string> asked, List<string> shown) : IStartupPrompt
     {
@@ -209,7 +210,8 @@ public sealed class AutomaticDialogsTests : IDisposable
         public Task<bool> IsDueAsync(CancellationToken cancellation)
         {
             asked.Add(name);
-            return name.EndsWith('?') ? throw new InvalidOperationException() : Task.FromResult(!name.EndsWith('-'));
+            return name.EndsWith('?') ? throw new InvalidOperationException()
+                : name.EndsWith('~') ? throw new TaskCanceledException() : Task.FromResult(!name.EndsWith('-'));
         }
 
         public Task ShowAsync(IAutomaticDialogLock dialogLock, CancellationToken cancellation)

@@ -592,6 +592,15 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
                     // entry drops out of the full list.
                     AddFavoriteToAllCollections(recentAsFavorite);
                 }
+                else
+                {
+                    // Find the favorite counterpart and drop it, so the recent entry shows again.
+                    var favoriteCounterpart = allItems.OfType<RecentCloudFileViewModel>()
+                        .FirstOrDefault(it => !it.IsRecent && string.Equals(it.DriveFile.FileId.Key, fileItem.DriveFile.FileId.Key));
+
+                    if (favoriteCounterpart is not null)
+                        RemoveFavoriteFromAllCollections(favoriteCounterpart);
+                }
 
                 fileItem.IsFavourite = favorite;
             }

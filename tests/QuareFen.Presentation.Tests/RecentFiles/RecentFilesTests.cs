@@ -194,6 +194,12 @@ public sealed class RecentFilesTests : IDisposable
         Assert.Empty((await DriveFavorites()).Items!);
         Assert.Empty(host.RecentFiles.Read(Ann).CloudFavoriteFiles.Files);
 
+        // Unpinned through its recent entry, the favourite entry goes too.
+        panel.PinDriveFileCommand.Execute(recent);
+        panel.UnpinDriveFileCommand.Execute(recent);
+        Assert.Same(recent, Assert.Single(panel.Items));
+        Assert.False(recent.IsFavourite);
+
         panel.RemoveDriveFileCommand.Execute(recent);
         Assert.Empty(panel.Items);
         Assert.Empty((await host.Drive.ListRecentsOpt(Ann, host.Session.User.Token, Docs, new ListOptions { Size = 5 }, null, default)).Items!);

@@ -14,17 +14,18 @@ public sealed class CloudFileOrder
     /// </summary>
     private static readonly System.Collections.Generic.IComparer<FileItem> NameAscending = new FoldersFirst(CompareNames);
     /// <summary>
-    /// Descending swaps the arguments of the whole folders-first comparer, so folders come last.
+    /// Descending swaps the arguments of the name comparison only, so folders still come first.
     /// </summary>
-    private static readonly System.Collections.Generic.IComparer<FileItem> NameDescending = new Reversed(NameAscending);
+    private static readonly System.Collections.Generic.IComparer<FileItem> NameDescending =
+        new FoldersFirst(new Reversed(System.Collections.Generic.Comparer<FileItem>.Create(CompareNames)).Compare);
     private readonly System.Collections.Generic.IComparer<FileItem> dateAscending;
     private readonly System.Collections.Generic.IComparer<FileItem> dateDescending;
 
     private CloudFileOrder(System.Comparison<FileItem> compareDates)
     {
         this.dateAscending = new FoldersFirst(compareDates);
-        // The reversed date order likewise puts folders after files.
-        this.dateDescending = new Reversed(this.dateAscending);
+        // The reversed date order likewise keeps folders before files.
+        this.dateDescending = new FoldersFirst(new Reversed(System.Collections.Generic.Comparer<FileItem>.Create(compareDates)).Compare);
     }
 
     /// <summary>

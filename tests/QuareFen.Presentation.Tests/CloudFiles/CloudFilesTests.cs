@@ -43,7 +43,7 @@ public sealed class CloudFilesTests : IDisposable
         list.SortByDateCommand.Execute(null);
         list.SortByDateCommand.Execute(null);
         Assert.Equal(CloudFilesSort.DateDescending, list.AppliedSort);
-        Assert.Equal(["f119.docx", "f118.docx"], list.Items.Take(2).Select(item => item.Name));
+        Assert.Equal(["Docs", "f119.docx", "f118.docx"], list.Items.Take(3).Select(item => item.Name));
         Assert.Equal("f004.docx", list.SelectedItem!.Name);
 
         await list.OpenItemCommand.ExecuteAsync(list.Items.Single(item => item.Name == "Docs"));
@@ -336,7 +336,7 @@ public sealed class CloudFilesTests : IDisposable
     }
 
     [Fact]
-    public void FoldersComeFirstAndADescendingOrderRunsTheWholeOrderBackwards()
+    public void FoldersComeFirstWhateverTheOrder()
     {
         var now = host.Time.GetUtcNow();
         FileItem folder = new LocalFileItem("/b", "b", true, now), early = new LocalFileItem("/c", "c", false, now),
@@ -345,8 +345,9 @@ public sealed class CloudFilesTests : IDisposable
         FileItem[] items = [late, early, folder];
 
         Assert.Equal([folder, late, early], items.Order(CloudFileOrder.ByModified.For(CloudFilesSort.NameAscending)));
-        Assert.Equal([early, late, folder], items.Order(CloudFileOrder.ByModified.For(CloudFilesSort.NameDescending)));
+        Assert.Equal([folder, early, late], items.Order(CloudFileOrder.ByModified.For(CloudFilesSort.NameDescending)));
         Assert.Equal([folder, early, late], items.Order(CloudFileOrder.ByModified.For(CloudFilesSort.DateAscending)));
+        Assert.Equal([folder, late, early], items.Order(CloudFileOrder.ByModified.For(CloudFilesSort.DateDescending)));
         // A row with no share date sits by its change date.
         Assert.Equal([early, shared, late], new[] { late, shared, early }.Order(CloudFileOrder.BySharedOn.For(CloudFilesSort.DateAscending)));
     }

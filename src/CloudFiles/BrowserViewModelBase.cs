@@ -266,6 +266,12 @@ public abstract partial class BrowserViewModelBase : CancelAndRestartOperationVi
                 Insert(page);
             }
 
+            // A listing cancelled as its last page came in leaves HasLoaded to the newer one.
+            if (cancellationToken.IsCancellationRequested)
+            {
+                return false;
+            }
+
             HasLoaded = true;
             return true;
         }

@@ -123,9 +123,9 @@ public sealed class DialogRegistration<TViewModel, TView, TInput> : IDialogRegis
                 nameof(input));
         }
 
-        // The type test above has passed, so this cast cannot fail; for a null input it yields
-        // default(TInput).
-        var viewModel = this.viewModel((TInput)input!);
+        // The type test above has passed, so this cast cannot fail; a null input is passed as
+        // default(TInput), since unboxing null into a value type would throw.
+        var viewModel = this.viewModel(input is null ? default! : (TInput)input);
         var view = this.view();
         // Bound before the surface is returned, the same as the registration that takes no input.
         view.ViewModel = viewModel.Value;

@@ -227,6 +227,20 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
     }
 
     /// <summary>
+    /// Ends a load-more, pin, unpin or remove: a load that arrived meanwhile, such as a sign-out's,
+    /// found the panel busy and waits for this, as it waits for the end of a load.
+    /// </summary>
+    private void EndCloudFilesUpdate()
+    {
+        IsCloudFilesUpdating = false;
+        if (reloadPending)
+        {
+            reloadPending = false;
+            LoadAsync().Forget(logger);
+        }
+    }
+
+    /// <summary>
     /// Sign-in, sign-out and the end of initialisation all lead to a full reload, which also swaps
     /// the service if the account changed.
     /// </summary>
@@ -319,7 +333,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         }
         finally
         {
-            IsCloudFilesUpdating = false;
+            EndCloudFilesUpdate();
         }
 
         RefreshItems();
@@ -345,7 +359,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         }
         finally
         {
-            IsCloudFilesUpdating = false;
+            EndCloudFilesUpdate();
         }
 
         RefreshItems();
@@ -630,7 +644,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         }
         finally
         {
-            IsCloudFilesUpdating = false;
+            EndCloudFilesUpdate();
         }
 
         RefreshItems();
@@ -659,7 +673,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         }
         finally
         {
-            IsCloudFilesUpdating = false;
+            EndCloudFilesUpdate();
         }
     }
 

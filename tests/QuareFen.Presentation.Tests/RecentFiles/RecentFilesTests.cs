@@ -73,6 +73,26 @@ public sealed class RecentFilesTests : IDisposable
     }
 
     [Fact]
+    public Task ASignOutWhileMoreIsLoadingReloadsThePanelAfterThePage() =>
+        // Off xunit's synchronization context, the page comes in as soon as the fake clock fires.
+        Task.Run(async () =>
+        {
+            await host.SignIn.SignInAsync();
+            for (var n = 0; n < 21; n++)
+                Opened(Ann, $"R{n:00}.docx");
+            var panel = Panel();
+            await panel.LoadAsync();
+            host.Drive.ListTime = TimeSpan.FromSeconds(1);
+
+            panel.LoadMoreRecentsCommand.Execute(null);
+            host.Session.User.Set(User.NotLogged);
+            host.Time.Advance(TimeSpan.FromSeconds(1));
+
+            Assert.Empty(panel.Items);
+            Assert.False(panel.IsCloudFilesUpdating);
+        });
+
+    [Fact]
     public Task OverlappingLoadsCollapseIntoOneMoreAndSharingIsRefusedMeanwhile() =>
         // Off xunit's synchronization context, the loads go on as soon as the fake clock fires.
         Task.Run(async () =>

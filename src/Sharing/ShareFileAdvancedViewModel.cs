@@ -157,7 +157,9 @@ namespace QuareFen.Presentation.Sharing
             msConnectService.SignedIn -= OnSignedIn;
 
             // Cancels an upload still running so it does not outlive the dialog; the catch block
-            // then sees cancelRequested as false and does not close the session.
+            // then sees cancelRequested as false, even after a Cancel press, and does not close
+            // the session that went with the dialog.
+            cancelRequested = false;
             saveCts.Cancel();
             saveCts.Dispose();
         }

@@ -229,6 +229,24 @@ public sealed class ShareFileTests : IDisposable
     }
 
     [Fact]
+    public async Task ADialogGoneBeforeItsCancelledUploadStopsIsNotClosedAgain()
+    {
+        await cloud.SignIn.SignInAsync();
+        var transfer = new PoolTransfer(cloud.Drive);
+        var dialog = Advanced(ShareFileRequest.ForLocalFile(cloud.LocalFile("Report.docx")), transfer);
+
+        var saving = dialog.SaveCommand.ExecuteAsync(null);
+        dialog.CancelCommand.Execute(null);
+        dialog.Dispose();
+        transfer.Started.SetResult();
+        await saving;
+
+        // Its session is disposed with it, so a late close would throw.
+        Assert.False(host.IsClosed);
+        Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
+    }
+
+    [Fact]
     public void ASaveWhoseTransferEndsOnAPoolThreadTellsTheViewOnItsOwnThread()
     {
         var window = Environment.CurrentManagedThreadId;

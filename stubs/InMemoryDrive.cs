@@ -173,7 +173,10 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
     }
 
     /// <inheritdoc />
-    public Task ShareInDefaultAliasAsync(FileId file, User user) => Answer(() =>
+    public Task ShareInDefaultAliasAsync(FileId file, User user) => Unreachable
+        // The share step goes over the upload's HTTP transfer, so it fails as the upload does.
+        ? Task.FromException(new HttpRequestException("The drive cannot be reached."))
+        : Answer(() =>
     {
         var owner = Authorize(user.Account, user.Token);
         var item = OwnItem(owner, user.Account, file);

@@ -180,10 +180,10 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         loadRequested = true;
         if (IsCloudFilesUpdating)
         {
-            // A second call while a load is in flight never starts a parallel load. It only sets
-            // this flag, so any number of overlapping calls collapse into one extra reload,
-            // started from the finally block below.
-            reloadPending = true; // coalesce: reload once the in-flight load has finished
+            // A second call while a load or another drive action is in flight never starts a
+            // parallel load. It only sets this flag, so any number of overlapping calls collapse
+            // into one extra reload, started by EndCloudFilesUpdate when that work ends.
+            reloadPending = true; // coalesce: reload once the in-flight work has finished
             return;
         }
 
@@ -215,20 +215,13 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         }
         finally
         {
-            IsCloudFilesUpdating = false;
-            if (reloadPending)
-            {
-                reloadPending = false;
-                // Started only after the busy flag is cleared, so the chained call takes the
-                // normal path rather than re-setting reloadPending and returning.
-                LoadAsync().Forget(logger); // a load arrived mid-flight; run once more
-            }
+            EndCloudFilesUpdate();
         }
     }
 
     /// <summary>
-    /// Ends a load-more, pin, unpin or remove: a load that arrived meanwhile, such as a sign-out's,
-    /// found the panel busy and waits for this, as it waits for the end of a load.
+    /// Ends a load, load-more, pin, unpin or remove: a load that arrived meanwhile, such as a
+    /// sign-out's, found the panel busy and runs now.
     /// </summary>
     private void EndCloudFilesUpdate()
     {
@@ -236,7 +229,9 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         if (reloadPending)
         {
             reloadPending = false;
-            LoadAsync().Forget(logger);
+            // Started only after the busy flag is cleared, so the chained call takes the
+            // normal path rather than re-setting reloadPending and returning.
+            LoadAsync().Forget(logger); // a load arrived mid-flight; run once more
         }
     }
 

@@ -604,9 +604,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
                 else
                 {
                     // Find the favorite counterpart and drop it, so the recent entry shows again.
-                    var favoriteCounterpart = allItems.OfType<RecentCloudFileViewModel>()
-                        .FirstOrDefault(it => !it.IsRecent && string.Equals(it.DriveFile.FileId.Key, fileItem.DriveFile.FileId.Key));
-
+                    var favoriteCounterpart = Counterpart(fileItem);
                     if (favoriteCounterpart is not null)
                         RemoveFavoriteFromAllCollections(favoriteCounterpart);
                 }
@@ -620,9 +618,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
                     RemoveFavoriteFromAllCollections(fileItem);
 
                     // Find the recent counterpart and sync its IsFavourite flag.
-                    var recentCounterpart = allItems.OfType<RecentCloudFileViewModel>()
-                        .FirstOrDefault(it => it.IsRecent && string.Equals(it.DriveFile.FileId.Key, fileItem.DriveFile.FileId.Key));
-
+                    var recentCounterpart = Counterpart(fileItem);
                     if (recentCounterpart is not null)
                         recentCounterpart.IsFavourite = favorite;
                 }
@@ -1070,6 +1066,11 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
 
         nextFavoritesCursor = favoriteFiles?.Cursor;
     }
+
+    /// <summary>The same drive file's entry in the other list: a recent entry's favourite one, or a favourite's recent one.</summary>
+    private RecentCloudFileViewModel? Counterpart(RecentCloudFileViewModel fileItem) =>
+        allItems.OfType<RecentCloudFileViewModel>()
+            .FirstOrDefault(it => it.IsRecent != fileItem.IsRecent && string.Equals(it.DriveFile.FileId.Key, fileItem.DriveFile.FileId.Key));
 
     private void AddFavoriteToAllCollections(RecentCloudFileViewModel favorite)
     {

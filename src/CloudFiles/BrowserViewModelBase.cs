@@ -196,11 +196,8 @@ public abstract partial class BrowserViewModelBase : CancelAndRestartOperationVi
             case OfficeSuite.MSConnect.Exceptions.ServerUnavailableException:
                 return new CloudFilesFailure(CloudFailureKind.NoConnection);
             default:
-                {
-                    string message = $"The TelreZo file list failed while {doing}.";
-                    Logger.LogError(message, exception);
-                    return new CloudFilesFailure(CloudFailureKind.Unexpected);
-                }
+                Logger.LogError($"The TelreZo file list failed while {doing}.", exception);
+                return new CloudFilesFailure(CloudFailureKind.Unexpected);
         }
     }
 

@@ -62,7 +62,7 @@ public abstract class CloudBrowserViewModel : BrowserViewModelBase
 
     protected override void OpenFile(FileItem file, IEnumerable<FolderCrumb> folders)
     {
-        if (file is not CloudFileItem file_cloud)
+        if (file is not CloudFileItem cloudFile)
         {
             return;
         }
@@ -75,11 +75,11 @@ public abstract class CloudBrowserViewModel : BrowserViewModelBase
         }
 
         //the levels below the root name the folder the file is in
-        string path = CloudFilePath.GetFolderPath(folders.Select(crumb => crumb.Name), " > ");
-        var drive_file = new MiraLor.FileOpening.DriveFile(account, file_cloud.FileId.Account, file_cloud.FileId.Key, file_cloud.Name, path);
+        string path = CloudFilePath.GetFolderPath(folders.Select(crumb => crumb.Name));
+        var driveFile = new MiraLor.FileOpening.DriveFile(account, cloudFile.FileId.Account, cloudFile.FileId.Key, cloudFile.Name, path);
 
         // Not awaited, so the list stays responsive; a failure is logged instead of reaching the
         // caller.
-        this.FileOpener.OpenOrRecoverCloudFile(drive_file).Forget(this.Logger);
+        this.FileOpener.OpenOrRecoverCloudFile(driveFile).Forget(this.Logger);
     }
 }

@@ -29,14 +29,14 @@ public sealed class CloudBrowserViewModelFactory
     /// </summary>
     public CloudBrowserViewModelFactory(QuareFen.MSConnect.IMSConnectService msConnectService, ITelreZoWebsite website, IFolderOpener folderOpener, System.TimeProvider timeProvider, IOpenCloudDocuments openDocuments, MiraLor.IRecoveryFilesManager recoveryFiles, MiraLor.Cloud.ITelreZoIntegration telreZo, QuareFen.Core.Contracts.Interfaces.ILogger logger)
     {
-        System.ArgumentNullException.ThrowIfNull((object)msConnectService, "msConnectService");
-        System.ArgumentNullException.ThrowIfNull((object)website, "website");
-        System.ArgumentNullException.ThrowIfNull((object)folderOpener, "folderOpener");
-        System.ArgumentNullException.ThrowIfNull((object)timeProvider, "timeProvider");
-        System.ArgumentNullException.ThrowIfNull((object)openDocuments, "openDocuments");
-        System.ArgumentNullException.ThrowIfNull((object)recoveryFiles, "recoveryFiles");
-        System.ArgumentNullException.ThrowIfNull((object)telreZo, "telreZo");
-        System.ArgumentNullException.ThrowIfNull((object)logger, "logger");
+        System.ArgumentNullException.ThrowIfNull(msConnectService);
+        System.ArgumentNullException.ThrowIfNull(website);
+        System.ArgumentNullException.ThrowIfNull(folderOpener);
+        System.ArgumentNullException.ThrowIfNull(timeProvider);
+        System.ArgumentNullException.ThrowIfNull(openDocuments);
+        System.ArgumentNullException.ThrowIfNull(recoveryFiles);
+        System.ArgumentNullException.ThrowIfNull(telreZo);
+        System.ArgumentNullException.ThrowIfNull(logger);
         this.msConnectService = msConnectService;
         this.website = website;
         this.folderOpener = folderOpener;
@@ -57,8 +57,8 @@ public sealed class CloudBrowserViewModelFactory
     {
         // Each call builds a new source over the given kinds, so two screens built with different
         // kinds never share a filter or a listing.
-        System.ArgumentNullException.ThrowIfNull((object)kinds, "kinds");
-        System.ArgumentNullException.ThrowIfNull((object)fileOpener, "fileOpener");
+        System.ArgumentNullException.ThrowIfNull(kinds);
+        System.ArgumentNullException.ThrowIfNull(fileOpener);
         // The source and the model both take the same connect service, so the listing and the
         // actions on its rows talk to one signed in session.
         return new OpenSharedWithMeViewModel(new MSConnectSharedWithMeSource(this.msConnectService, this.itemFactory, kinds), this.msConnectService, fileOpener, this.website, this.logger);
@@ -69,8 +69,8 @@ public sealed class CloudBrowserViewModelFactory
     /// </summary>
     public Top10SharedWithMeFilesViewModel CreateSharedFiles(CloudFileKinds kinds, ILocalFileOpener fileOpener)
     {
-        System.ArgumentNullException.ThrowIfNull((object)kinds, "kinds");
-        System.ArgumentNullException.ThrowIfNull((object)fileOpener, "fileOpener");
+        System.ArgumentNullException.ThrowIfNull(kinds);
+        System.ArgumentNullException.ThrowIfNull(fileOpener);
         // The same shape as the shared with me browser, over a different source; only the source
         // decides which shared files are listed.
         return new Top10SharedWithMeFilesViewModel(new MSConnectSharedFilesSource(this.msConnectService, this.itemFactory, kinds), this.msConnectService, fileOpener, this.website, this.logger);
@@ -81,9 +81,9 @@ public sealed class CloudBrowserViewModelFactory
     /// </summary>
     public OpenCloudMyFilesViewModel CreateMyFiles(CloudFileKinds kinds, ILocalFileOpener fileOpener, CloudFileDialogs dialogs)
     {
-        System.ArgumentNullException.ThrowIfNull((object)kinds, "kinds");
-        System.ArgumentNullException.ThrowIfNull((object)fileOpener, "fileOpener");
-        System.ArgumentNullException.ThrowIfNull((object)dialogs, "dialogs");
+        System.ArgumentNullException.ThrowIfNull(kinds);
+        System.ArgumentNullException.ThrowIfNull(fileOpener);
+        System.ArgumentNullException.ThrowIfNull(dialogs);
         // My Files also takes the dialogs, the open documents and the recovery files, which the
         // two shared lists never receive.
         return new OpenCloudMyFilesViewModel(new MSConnectMyFilesSource(this.msConnectService, this.itemFactory, kinds), this.msConnectService, fileOpener, this.website, this.logger, dialogs, this.openDocuments, this.recoveryFiles);
@@ -97,10 +97,10 @@ public sealed class CloudBrowserViewModelFactory
     {
         // An empty root is refused here as well as in the root crumb, so the failure surfaces when
         // the browser is built rather than when it first lists.
-        System.ArgumentException.ThrowIfNullOrEmpty(syncRoot, "syncRoot");
-        System.ArgumentNullException.ThrowIfNull((object)kinds, "kinds");
-        System.ArgumentNullException.ThrowIfNull((object)fileOpener, "fileOpener");
-        System.ArgumentNullException.ThrowIfNull((object)dialogs, "dialogs");
+        System.ArgumentException.ThrowIfNullOrEmpty(syncRoot);
+        System.ArgumentNullException.ThrowIfNull(kinds);
+        System.ArgumentNullException.ThrowIfNull(fileOpener);
+        System.ArgumentNullException.ThrowIfNull(dialogs);
         // The local browser gets the clock itself rather than the item factory, since its rows are
         // built from the device's folders, not from server listings.
         return new OpenLocalMyFilesViewModel(syncRoot, kinds, fileOpener, this.website, this.folderOpener, this.timeProvider, this.logger, dialogs, this.msConnectService, this.openDocuments, this.telreZo);

@@ -24,13 +24,13 @@ public sealed class CloudFileDialogs
     {
         // Every dialog and notice is required, so the share, rename and delete actions can show
         // any of them without a null check.
-        System.ArgumentNullException.ThrowIfNull((object)shareDialog, "shareDialog");
-        System.ArgumentNullException.ThrowIfNull((object)renameDialog, "renameDialog");
-        System.ArgumentNullException.ThrowIfNull((object)confirmDelete, "confirmDelete");
-        System.ArgumentNullException.ThrowIfNull((object)inUseNotice, "inUseNotice");
-        System.ArgumentNullException.ThrowIfNull((object)deleteFailedNotice, "deleteFailedNotice");
-        System.ArgumentNullException.ThrowIfNull((object)renameBlockedNotice, "renameBlockedNotice");
-        System.ArgumentNullException.ThrowIfNull((object)genericErrorNotice, "genericErrorNotice");
+        System.ArgumentNullException.ThrowIfNull(shareDialog);
+        System.ArgumentNullException.ThrowIfNull(renameDialog);
+        System.ArgumentNullException.ThrowIfNull(confirmDelete);
+        System.ArgumentNullException.ThrowIfNull(inUseNotice);
+        System.ArgumentNullException.ThrowIfNull(deleteFailedNotice);
+        System.ArgumentNullException.ThrowIfNull(renameBlockedNotice);
+        System.ArgumentNullException.ThrowIfNull(genericErrorNotice);
         this.ShareDialog = shareDialog;
         this.RenameDialog = renameDialog;
         this.ConfirmDelete = confirmDelete;

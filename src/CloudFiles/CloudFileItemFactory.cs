@@ -49,8 +49,7 @@ public sealed class CloudFileItemFactory
         // The identity pairs the account with the key, so equal keys under two accounts stay
         // apart.
         var fileId = new MiraLor.Cloud.FileId(file.Account, file.Key);
-        var item = new CloudFileItem(fileId, name, file.IsDirectory, this.ToLocalTime(file.Modified), sharedOn, ownerName);
-        return item;
+        return new CloudFileItem(fileId, name, file.IsDirectory, this.ToLocalTime(file.Modified), sharedOn, ownerName);
     }
 
     // Converts an instant to the time zone the device now shows.
@@ -69,7 +68,6 @@ public sealed class CloudFileItemFactory
         }
 
         // Converted through the provider's zone, so a test clock can pin the zone shown.
-        var localTime = System.TimeZoneInfo.ConvertTime(instant, this.timeProvider.LocalTimeZone);
-        return localTime;
+        return System.TimeZoneInfo.ConvertTime(instant, this.timeProvider.LocalTimeZone);
     }
 }

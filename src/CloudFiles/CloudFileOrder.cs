@@ -44,7 +44,7 @@ public sealed class CloudFileOrder
     /// </summary>
     public System.Collections.Generic.IComparer<FileItem> For(CloudFilesSort sort)
     {
-        System.Collections.Generic.IComparer<FileItem> result = sort switch
+        return sort switch
         {
             CloudFilesSort.NameAscending => NameAscending,
             CloudFilesSort.NameDescending => NameDescending,
@@ -52,36 +52,31 @@ public sealed class CloudFileOrder
             CloudFilesSort.DateDescending => this.dateDescending,
             _ => throw new System.ArgumentOutOfRangeException(nameof(sort), sort, null),
         };
-        return result;
     }
 
     // Ordinal ranks would put every upper case title ahead of every lower case one; culture
     // aware reading order keeps "apple" and "Banana" beside each other.
     private static int CompareNames(FileItem first, FileItem second)
     {
-        var result = System.String.Compare(first.Name, second.Name, System.StringComparison.CurrentCulture);
-        return result;
+        return System.String.Compare(first.Name, second.Name, System.StringComparison.CurrentCulture);
     }
 
     private static int CompareModified(FileItem first, FileItem second)
     {
-        var result = first.Modified.CompareTo(second.Modified);
-        return result;
+        return first.Modified.CompareTo(second.Modified);
     }
 
     private static int CompareSharedOn(FileItem first, FileItem second)
     {
         // Rows with and without a share date are compared on one timeline, so a row with no share
         // date sits by its change date, for example a date of 3 May beside a share on 2 May.
-        var result = SharedOrModified(first).CompareTo(SharedOrModified(second));
-        return result;
+        return SharedOrModified(first).CompareTo(SharedOrModified(second));
     }
 
     private static System.DateTimeOffset SharedOrModified(FileItem item)
     {
         // Only cloud rows carry a share date; local rows always fall back to their change date.
-        System.DateTimeOffset result = (item as CloudFileItem)?.SharedOn ?? item.Modified;
-        return result;
+        return (item as CloudFileItem)?.SharedOn ?? item.Modified;
     }
 
     // Folders always come first.
@@ -104,8 +99,7 @@ public sealed class CloudFileOrder
                 return first.IsFolder ? -1 : 1;
             }
 
-            var result = this.compareSameKind(first, second);
-            return result;
+            return this.compareSameKind(first, second);
         }
     }
 
@@ -123,8 +117,7 @@ public sealed class CloudFileOrder
         {
             // Swapping the arguments rather than negating the result avoids overflow when an inner
             // comparer returns int.MinValue.
-            var result = this.ascending.Compare(second, first);
-            return result;
+            return this.ascending.Compare(second, first);
         }
     }
 }

@@ -40,8 +40,7 @@ public sealed class CloudFolderCrumb : FolderCrumb
         }
 
         // The crumb copies the account and key, so it needs no reference to the row it came from.
-        var crumb = new CloudFolderCrumb(folder.FileId.Account, folder.FileId.Key, folder.Name, false);
-        return crumb;
+        return new CloudFolderCrumb(folder.FileId.Account, folder.FileId.Key, folder.Name, false);
     }
 
     /// <summary>

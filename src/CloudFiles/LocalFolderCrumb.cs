@@ -25,8 +25,7 @@ public sealed class LocalFolderCrumb : FolderCrumb
     {
         // The root keeps the sync folder path but shows an empty title.
         System.ArgumentException.ThrowIfNullOrEmpty(syncRoot, nameof(syncRoot));
-        var crumb = new LocalFolderCrumb(syncRoot, string.Empty, true);
-        return crumb;
+        return new LocalFolderCrumb(syncRoot, string.Empty, true);
     }
 
     /// <summary>
@@ -43,7 +42,6 @@ public sealed class LocalFolderCrumb : FolderCrumb
         }
 
         // The crumb takes the row's path, so listing it needs no lookup.
-        var crumb = new LocalFolderCrumb(folder.Path, folder.Name, false);
-        return crumb;
+        return new LocalFolderCrumb(folder.Path, folder.Name, false);
     }
 }

@@ -83,8 +83,7 @@ public sealed class OpenLocalMyFilesViewModel : BrowserViewModelBase
 
         // The enumeration runs on a pool thread and yields one batch, so the base class gets the
         // whole folder at once; cancellation stops it between entries.
-        var items = await Task.Run(() => Read(localFolder.Path, cancellationToken), cancellationToken);
-        yield return items;
+        yield return await Task.Run(() => Read(localFolder.Path, cancellationToken), cancellationToken);
     }
 
     /// <summary>
@@ -133,7 +132,7 @@ public sealed class OpenLocalMyFilesViewModel : BrowserViewModelBase
     {
         // A command can still fire for an item a refresh has already removed, so stale entries are
         // dropped here.
-        if (item is not LocalFileItem { } local || !Items.Contains(item))
+        if (item is not LocalFileItem local || !Items.Contains(item))
         {
             return;
         }
@@ -160,7 +159,7 @@ public sealed class OpenLocalMyFilesViewModel : BrowserViewModelBase
 
     private async Task RenameAsync(FileItem? item)
     {
-        if (item is not LocalFileItem { } local || !Items.Contains(item))
+        if (item is not LocalFileItem local || !Items.Contains(item))
         {
             // The entry is no longer in the list.
             return;
@@ -212,7 +211,7 @@ public sealed class OpenLocalMyFilesViewModel : BrowserViewModelBase
 
     private async Task DeleteAsync(FileItem? item)
     {
-        if (item is not LocalFileItem { } local || !Items.Contains(item))
+        if (item is not LocalFileItem local || !Items.Contains(item))
         {
             return;
         }

@@ -166,8 +166,8 @@ public sealed partial class SharedFilesPaneViewModel : ObservableObject, IDispos
             return TelreZoPaneState.Initializing;
         }
 
-        // The service is cast to IUserProvider to read the user; a null user counts as signed out.
-        return ((IUserProvider)this.msConnectService).User?.IsLogged == true
+        // A null user counts as signed out.
+        return this.msConnectService.User?.IsLogged == true
             ? TelreZoPaneState.SignedIn
             : TelreZoPaneState.SignedOut;
     }
@@ -181,6 +181,6 @@ public sealed partial class SharedFilesPaneViewModel : ObservableObject, IDispos
             return;
         }
 
-        (this.Files ?? (this.Files = this.filesFactory.CreateSharedFiles(this.kinds, this.fileOpener))).LoadCommand.Execute(null);
+        (this.Files ??= this.filesFactory.CreateSharedFiles(this.kinds, this.fileOpener)).LoadCommand.Execute(null);
     }
 }

@@ -16,13 +16,13 @@ using OfficeSuite.Settings;
 namespace QuareFen.Presentation.CloudFiles;
 
 /// <summary>The TelreZo cards of the sidebar.</summary>
+/// <remarks>
+/// Sidebar cards offering to download or set up the TelreZo app; each card stays hidden
+/// for ClosedFor after it is closed, and every failure is logged and hides the card rather
+/// than throwing.
+/// </remarks>
 public sealed partial class TelreZoCardsViewModel : ObservableObject
     {
-        /// <summary>
-        /// Sidebar cards offering to download or set up the TelreZo app; each card stays hidden
-        /// for ClosedFor after it is closed, and every failure is logged and hides the card rather
-        /// than throwing.
-        /// </summary>
         private readonly IAppInstallStateChecker installations;
         private readonly ITelreZoIntegration telreZo;
         private readonly ISharedSettingsRepository sharedSettings;
@@ -34,7 +34,7 @@ public sealed partial class TelreZoCardsViewModel : ObservableObject
         private readonly ILogger logger;
         private readonly string referrer;
 
-        //// how long a card that was closed stays away
+        // how long a card that was closed stays away
         private static readonly TimeSpan ClosedFor = TimeSpan.FromDays(7);
 
         [ObservableProperty]

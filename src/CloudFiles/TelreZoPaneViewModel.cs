@@ -11,12 +11,12 @@ using MiraLor.Cloud;
 namespace QuareFen.Presentation.CloudFiles;
 
 /// <summary>The TelreZo panel.</summary>
+/// <remarks>
+/// Lists My files (local sync folder or web) and Shared with me for the signed-in account,
+/// and follows sign-in changes raised by the MSConnect service.
+/// </remarks>
 public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
     {
-        /// <summary>
-        /// Lists My files (local sync folder or web) and Shared with me for the signed-in account,
-        /// and follows sign-in changes raised by the MSConnect service.
-        /// </summary>
         private readonly IMSConnectService msConnectService;
         private readonly IAccountSignIn accountSignIn;
         private readonly IDispatcher dispatcher;
@@ -27,21 +27,21 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
         private readonly ITelreZoIntegration telreZo;
         private readonly ILogger logger;
 
-        //// what the lists are showing for, to load them only when they change
+        // what the lists are showing for, to load them only when they change
         private string myFilesListedFor;
         /// <summary>
         /// Null means nothing is listed yet, so the next listing loads.
         /// </summary>
         private string sharedWithMeListedFor;
 
-        //// so that only the last of several listings, asked right after one another, goes on
-        private int myFilesChoice;
+        // so that only the last of several listings, asked right after one another, goes on
+        private int myFilesListingNumber;
 
         private bool isShown;
         private bool offeringSetup;
         private bool disposed;
 
-        //// ends whatever loading a closing abandons
+        // ends whatever loading a closing abandons
         private readonly CancellationTokenSource lifetime = new();
 
         public TelreZoPaneViewModel(
@@ -122,7 +122,7 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
 
             this.isShown = true;
 
-            //// so as to hide downloading the app, once it is installed
+            // so as to hide downloading the app, once it is installed
             this.Cards.RefreshDownloadCard();
 
             this.ListSelected();
@@ -189,7 +189,7 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
             // switched in the meantime.
             var syncRoot = await this.FindSyncRootAsync(account);
 
-            //// only once it is confirmed this account is not the one the TelreZo app syncs, and still the one signed in
+            // only once it is confirmed this account is not the one the TelreZo app syncs, and still the one signed in
             if (!this.disposed && syncRoot is null && this.SignedInAccount() == account)
             {
                 await this.Cards.OfferSetupAsync();
@@ -227,7 +227,7 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
 
         private void OnUserInfoChanged(object sender, UserInfoArgs args)
         {
-            //// only when the account or the sign-in state changes
+            // only when the account or the sign-in state changes
             if (args.OldUser?.Account == args.NewUser?.Account &&
                 args.OldUser?.IsLogged == args.NewUser?.IsLogged)
             {
@@ -239,7 +239,7 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
 
         private void RefreshOnDispatcher()
         {
-            //// it turns the MSConnect changes into whatever is bound to this panel
+            // it turns the MSConnect changes into whatever is bound to this panel
             this.dispatcher.InvokeAsync(this.Refresh);
         }
 
@@ -252,10 +252,10 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
 
             this.State = this.ReadState();
 
-            //// so that, on signing in with an account already the one the app syncs, it does not still show
+            // so that, on signing in with an account already the one the app syncs, it does not still show
             this.Cards.HideSetupCard();
 
-            //// so that signing in, and back in with another account, lists again
+            // so that signing in, and back in with another account, lists again
             if (this.State != TelreZoPaneState.SignedIn)
             {
                 this.myFilesListedFor = null;
@@ -312,15 +312,15 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
         private async Task ListMyFilesAsync(string account)
         {
             // Each call takes a new number; after the await, only the latest one goes on.
-            var choice = ++this.myFilesChoice;
+            var listingNumber = ++this.myFilesListingNumber;
 
-            //// local first, so as not to wait further for the web one
+            // local first, so as not to wait further for the web one
             var syncRoot = await this.FindSyncRootAsync(account);
 
             // Besides being the latest, the result must still be for the signed-in account, or a
             // slow answer would list another account's folder.
             if (this.disposed ||
-                choice != this.myFilesChoice ||
+                listingNumber != this.myFilesListingNumber ||
                 this.State != TelreZoPaneState.SignedIn ||
                 this.msConnectService.User?.Account != account)
             {
@@ -329,7 +329,7 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
 
             this.Cards.RefreshDownloadCard();
 
-            //// so as to offer to set it up, when this account is not the one the app syncs
+            // so as to offer to set it up, when this account is not the one the app syncs
             if (!this.offeringSetup)
             {
                 this.Cards.RefreshSetupCard(accountSynced: syncRoot is not null);
@@ -337,7 +337,7 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
 
             if (syncRoot is not null)
             {
-                //// the local one, unless one for this folder already stands there
+                // the local one, unless one for this folder already stands there
                 if (this.MyFiles is not OpenLocalMyFilesViewModel local ||
                     !string.Equals(local.SyncRoot, syncRoot, StringComparison.OrdinalIgnoreCase))
                 {
@@ -350,7 +350,7 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
                 return;
             }
 
-            //// the web one, unless it already stands there
+            // the web one, unless it already stands there
             if (this.MyFiles is not OpenCloudMyFilesViewModel)
             {
                 this.Replace(this.filesFactory.CreateMyFiles(this.kinds, this.fileOpener, this.fileDialogs));
@@ -369,7 +369,7 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
         {
             this.MyFiles = myFiles;
 
-            //// so that whatever stands here for this account is listed
+            // so that whatever stands here for this account is listed
             this.myFilesListedFor = null;
         }
 

@@ -3,11 +3,11 @@ namespace QuareFen.Presentation.Dialogs;
 /// <summary>
 /// A standard button label.
 /// </summary>
+/// <remarks>
+/// The labels the dialogs share, instead of each wording its own.
+/// </remarks>
 public enum StandardLabel
 {
-    /// <summary>
-    /// The labels the dialogs share, instead of each wording its own.
-    /// </summary>
     Ok,
     Cancel,
     Yes,

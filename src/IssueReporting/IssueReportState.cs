@@ -3,11 +3,11 @@ namespace QuareFen.Presentation.IssueReporting;
 /// <summary>
 /// A report window's states.
 /// </summary>
+/// <remarks>
+/// Working covers both sending and saving; each outcome has its own state.
+/// </remarks>
 public enum IssueReportState
 {
-    /// <summary>
-    /// Working covers both sending and saving; each outcome has its own state.
-    /// </summary>
     Editing,
     Working,
     Sent,

@@ -3,11 +3,11 @@ namespace QuareFen.Presentation.LibrariesUsed;
 /// <summary>
 /// The fields of the licenses screen.
 /// </summary>
+/// <remarks>
+/// The fields the licenses screen shows, one per section.
+/// </remarks>
 public enum LibrariesUsedField
 {
-    /// <summary>
-    /// The fields the licenses screen shows, one per section.
-    /// </summary>
     LibrariesUsed,
     ThirdPartyLicenses,
     OptionalNotices,

@@ -1,11 +1,11 @@
 namespace QuareFen.Presentation.RecentFiles;
 
 /// <summary>The panel's three lists.</summary>
+/// <remarks>
+/// The two short lists each hold up to ten entries; All has no such cap.
+/// </remarks>
 public enum RecentsType
 {
-    /// <summary>
-    /// The two short lists each hold up to ten entries; All has no such cap.
-    /// </summary>
     Top10Recent,
     Top10Favorite,
     All

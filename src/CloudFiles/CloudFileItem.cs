@@ -31,7 +31,7 @@ public sealed class CloudFileItem : FileItem
     public FileId FileId { get; }
 
     /// <summary>
-    /// Gets the time, local, the signed in user was given access to the item, or
+    /// Gets the local time the signed-in user was given access to the item, or
     /// null when the server gave none.
     /// </summary>
     public System.DateTimeOffset? SharedOn { get; }

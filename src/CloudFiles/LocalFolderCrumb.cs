@@ -34,8 +34,7 @@ public sealed class LocalFolderCrumb : FolderCrumb
     public static LocalFolderCrumb For(LocalFileItem folder)
     {
         System.ArgumentNullException.ThrowIfNull(folder, nameof(folder));
-        // Only folders are refused here if they are files; the path of the folder row becomes the
-        // listed path.
+        // A file is refused here; the path of the folder row becomes the listed path.
         if (!folder.IsFolder)
         {
             throw new System.ArgumentException("Only a folder can be opened as a crumb.", nameof(folder));

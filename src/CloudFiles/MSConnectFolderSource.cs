@@ -22,11 +22,11 @@ public abstract class MSConnectFolderSource : ICloudFolderSource
     private readonly CloudFileItemFactory itemFactory;
     private readonly CloudFileKinds kinds;
 
-    /// <summary>The MSConnect client behind the source; the derived class' call.</summary>
+    /// <summary>The MSConnect client behind the source, which the derived classes call.</summary>
     protected IMSConnect Api => msConnectService.Api;
 
     /// <param name="msConnectService">The signed-in account; its client runs the calls.</param>
-    /// <param name="itemFactory">Which MSConnect types build the in-app items.</param>
+    /// <param name="itemFactory">Builds the in-app items from the MSConnect listings.</param>
     /// <param name="kinds">Which wanted file types to keep, and their extensions.</param>
     protected MSConnectFolderSource(IMSConnectService msConnectService, CloudFileItemFactory itemFactory, CloudFileKinds kinds)
     {

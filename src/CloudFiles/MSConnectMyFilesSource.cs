@@ -17,7 +17,7 @@ public sealed class MSConnectMyFilesSource : MSConnectFolderSource, ICloudMyFile
     private readonly IMSConnectService msConnectService;
 
     /// <param name="msConnectService">The signed-in account; its client runs the calls.</param>
-    /// <param name="itemFactory">Which MSConnect types build the in-app items.</param>
+    /// <param name="itemFactory">Builds the in-app items from the MSConnect listings.</param>
     /// <param name="kinds">Which wanted file types to keep.</param>
     public MSConnectMyFilesSource(IMSConnectService msConnectService, CloudFileItemFactory itemFactory, CloudFileKinds kinds)
         : base(msConnectService, itemFactory, kinds)

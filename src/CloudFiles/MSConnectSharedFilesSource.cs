@@ -13,7 +13,7 @@ public sealed class MSConnectSharedFilesSource : MSConnectFolderSource
     private readonly CloudFileKinds kinds;
 
     /// <param name="msConnectService">The signed-in account; its client runs the calls.</param>
-    /// <param name="itemFactory">Which MSConnect types build the in-app items.</param>
+    /// <param name="itemFactory">Builds the in-app items from the MSConnect listings.</param>
     /// <param name="kinds">Which wanted file types to search for.</param>
     public MSConnectSharedFilesSource(IMSConnectService msConnectService, CloudFileItemFactory itemFactory, CloudFileKinds kinds)
         : base(msConnectService, itemFactory, kinds)

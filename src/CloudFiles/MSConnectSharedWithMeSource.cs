@@ -11,7 +11,7 @@ namespace QuareFen.Presentation.CloudFiles;
 public sealed class MSConnectSharedWithMeSource : MSConnectFolderSource
 {
     /// <param name="msConnectService">The signed-in account; its client runs the calls.</param>
-    /// <param name="itemFactory">Which MSConnect types build the in-app items.</param>
+    /// <param name="itemFactory">Builds the in-app items from the MSConnect listings.</param>
     /// <param name="kinds">Which wanted file types to keep.</param>
     public MSConnectSharedWithMeSource(IMSConnectService msConnectService, CloudFileItemFactory itemFactory, CloudFileKinds kinds)
         : base(msConnectService, itemFactory, kinds)

@@ -31,9 +31,9 @@ public sealed partial class SharedFilesPaneViewModel : ObservableObject, IDispos
     private bool disposed;
 
     /// <summary>Initializes a new instance of the <see cref="SharedFilesPaneViewModel"/> class.</summary>
-    /// <param name="msConnectService">The manager being watched.</param>
+    /// <param name="msConnectService">The service being watched.</param>
     /// <param name="accountSignIn">The sign-in the pane's one action runs.</param>
-    /// <param name="dispatcher">Where the manager's changes are marshalled.</param>
+    /// <param name="dispatcher">Where the service's changes are marshalled.</param>
     /// <param name="filesFactory">Builds the list of shared files.</param>
     /// <param name="kinds">The kinds of files the list shows.</param>
     /// <param name="fileOpener">Opens the files the list shows.</param>
@@ -115,7 +115,7 @@ public sealed partial class SharedFilesPaneViewModel : ObservableObject, IDispos
     }
 
     /// <summary>
-    /// Signs the user in; the state follows when the manager reports the change.
+    /// Signs the user in; the state follows when the service reports the change.
     /// </summary>
     [RelayCommand(CanExecute = nameof(CanSignIn))]
     private System.Threading.Tasks.Task SignInAsync() => this.accountSignIn.SignInAsync();

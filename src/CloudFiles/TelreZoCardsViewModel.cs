@@ -203,7 +203,7 @@ public sealed partial class TelreZoCardsViewModel : ObservableObject
 
                 var settings = this.sharedSettings.Read<ITelreZoSettings>();
 
-                // A date never written is presumably DateTime's default, far enough in the past
+                // A date never written is DateTime's default, far enough in the past
                 // for the card to show.
                 return NotClosedWithinAWeek(settings.DownloadDriveCardClosedDateTime);
             }

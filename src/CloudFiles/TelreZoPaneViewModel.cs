@@ -96,7 +96,7 @@ public sealed partial class TelreZoPaneViewModel : ObservableObject, IDisposable
         [NotifyPropertyChangedFor(nameof(IsSharedWithMeSelected))]
         public partial CloudFilesScope SelectedScope { get; private set; }
 
-        /// <summary>My files, once loaded: my account folder, when the TelreZo app syncs it; the web one, otherwise.</summary>
+        /// <summary>My files, once loaded: the local sync folder, when the TelreZo app syncs the account; the web list, otherwise.</summary>
         [ObservableProperty]
         public partial BrowserViewModelBase MyFiles { get; private set; }
 

@@ -15,8 +15,8 @@ public sealed class DialogRegistration<TViewModel, TView> : IDialogRegistration
     where TViewModel : class, IDialogViewModel
     where TView : class, IDialogView<TViewModel>
 {
-    private readonly Func<Owned<TViewModel>> viewModel;
-    private readonly Func<TView> view;
+    private readonly Func<Owned<TViewModel>> viewModelFactory;
+    private readonly Func<TView> viewFactory;
 
     /// <summary>Wires the registration to its view model and its view.</summary>
     /// <param name="key">The registration key this view model's dialogs are opened by.</param>
@@ -32,8 +32,8 @@ public sealed class DialogRegistration<TViewModel, TView> : IDialogRegistration
         ArgumentNullException.ThrowIfNull(key);
         ArgumentNullException.ThrowIfNull(viewModel);
         ArgumentNullException.ThrowIfNull(view);
-        this.viewModel = viewModel;
-        this.view = view;
+        this.viewModelFactory = viewModel;
+        this.viewFactory = view;
     }
 
     /// <inheritdoc />
@@ -56,8 +56,8 @@ public sealed class DialogRegistration<TViewModel, TView> : IDialogRegistration
     {
         // Both factories run on every open, so no view model or view is shared between two
         // dialogs.
-        var viewModel = this.viewModel();
-        var view = this.view();
+        var viewModel = this.viewModelFactory();
+        var view = this.viewFactory();
         // The view is given the view model before the surface exists, so it is already bound when
         // its owner receives it.
         view.ViewModel = viewModel.Value;
@@ -76,8 +76,8 @@ public sealed class DialogRegistration<TViewModel, TView, TInput> : IDialogRegis
     where TViewModel : class, IDialogViewModel
     where TView : class, IDialogView<TViewModel>
 {
-    private readonly Func<TInput, Owned<TViewModel>> viewModel;
-    private readonly Func<TView> view;
+    private readonly Func<TInput, Owned<TViewModel>> viewModelFactory;
+    private readonly Func<TView> viewFactory;
 
     /// <summary>Wires the registration to its view model and its view.</summary>
     /// <param name="key">The registration key this view model's dialogs are opened by.</param>
@@ -96,8 +96,8 @@ public sealed class DialogRegistration<TViewModel, TView, TInput> : IDialogRegis
         ArgumentNullException.ThrowIfNull(key);
         ArgumentNullException.ThrowIfNull(viewModel);
         ArgumentNullException.ThrowIfNull(view);
-        this.viewModel = viewModel;
-        this.view = view;
+        this.viewModelFactory = viewModel;
+        this.viewFactory = view;
     }
 
     /// <inheritdoc />
@@ -125,8 +125,8 @@ public sealed class DialogRegistration<TViewModel, TView, TInput> : IDialogRegis
 
         // The type test above has passed, so this cast cannot fail; a null input is passed as
         // default(TInput), since unboxing null into a value type would throw.
-        var viewModel = this.viewModel(input is null ? default! : (TInput)input);
-        var view = this.view();
+        var viewModel = this.viewModelFactory(input is null ? default! : (TInput)input);
+        var view = this.viewFactory();
         // Bound before the surface is returned, the same as the registration that takes no input.
         view.ViewModel = viewModel.Value;
         return new DialogSurface(viewModel.Value, view, viewModel);

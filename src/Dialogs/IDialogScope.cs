@@ -6,7 +6,7 @@ namespace QuareFen.Presentation.Dialogs;
 public interface IDialogScope : IDisposable
 {
     /// <summary>
-    /// The window the dialog is over.
+    /// The host of this showing of the dialog.
     /// </summary>
     DialogHost Host { get; }
 }

@@ -162,13 +162,9 @@ public sealed class MessageBoxViewModel : ObservableObject, IDialogViewModel<Mes
         var commands = new List<ICommand>(content.Buttons.Count);
         foreach (var button in content.Buttons)
             {
-                //
-                // One command per button, each closing with that button's own result.
-                //
-                var result = button.Result;
-                // The result is copied into a local per iteration so each lambda closes over its
-                // own button's result; the commands list keeps the same index as Content.Buttons.
-                commands.Add(new RelayCommand(() => session.Close(new MessageBoxAnswer(result))));
+                // One command per button, each closing with that button's own result; the commands
+                // list keeps the same index as Content.Buttons.
+                commands.Add(new RelayCommand(() => session.Close(new MessageBoxAnswer(button.Result))));
             }
 
         // Answers is built once here; buttons added to the content afterwards get no command.

@@ -75,13 +75,13 @@ public sealed record MessageBoxContent(
     /// Refuses a box that cannot be answered: one with no buttons or too many,
     /// a button without a label, or a default button that is not among them.
     /// </summary>
-    internal void ThrowIfUnanswerable(Type messageBoxType, Type wordingType)
+    internal void ThrowIfUnanswerable(Type requestType, Type wordingType)
     {
         // One to three buttons pass; zero or four and more are refused, since a box without
         // buttons can only be closed and a fourth has no room.
         if (Buttons.Count > MostButtons || Buttons.Count == 0)
         {
-            throw new InvalidOperationException($"{messageBoxType.Name} would be shown with {Buttons.Count} buttons. The " +
+            throw new InvalidOperationException($"{requestType.Name} would be shown with {Buttons.Count} buttons. The " +
                 $"wording {wordingType.Name} gives it has to name one to {MostButtons}: a " +
                 $"box with none can only be answered by closing its window, and a fourth has nowhere to be drawn.");
         }
@@ -91,7 +91,7 @@ public sealed record MessageBoxContent(
             // A default label has neither a kind nor a text, so it would draw a blank button.
             if (button.Label.IsEmpty)
             {
-                throw new InvalidOperationException($"{messageBoxType.Name} has a button with nothing written on it. The " +
+                throw new InvalidOperationException($"{requestType.Name} has a button with nothing written on it. The " +
                     $"wording {wordingType.Name} gives it has to give every button a label.");
             }
         }
@@ -100,7 +100,7 @@ public sealed record MessageBoxContent(
         // so with two buttons only -1, 0 and 1 pass.
         if (DefaultButtonIndex < -1 || DefaultButtonIndex >= Buttons.Count)
         {
-            throw new InvalidOperationException($"{messageBoxType.Name} names button {DefaultButtonIndex} as its default, " +
+            throw new InvalidOperationException($"{requestType.Name} names button {DefaultButtonIndex} as its default, " +
                 $"and the wording {wordingType.Name} gives it has {Buttons.Count}.");
         }
     }

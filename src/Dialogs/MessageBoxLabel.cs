@@ -6,7 +6,7 @@ namespace QuareFen.Presentation.Dialogs;
 /// The caption on one of a message box's buttons: either a standard caption
 /// or a text of that one box's own.
 /// </summary>
-public readonly record struct MessageBoxLabel : IEquatable<MessageBoxLabel>
+public readonly record struct MessageBoxLabel
 {
     /// <summary>
     /// Only Standard and Custom call this, so a label has a kind or a text but never both; only

@@ -8,12 +8,12 @@ namespace QuareFen.Presentation.Settings
     /// </summary>
     public class ChangeTracking<T> : IRevertibleChangeTracking
     {
-        private T initialValue;
+        private T acceptedValue;
         public T Value;
 
         public ChangeTracking(T initialValue)
         {
-            this.initialValue = Value = initialValue;
+            this.acceptedValue = Value = initialValue;
         }
 
         public bool IsChanged
@@ -22,15 +22,15 @@ namespace QuareFen.Presentation.Settings
             {
                 bool valueChanged = false;
 
-                // A null initial value cannot call Equals, so change then means only that Value is
+                // A null accepted value cannot call Equals, so change then means only that Value is
                 // no longer null.
-                if (initialValue == null)
+                if (acceptedValue == null)
                 {
                     valueChanged = Value != null;
                 }
                 else
                 {
-                    valueChanged = !initialValue.Equals(Value);
+                    valueChanged = !acceptedValue.Equals(Value);
                 }
 
                 return valueChanged;
@@ -39,12 +39,12 @@ namespace QuareFen.Presentation.Settings
 
         public void AcceptChanges()
         {
-            initialValue = Value;
+            acceptedValue = Value;
         }
 
         public void RejectChanges()
         {
-            Value = initialValue;
+            Value = acceptedValue;
         }
     }
 }

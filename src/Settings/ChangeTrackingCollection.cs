@@ -40,7 +40,7 @@ namespace QuareFen.Presentation.Settings
 
         public IEnumerator<IChangeTracking> GetEnumerator()
         {
-            return ((IEnumerable<IChangeTracking>)changeTrackings).GetEnumerator();
+            return changeTrackings.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -23,7 +23,7 @@ namespace QuareFen.Presentation.FileNames
         /// Constructs a name validator with a set of existing names.
         /// </summary>
         /// <param name="existingNames">The existing names used for existing checks.</param>
-        /// <param name="fileExtension"> the file extension, if null or empty will be omitted form the check </param>
+        /// <param name="fileExtension"> the file extension, if null or empty will be omitted from the check </param>
         public CloudNameValidator(IEnumerable<string> existingNames, string? fileExtension)
         {
             // Copied into a set with the default comparer, so matching is case-sensitive and
@@ -33,7 +33,7 @@ namespace QuareFen.Presentation.FileNames
         }
 
         /// <summary>
-        /// Checks the existance of the name by looking for an exact match in the name set.
+        /// Checks the existence of the name by looking for an exact match in the name set.
         /// </summary>
         /// <param name="name">The directory name to check, should have no extension included </param>
         /// <returns>True if a match found; false otherwise.</returns>

@@ -1,7 +1,7 @@
 namespace QuareFen.Presentation.FileNames
 {
     /// <summary>
-    /// Decides by prefix alone, with ordinal-free StartsWith, so no name is looked up in storage.
+    /// Decides by prefix alone, with a culture-sensitive StartsWith, so no name is looked up in storage.
     /// </summary>
     public static class DriveFileInfo
     {

@@ -8,11 +8,11 @@ public interface INameValidation
     /// <summary>
     /// Whether the name is legal.
     /// </summary>
-    /// <param name="newName">A <see cref="string"/> value.</param>
-    bool IsLegal(string newName);
+    /// <param name="name">A <see cref="string"/> value.</param>
+    bool IsLegal(string name);
 
     /// <summary>
     /// Whether a file or folder of that name exists.
     /// </summary>
-    bool Exist(string newName);
+    bool Exist(string name);
 }

@@ -25,7 +25,7 @@ namespace QuareFen.Presentation.FileNames
         /// Constructs a name validator for the names under a root folder.
         /// </summary>
         /// <param name="rootFolder">The root folder containing the existing names.</param>
-        /// <param name="extension"> the file extension, if null or empty will be omitted form the check </param>
+        /// <param name="extension"> the file extension, if null or empty will be omitted from the check </param>
         public LocalNameValidator(string rootFolder, string? extension)
         {
             this.rootFolder = rootFolder;
@@ -33,7 +33,7 @@ namespace QuareFen.Presentation.FileNames
         }
 
         /// <summary>
-        /// Checks the existance of the name as a directory or file under the root folder.
+        /// Checks the existence of the name as a directory or file under the root folder.
         /// </summary>
         /// <param name="name">The name to check; the extension, if given, replaces its own</param>
         /// <returns>True if such a directory or file exists; false otherwise.</returns>
@@ -64,7 +64,7 @@ namespace QuareFen.Presentation.FileNames
             // The set comes from the running platform, so the characters refused follow the OS
             // rather than a fixed list.
             char[] invalidFileNameChars = Path.GetInvalidFileNameChars();
-            if (!name.Any(dirNameSymbol => invalidFileNameChars.Contains(dirNameSymbol)) &&
+            if (!name.Any(ch => invalidFileNameChars.Contains(ch)) &&
                 name.Length <= 255)
                 return true;
 

@@ -1,7 +1,6 @@
 using System.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using QuareFen.Presentation.Operations;
 using QuareFen.Threading.Tasks;
 
 namespace QuareFen.Presentation.Operations;
@@ -24,7 +23,7 @@ public partial class CancelAndRestartOperationViewModel : ObservableObject
 
     /// <summary>
     /// Gets or sets the value that specifies whether MS Connect application is synchronizing
-    /// the entries or is waiting for the next shedule to start synchronization.
+    /// the entries or is waiting for the next schedule to start synchronization.
     /// </summary>
     [ObservableProperty]
     public partial bool Syncing { get; private set; }
@@ -32,7 +31,7 @@ public partial class CancelAndRestartOperationViewModel : ObservableObject
     /// <summary>
     /// Cancels the current operation and creates a new one.
     /// </summary>
-    /// <returns>Returns a <see cref="CancellationTokenSource"/> object that you may use to cancel the operatiom.</returns>
+    /// <returns>Returns a <see cref="CancellationTokenSource"/> object that you may use to cancel the operation.</returns>
     public CancellationTokenSource BeginOperation()
     {
         var cancellationTokenSource = cancelAndRestartOperation.BeginOperation();

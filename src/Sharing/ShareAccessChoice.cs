@@ -25,4 +25,4 @@ public sealed class ShareAccessChoice
 /// An item of the cloud that is about to be shared. It is a drive file or a drive folder, and
 /// <see cref="IsFolder"/> tells which. <see cref="Name"/> is the item's name.
 /// </summary>
-public sealed record ShareCloudItemRequest(FileId DriveFile, string Name, bool IsFolder);
+public sealed record ShareCloudItemRequest(FileId DriveFileId, string Name, bool IsFolder);

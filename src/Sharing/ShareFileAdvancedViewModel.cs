@@ -20,12 +20,12 @@ using OfficeSuite.MSConnect.FileTransfer;
 
 namespace QuareFen.Presentation.Sharing
 {
+    /// <summary>
+    /// Dialog view model that uploads a local file under a cleaned name and shares it, or loads
+    /// sharing data for an existing drive file; the dialog result comes through the session.
+    /// </summary>
     public sealed partial class ShareFileAdvancedViewModel : ShareFileViewModel, IDialogViewModel<ShareFileAnswer>, IDisposable
     {
-        /// <summary>
-        /// Dialog view model that uploads a local file under a cleaned name and shares it, or loads
-        /// sharing data for an existing drive file; the dialog result comes through the session.
-        /// </summary>
         private readonly ShareFileRequest request;
         private readonly IDialogSession<ShareFileAnswer> session;
         private readonly IAccountSignInAvailability signInAvailability;
@@ -35,7 +35,7 @@ namespace QuareFen.Presentation.Sharing
         private readonly ITelemetry telemetry;
 
         /// <summary>The key of the folder uploads go to: the account's root folder, whose key is empty.</summary>
-        private const string CurrentFolderId = "";
+        private const string RootFolderKey = "";
 
         /// <summary>
         /// One token source for the view model's lifetime: once cancelled it stays cancelled, so a
@@ -218,7 +218,7 @@ namespace QuareFen.Presentation.Sharing
 
                 // Each await resumes on the caller's context, so the rest of this method, including
                 // the property setters that notify the view, runs on the UI thread.
-                result = await fileTransfer.UploadAsync(tempPath, CurrentFolderId, msConnectService.User, progress, saveCts.Token);
+                result = await fileTransfer.UploadAsync(tempPath, RootFolderKey, msConnectService.User, progress, saveCts.Token);
                 // A cancellation here comes after the file is already uploaded; the share step
                 // gets no token.
                 await fileTransfer.ShareInDefaultAliasAsync(result.ID, msConnectService.User);

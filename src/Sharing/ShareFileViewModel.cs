@@ -72,7 +72,7 @@ public partial class ShareFileViewModel : ObservableObject, IDialogViewModel
     {
         ArgumentNullException.ThrowIfNull(request);
 
-        driveFile = request.DriveFile;
+        driveFile = request.DriveFileId;
         Name = request.Name;
         IsFolder = request.IsFolder;
     }
@@ -379,7 +379,7 @@ public partial class ShareFileViewModel : ObservableObject, IDialogViewModel
             return;
         }
 
-        // Ask for it before the cloud answers, so the dialog reacts like the user's decision and not like
+        // Show the pick before the cloud answers, so the dialog reacts like the user's decision and not like
         // the network's pace.
         SetSelectedAccess(access);
 

@@ -133,7 +133,7 @@ public sealed class CloudFilesTests : IDisposable
         host.User = _ => { };
 
         await list.ShareCommand.ExecuteAsync(renamed);
-        Assert.Equal(plan.Key, host.Shown.OfType<ShareCloudItemRequest>().Single().DriveFile.Key);
+        Assert.Equal(plan.Key, host.Shown.OfType<ShareCloudItemRequest>().Single().DriveFileId.Key);
 
         host.DeleteAnswer = OkCancel.Cancel;
         await list.DeleteCommand.ExecuteAsync(renamed);
@@ -203,7 +203,7 @@ public sealed class CloudFilesTests : IDisposable
         var file = Assert.Single(list.Items);
 
         await list.ShareCommand.ExecuteAsync(file);
-        Assert.Equal(plan.Key, host.Shown.OfType<ShareCloudItemRequest>().Single().DriveFile.Key);
+        Assert.Equal(plan.Key, host.Shown.OfType<ShareCloudItemRequest>().Single().DriveFileId.Key);
         await list.OpenItemCommand.ExecuteAsync(file);
         Assert.Contains("Plan.docx", Assert.Single(host.Editors.Launched).CommandLine);
         host.Editors.Exit(host.Editors.Launched[0].ProcessId, 0, TimeSpan.FromMinutes(1));

@@ -48,7 +48,7 @@ namespace QuareFen.Presentation.RecentFiles
         {
             ArgumentNullException.ThrowIfNull(folderNames);
             // Names here are taken as given; only trailing "/" are trimmed.
-            return Format(folderNames.Select(TrimTrailingSeparator), separator);
+            return Format(folderNames.Select(TrimTrailingSlashes), separator);
         }
 
         private static List<string> Build(CloudFile file)
@@ -56,7 +56,7 @@ namespace QuareFen.Presentation.RecentFiles
             // A file with no parent gets just the root and its own name.
             List<string> paths = file.Parent is not null ? BuildParents(file.Parent) : [];
 
-            paths.Add(TrimTrailingSeparator(file.Name));
+            paths.Add(TrimTrailingSlashes(file.Name));
 
             return paths;
         }
@@ -73,13 +73,13 @@ namespace QuareFen.Presentation.RecentFiles
             // Recursion puts the farthest ancestor first, giving root-to-file order.
             List<string> parentPaths = BuildParents(fileId.Parent);
 
-            parentPaths.Add(TrimTrailingSeparator(fileId.Name));
+            parentPaths.Add(TrimTrailingSlashes(fileId.Name));
 
             return parentPaths;
         }
 
         // Removes a trailing "/" from cloud folder names.
-        private static string TrimTrailingSeparator(string name)
+        private static string TrimTrailingSlashes(string name)
         {
             // Removes every trailing "/", e.g. "Docs//" becomes "Docs".
             return name.TrimEnd('/');

@@ -13,8 +13,8 @@ namespace QuareFen.Presentation.RecentFiles
 {
     public class RecentCloudFileViewModel : RecentFileViewModel
     {
-        public RecentCloudFileViewModel(string account, bool isRecent, bool isFavourite, DateTime lastAcessDate, string shareOwnerName, ModelCloudFile cloudFile)
-            : base(cloudFile.Name, isFavourite, lastAcessDate)
+        public RecentCloudFileViewModel(string account, bool isRecent, bool isFavourite, DateTime lastAccessDate, string shareOwnerName, ModelCloudFile cloudFile)
+            : base(cloudFile.Name, isFavourite, lastAccessDate)
         {
             // Computed once; FullPath does not change if CloudFile's parents change later.
             string path = CloudFilePath.GetCloudPath(cloudFile);

@@ -11,7 +11,7 @@ namespace QuareFen.Presentation.RecentFiles;
 /// </summary>
 public static class RecentFileResultExtensions
 {
-    public static RecentCloudFileViewModel ToRecentInfoViewModel(this FavoriteFileResult favoriteFile, string account)
+    public static RecentCloudFileViewModel ToRecentCloudFileViewModel(this FavoriteFileResult favoriteFile, string account)
     {
         DateTime createdDate = UnixTimeConverter.FromUnixTimestamp(favoriteFile.Created);
 
@@ -21,7 +21,7 @@ public static class RecentFileResultExtensions
         return new RecentCloudFileViewModel(account, false, true, createdDate, favoriteFile.Owner?.Name, file);
     }
 
-    public static RecentCloudFileViewModel ToRecentInfoViewModel(this RecentFileResult recentFile, string account)
+    public static RecentCloudFileViewModel ToRecentCloudFileViewModel(this RecentFileResult recentFile, string account)
     {
         DateTime date = UnixTimeConverter.FromUnixTimestamp(recentFile.Date);
 
@@ -31,7 +31,7 @@ public static class RecentFileResultExtensions
         return new RecentCloudFileViewModel(account, true, false, date, recentFile.Owner?.Name, file);
     }
 
-    public static RecentCloudFileViewModel ToRecentInfoViewModel(this CloudFavoriteFile favoriteFile, string account)
+    public static RecentCloudFileViewModel ToRecentCloudFileViewModel(this CloudFavoriteFile favoriteFile, string account)
     {
         DateTime createdDate = UnixTimeConverter.FromUnixTimestamp(favoriteFile.Created);
 
@@ -40,7 +40,7 @@ public static class RecentFileResultExtensions
                     favoriteFile.File);
     }
 
-    public static RecentCloudFileViewModel ToRecentInfoViewModel(this CloudRecentFile recentFile, string account)
+    public static RecentCloudFileViewModel ToRecentCloudFileViewModel(this CloudRecentFile recentFile, string account)
     {
         DateTime date = UnixTimeConverter.FromUnixTimestamp(recentFile.Date);
 

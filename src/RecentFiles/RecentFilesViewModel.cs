@@ -146,9 +146,9 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         LoadMoreRecentsCommand = new RelayCommand(LoadMoreRecents, CanExecuteLoadMoreRecents);
         LoadMoreFavoritesCommand = new RelayCommand(LoadMoreFavorites, CanExecuteLoadMoreFavorites);
 
-        ShareDriveFileCommand = new RelayCommand<RecentCloudFileViewModel>(obj => ShareDriveFile(obj), CanShareDriveFile);
-        EmailDriveFileCommand = new RelayCommand<RecentCloudFileViewModel>(obj => EmailDriveFile(obj));
-        ZipAndEmailDriveFileCommand = new RelayCommand<RecentCloudFileViewModel>(obj => ZipAndEmailDriveFile(obj));
+        ShareDriveFileCommand = new RelayCommand<RecentCloudFileViewModel>(fileItem => ShareDriveFile(fileItem), CanShareDriveFile);
+        EmailDriveFileCommand = new RelayCommand<RecentCloudFileViewModel>(fileItem => EmailDriveFile(fileItem));
+        ZipAndEmailDriveFileCommand = new RelayCommand<RecentCloudFileViewModel>(fileItem => ZipAndEmailDriveFile(fileItem));
 
         OpenRecentItemCommand = new RelayCommand<RecentFileViewModel>(OpenRecentItem);
         OpenLocalFileCommand = new RelayCommand<RecentLocalFileViewModel>(fileItem => OpenLocalFile(fileItem));
@@ -163,8 +163,8 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         PinSharedLinkCommand = new RelayCommand<RecentSharedLinkViewModel>(fileItem => PinSharedLink(fileItem));
         RemoveSharedLinkCommand = new RelayCommand<RecentSharedLinkViewModel>(fileItem => RemoveSharedLink(fileItem));
         OpenSharedLinkCommand = new RelayCommand<RecentSharedLinkViewModel>(fileItem => OpenSharedLink(fileItem));
-        EmailSharedLinkCommand = new RelayCommand<RecentSharedLinkViewModel>(obj => EmailSharedLink(obj));
-        ZipAndEmailSharedLinkCommand = new RelayCommand<RecentSharedLinkViewModel>(obj => ZipAndEmailSharedLink(obj));
+        EmailSharedLinkCommand = new RelayCommand<RecentSharedLinkViewModel>(fileItem => EmailSharedLink(fileItem));
+        ZipAndEmailSharedLinkCommand = new RelayCommand<RecentSharedLinkViewModel>(fileItem => ZipAndEmailSharedLink(fileItem));
 
         this.msConnectService.InitFinished += OnAccountAvailabilityChanged;
         this.msConnectService.SignedIn += OnAccountAvailabilityChanged;
@@ -201,8 +201,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
             {
                 // The stored change stamps are passed, so the sync brings only the lists changed since.
                 // Both cloud sections are assumed non-null here, since the user is signed in.
-                var syncResult = await service.SyncData(data.CloudFavoriteFiles!.Changed, data.CloudRecentFiles!.Changed, CancellationToken.None);
-                if (syncResult)
+                if (await service.SyncData(data.CloudFavoriteFiles!.Changed, data.CloudRecentFiles!.Changed, CancellationToken.None))
                 {
                     data = service.GetAllRecentFiles();
                     LoadFromData(service.User, data);
@@ -318,7 +317,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
                 var user = service!.User;
                 // A last-update value of 0 is passed for every page request.
                 var pager = await FetchRecentFiles(user, nextRecentsCursor, RecentChunkSize, 0, CancellationToken.None);
-                FloodDriveRecents(user, pager);
+                AppendDriveRecents(user, pager);
                 nextRecentsCursor = pager.Cursor;
             }
         }
@@ -343,8 +342,8 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
             {
                 var user = service!.User;
                 // Favorites are paged in chunks of 5, recents in chunks of 20.
-                var pager = await FetchFavoritesFiles(user, nextFavoritesCursor, FavoritesChunkSize, 0, CancellationToken.None);
-                FloodDriveFavorites(user, pager);
+                var pager = await FetchFavoriteFiles(user, nextFavoritesCursor, FavoritesChunkSize, 0, CancellationToken.None);
+                AppendDriveFavorites(user, pager);
                 nextFavoritesCursor = pager.Cursor;
             }
         }
@@ -360,12 +359,11 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         RefreshItems();
     }
 
-    private void FloodDriveRecents(User user, ChangedListPager<RecentFileResult> pager)
+    private void AppendDriveRecents(User user, ChangedListPager<RecentFileResult> pager)
     {
         if (pager.Items is not null)
         {
-            var newRecentItems = pager.Items.Select(item => item.ToRecentInfoViewModel(user.Account)).ToList();
-            allItems.AddRange(newRecentItems);
+            allItems.AddRange(pager.Items.Select(item => item.ToRecentCloudFileViewModel(user.Account)).ToList());
         }
 
         // The more-items flag follows the pager, so the load-more option goes away once the server
@@ -373,12 +371,11 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         HasMoreCloudRecents = !pager.IsLastPageReached();
     }
 
-    private void FloodDriveFavorites(User user, ChangedListPager<FavoriteFileResult> pager)
+    private void AppendDriveFavorites(User user, ChangedListPager<FavoriteFileResult> pager)
     {
         if (pager.Items is not null)
         {
-            var newFavoriteItems = pager.Items.Select(item => item.ToRecentInfoViewModel(user.Account)).ToList();
-            AddFavoritesToAllCollections(newFavoriteItems);
+            AddFavoritesToAllCollections(pager.Items.Select(item => item.ToRecentCloudFileViewModel(user.Account)).ToList());
         }
 
         HasMoreCloudFavorites = !pager.IsLastPageReached();
@@ -395,13 +392,11 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
             // list.
             try
             {
-                var name = item.FileName;
                 // Shared links without a stored access level are treated as read access.
                 var access = item.Access ?? "read";
                 // Shared-link access times are turned into local time here. Local file entries
                 // below get the UTC value as it is stored.
-                var file = new RecentSharedLinkViewModel(name, item.Account, item.FileKey, item.OwnerName, item.IsFavorite, item.AccessDateUtc.ToLocalTime(), access);
-                allItems.Add(file);
+                allItems.Add(new RecentSharedLinkViewModel(item.FileName, item.Account, item.FileKey, item.OwnerName, item.IsFavorite, item.AccessDateUtc.ToLocalTime(), access));
             }
             catch (Exception ex)
             {
@@ -561,27 +556,20 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         {
             // The server call comes first, so the local lists change only after it succeeds. On
             // failure the handlers below run and the entry stays as it was.
-            try
+            if (favorite)
             {
-                if (favorite)
+                var file = new CloudFavoriteFile
                 {
-                    var file = new CloudFavoriteFile
-                    {
-                        Created = UnixTimeConverter.UtcNow(),
-                        OwnerName = fileItem.ShareOwnerName!,
-                        File = fileItem.GetCloudFile()
-                    };
+                    Created = UnixTimeConverter.UtcNow(),
+                    OwnerName = fileItem.ShareOwnerName!,
+                    File = fileItem.GetCloudFile()
+                };
 
-                    await service!.MarkAsFavorite(file, ct);
-                }
-                else
-                {
-                    await service!.UnmarkAsFavorite(fileItem.GetCloudFile(), ct);
-                }
+                await service!.MarkAsFavorite(file, ct);
             }
-            catch
+            else
             {
-                throw;
+                await service!.UnmarkAsFavorite(fileItem.GetCloudFile(), ct);
             }
 
             if (fileItem.IsRecent)
@@ -592,7 +580,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
                         account: fileItem.DriveFile.Account,
                         isFavourite: true,
                         isRecent: false,
-                        lastAcessDate: dateTimeProvider.Now,
+                        lastAccessDate: dateTimeProvider.Now,
                         shareOwnerName: fileItem.ShareOwnerName!,
                         cloudFile: fileItem.GetCloudFile());
 
@@ -793,7 +781,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         try
         {
             Guard.Against<InvalidOperationException>(IsBusy, "Another operation has not been completed yet!");
-            await shareFileService.ShareZipedDocumentViaEmail(fileItem.FullPath);
+            await shareFileService.ShareZippedDocumentViaEmail(fileItem.FullPath);
         }
         catch (OperationCanceledException)
         {
@@ -806,20 +794,20 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         }
     }
 
-    private async void EmailSharedLink(RecentSharedLinkViewModel obj)
+    private async void EmailSharedLink(RecentSharedLinkViewModel fileItem)
     {
         var fileId = new FileId
         {
-            Account = obj.Account,
-            Key = obj.FileKey,
-            Name = obj.Name!
+            Account = fileItem.Account,
+            Key = fileItem.FileKey,
+            Name = fileItem.Name!
         };
 
         try
         {
             Guard.Against<InvalidOperationException>(IsBusy, "Another operation has not been completed yet!");
             // No user is passed because the file id already carries the owning account.
-            await shareFileService.ShareDriveFile(null /* FileId has account */, fileId, obj.Name!);
+            await shareFileService.ShareDriveFile(null /* FileId has account */, fileId, fileItem.Name!);
         }
         catch (OperationCanceledException)
         {
@@ -839,19 +827,19 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         }
     }
 
-    private async void ZipAndEmailSharedLink(RecentSharedLinkViewModel obj)
+    private async void ZipAndEmailSharedLink(RecentSharedLinkViewModel fileItem)
     {
         var fileId = new FileId
         {
-            Account = obj.Account,
-            Key = obj.FileKey,
-            Name = obj.Name!
+            Account = fileItem.Account,
+            Key = fileItem.FileKey,
+            Name = fileItem.Name!
         };
 
         try
         {
             Guard.Against<InvalidOperationException>(IsBusy, "Another operation has not been completed yet!");
-            await shareFileService.ZipAndEmailSharedLink(fileId, obj.Name!);
+            await shareFileService.ZipAndEmailSharedLink(fileId, fileItem.Name!);
         }
         catch (OperationCanceledException)
         {
@@ -871,18 +859,18 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         }
     }
 
-    private async void EmailDriveFile(RecentCloudFileViewModel obj)
+    private async void EmailDriveFile(RecentCloudFileViewModel fileItem)
     {
         // For files shared by another user, no signed-in user is passed and the file id's own
         // account is used.
         User? user = null;
-        if (!obj.IsSharedByOtherUser)
+        if (!fileItem.IsSharedByOtherUser)
             user = msConnectService.User;
 
         try
         {
             Guard.Against<InvalidOperationException>(IsBusy, "Another operation has not been completed yet!");
-            await shareFileService.ShareDriveFile(user, obj.DriveFile.FileId, obj.Name!);
+            await shareFileService.ShareDriveFile(user, fileItem.DriveFile.FileId, fileItem.Name!);
         }
         catch (OperationCanceledException)
         {
@@ -898,16 +886,16 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         }
     }
 
-    private async void ZipAndEmailDriveFile(RecentCloudFileViewModel obj)
+    private async void ZipAndEmailDriveFile(RecentCloudFileViewModel fileItem)
     {
         User? user = null;
-        if (!obj.IsSharedByOtherUser)
+        if (!fileItem.IsSharedByOtherUser)
             user = msConnectService.User;
 
         try
         {
             Guard.Against<InvalidOperationException>(IsBusy, "Another operation has not been completed yet!");
-            await shareFileService.ZipAndEmailDriveFile(user, obj.DriveFile.FileId, obj.Name!);
+            await shareFileService.ZipAndEmailDriveFile(user, fileItem.DriveFile.FileId, fileItem.Name!);
         }
         catch (OperationCanceledException)
         {
@@ -927,16 +915,16 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
     /// Sharing options are offered only for files that are not shared by another user. A null item
     /// cannot be shared.
     /// </summary>
-    private bool CanShareDriveFile(RecentCloudFileViewModel? obj) => obj?.IsSharedByOtherUser == false;
+    private bool CanShareDriveFile(RecentCloudFileViewModel? fileItem) => fileItem?.IsSharedByOtherUser == false;
 
-    private async void ShareDriveFile(RecentCloudFileViewModel obj)
+    private async void ShareDriveFile(RecentCloudFileViewModel fileItem)
     {
         try
         {
             var fileId = new FileId
             {
-                Account = obj.DriveFile.FileId.Account,
-                Key = obj.DriveFile.FileId.Key
+                Account = fileItem.DriveFile.FileId.Account,
+                Key = fileItem.DriveFile.FileId.Key
             };
             // The share dialog gets a file id with only account and key. The chosen answer then
             // goes to the e-mail or zip-and-e-mail action, and any other answer does nothing.
@@ -945,10 +933,10 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
             switch (answer)
             {
                 case ShareFileAnswer.Email:
-                    EmailDriveFile(obj);
+                    EmailDriveFile(fileItem);
                     break;
                 case ShareFileAnswer.ZipAndEmail:
-                    ZipAndEmailDriveFile(obj);
+                    ZipAndEmailDriveFile(fileItem);
                     break;
             }
         }
@@ -983,7 +971,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         return msConnectService.Api.Files.ListRecentsOpt(user.Account!, user.Token!, filter.Category, listOptions, lastUpdate, ct);
     }
 
-    private Task<ChangedListPager<FavoriteFileResult>> FetchFavoritesFiles(User user, string? cursor, int size, long? lastUpdate, CancellationToken ct)
+    private Task<ChangedListPager<FavoriteFileResult>> FetchFavoriteFiles(User user, string? cursor, int size, long? lastUpdate, CancellationToken ct)
     {
         var options = new ListOptions { Cursor = cursor, Size = size };
         var extensions = filter.FileOpenExtensions.ToList();
@@ -1029,8 +1017,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         {
             foreach (var item in recentFiles.Files)
             {
-                var file = item.ToRecentInfoViewModel(user.Account);
-                allItems.Add(file);
+                allItems.Add(item.ToRecentCloudFileViewModel(user.Account));
             }
 
             HasMoreCloudRecents = !IsLastPageReached(recentFiles.Cursor);
@@ -1050,7 +1037,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
         {
             foreach (var item in favoriteFiles.Files)
             {
-                var file = item.ToRecentInfoViewModel(user.Account);
+                var file = item.ToRecentCloudFileViewModel(user.Account);
                 allItems.Add(file);
                 // Every loaded cloud favorite registers its id, which hides the recent entry for
                 // the same file in the full list.
@@ -1098,7 +1085,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
     {
         // Favorite-only cloud entries are left out, so the top ten holds only items the user
         // actually opened.
-        return allItems.Where(it => it is not RecentCloudFileViewModel driveFile || driveFile.IsRecent)
+        return allItems.Where(it => it is not RecentCloudFileViewModel cloudItem || cloudItem.IsRecent)
             .OrderByDescending(rf => rf.Date).Take(10);
     }
 
@@ -1106,7 +1093,7 @@ public partial class RecentFilesViewModel : ObservableObject, IDisposable
     {
         // For cloud files, favorite-ness comes from the entry kind: non-recent entries are the
         // favorites list. Local files and shared links use their own flag.
-        return allItems.Where(it => it is not RecentCloudFileViewModel driveFile ? it.IsFavourite : !driveFile.IsRecent)
+        return allItems.Where(it => it is not RecentCloudFileViewModel cloudItem ? it.IsFavourite : !cloudItem.IsRecent)
             .OrderByDescending(rf => rf.Date).Take(10);
     }
 

@@ -11,8 +11,8 @@ namespace QuareFen.Presentation.RecentFiles;
 public class RecentLocalFileViewModel : RecentLocalFileViewModelBase
 {
     public RecentLocalFileViewModel(
-        LocalFileKey key, string name, string fullPath, bool isFavorite, DateTime lastAccessData)
-        : base(name, isFavorite, lastAccessData)
+        LocalFileKey key, string name, string fullPath, bool isFavourite, DateTime lastAccessDate)
+        : base(name, isFavourite, lastAccessDate)
     {
         ArgumentNullException.ThrowIfNull(key);
         ArgumentNullException.ThrowIfNull(fullPath);

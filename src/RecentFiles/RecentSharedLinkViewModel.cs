@@ -15,8 +15,8 @@ public class RecentSharedLinkViewModel : RecentLocalFileViewModelBase
         string fileKey,
         string ownerName,
         bool isFavourite,
-        DateTime lastAcessDate,
-        string access) : base(name, isFavourite, lastAcessDate)
+        DateTime lastAccessDate,
+        string access) : base(name, isFavourite, lastAccessDate)
     {
         Account = account;
         FileKey = fileKey;

@@ -12,7 +12,7 @@ public interface IShareFileService
     Task ShareDocumentViaEmail(string path);
 
     /// <summary>E-mails the local file at <paramref name="path"/>, zipped.</summary>
-    Task ShareZipedDocumentViaEmail(string path);
+    Task ShareZippedDocumentViaEmail(string path);
 
     /// <summary>E-mails a copy of the drive file, downloaded for <paramref name="user"/>; when null, for the session's signed-in user, or through its public link when nobody is signed in.</summary>
     Task ShareDriveFile(User? user, FileId fileId, string name);

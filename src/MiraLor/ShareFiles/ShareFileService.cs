@@ -42,7 +42,7 @@ public sealed class ShareFileService : IShareFileService
     }
 
     /// <inheritdoc />
-    public Task ShareZipedDocumentViaEmail(string path)
+    public Task ShareZippedDocumentViaEmail(string path)
     {
         ArgumentException.ThrowIfNullOrEmpty(path);
         return InTemporaryFolder(folder => MailZipped(path, Path.GetFileName(path), folder));

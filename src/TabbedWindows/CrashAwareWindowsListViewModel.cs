@@ -41,7 +41,7 @@ public class CrashAwareWindowsListViewModel : WindowsListViewModelBase
     {
         // Tabs that are not crash-aware, or that are not found by the token, get the base
         // handling.
-        if (FindTabByToken(args.Token) is not CrashAwareTabContentViewModel crashed)
+        if (FindTabByToken(args.Token) is not CrashAwareTabContentViewModel tab)
         {
             base.HandleContentProcessExited(args);
             return;
@@ -55,24 +55,24 @@ public class CrashAwareWindowsListViewModel : WindowsListViewModelBase
 
         // The content exited before it had a window, so the crash is recorded and its pending
         // registration is cancelled, leaving nothing half registered.
-        if (crashed.DockableWindow is null)
+        if (tab.DockableWindow is null)
         {
-            crashed.RecordCrash(crashProcessId);
+            tab.RecordCrash(crashProcessId);
             CancelPendingRegistration(args.Token);
             return;
         }
 
         // A close was already under way, so even a crash exit just removes the tab and does not
         // relaunch it.
-        if (crashed.IsHostCloseInFlight)
+        if (tab.IsHostCloseInFlight)
         {
-            crashed.RemoveAfterContentExit();
+            tab.RemoveAfterContentExit();
             return;
         }
 
         if (args.ExitCode == 0)
         {
-            crashed.RemoveAfterContentExit();
+            tab.RemoveAfterContentExit();
             return;
         }
 
@@ -82,16 +82,16 @@ public class CrashAwareWindowsListViewModel : WindowsListViewModelBase
         {
             // A tab with no parent list cannot be relaunched and falls through to being marked
             // crashed.
-            if (crashed.Parent is { } crashedList)
+            if (tab.Parent is { } tabsList)
             {
-                crashed.RecordCrash(crashProcessId);
+                tab.RecordCrash(crashProcessId);
                 // The relaunch is started without being awaited.
-                crashedList.RelaunchTabAsync(crashed);
+                tabsList.RelaunchTabAsync(tab);
                 return;
             }
         }
 
-        crashed.MarkContentCrashed(crashProcessId);
+        tab.MarkContentCrashed(crashProcessId);
     }
 
     protected override void HandlePinnedGuestCrashed(int processId)

@@ -1,16 +1,16 @@
 namespace QuareFen.Presentation.TabbedWindows;
 
 /// <summary>
-/// What the closing document does about pending crash reports.
+/// What closing a crashed document's tab does.
 /// </summary>
 public enum CrashedContentCloseChoice
 {
-    /// <summary>The reports are restored.</summary>
+    /// <summary>The document is reloaded; the tab stays open.</summary>
     Restore,
 
     /// <summary>The close goes through.</summary>
     Close,
 
-    /// <summary>No report is touched; the window stays open.</summary>
+    /// <summary>Nothing is done; the tab stays open.</summary>
     Cancel
 }

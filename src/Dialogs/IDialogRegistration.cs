@@ -19,7 +19,7 @@ public interface IDialogRegistration
     /// <summary>
     /// Builds the surface for the given input.
     /// </summary>
-    /// <param name="input">A <see cref="InputType"/> value.</param>
+    /// <param name="input">The input the dialog is opened with, of <see cref="InputType"/>.</param>
     DialogSurface Create(object input);
 }
 

@@ -10,7 +10,7 @@ public interface IMessageBoxWording<in TNotice>
     /// <summary>
     /// Words the request.
     /// </summary>
-    /// <param name="notice">A <typeparamref name="TNotice"/> value.</param>
+    /// <param name="notice">The notice request to word.</param>
     /// <returns>The wording of the notice.</returns>
     MessageBoxText Word(TNotice notice);
 }
@@ -26,7 +26,7 @@ public interface IMessageBoxWording<in TQuestion, TAnswer>
     /// <summary>
     /// Words the request with labeled answers.
     /// </summary>
-    /// <param name="question">A <typeparamref name="TQuestion"/> value.</param>
+    /// <param name="question">The question request to word.</param>
     /// <returns>The wording of the question and its answers.</returns>
     MessageBoxText<TAnswer> Word(TQuestion question);
 }

@@ -10,7 +10,7 @@ public interface IOpenFileWording<in TRequest>
     /// <summary>
     /// Words the request.
     /// </summary>
-    /// <param name="request">A <typeparamref name="TRequest"/> value.</param>
+    /// <param name="request">The pick request to word.</param>
     /// <returns>The wording of the picker.</returns>
     OpenFileText Word(TRequest request);
 }

@@ -8,7 +8,7 @@ public interface INameValidation
     /// <summary>
     /// Whether the name is legal.
     /// </summary>
-    /// <param name="name">A <see cref="string"/> value.</param>
+    /// <param name="name">The name to check.</param>
     bool IsLegal(string name);
 
     /// <summary>

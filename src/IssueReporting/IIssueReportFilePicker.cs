@@ -15,13 +15,13 @@ public interface IIssueReportFilePicker
     /// <summary>
     /// Asks where to save and returns the chosen full path; null when the user cancels.
     /// </summary>
-    /// <param name="report">A <see cref="IssueReport"/> value.</param>
-    /// <param name="collected">A <see cref="IssueReportPackage"/> value.</param>
+    /// <param name="report">The report being saved.</param>
+    /// <param name="collected">The package collected for it.</param>
     Task<string> PickFileAsync(IssueReport report, IssueReportPackage collected);
 
     /// <summary>
     /// Shows a saved file to the user.
     /// </summary>
-    /// <param name="path">A <see cref="string"/> value.</param>
+    /// <param name="path">The saved file's full path.</param>
     void ShowFile(string path);
 }

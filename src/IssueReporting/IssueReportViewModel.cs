@@ -213,8 +213,8 @@ namespace QuareFen.Presentation.IssueReporting
         /// <summary>The six digits of a support case number, tolerating a leading '#'.</summary>
         private static string? SupportCaseDigits(string value)
         {
-            // White space is trimmed before and at most one '#' is stripped. For example, "
-            // #012345 " gives "012345", while "#12345" (five digits) and "1234567" give null.
+            // White space is trimmed before and at most one '#' is stripped. For example,
+            // " #012345 " gives "012345", while "#12345" (five digits) and "1234567" give null.
             ReadOnlySpan<char> digits = value.AsSpan().Trim();
             if (digits.Length > 0 && digits[0] == '#')
             {
@@ -343,8 +343,7 @@ namespace QuareFen.Presentation.IssueReporting
                 return;
             }
 
-            IssueReportResult result = run.Result;
-            bool sent = result.Outcome == IssueReportOutcome.Completed;
+            bool sent = run.Result.Outcome == IssueReportOutcome.Completed;
             if (sent)
             {
                 throttle.RecordSent();

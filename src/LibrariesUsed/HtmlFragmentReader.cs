@@ -128,8 +128,7 @@ internal static class HtmlFragmentReader
                 $"{sourceName} opens a description with an anchor that names nothing.");
         }
 
-        var runs = ReadRuns(reader, sourceName, out _);
-        builder.AddLibraryTitle(anchorId, runs);
+        builder.AddLibraryTitle(anchorId, ReadRuns(reader, sourceName, out _));
     }
 
     /// <summary>

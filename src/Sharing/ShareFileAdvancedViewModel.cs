@@ -200,7 +200,7 @@ namespace QuareFen.Presentation.Sharing
                 // deleting it never touches the original file.
                 tempPath = fileSystem.Combine(
                     fileSystem.CreateTempDirectory(),
-                    fileSystem.GetInvalidFileName(fileName));
+                    fileSystem.GetValidFileName(fileName));
                 fileSystem.CopyFile(filePath!, tempPath);
             }
             catch (Exception ex) when (ex is UnauthorizedAccessException or IOException or PathTooLongException or DirectoryNotFoundException)

@@ -22,7 +22,7 @@ public sealed class FileSystem : IFileSystem
         Path.GetDirectoryName(path) ?? throw new DirectoryNotFoundException($"'{path}' is in no folder.");
 
     /// <inheritdoc />
-    public string GetInvalidFileName(string name) =>
+    public string GetValidFileName(string name) =>
         string.Join('_', name.Split(Path.GetInvalidFileNameChars()));
 
     /// <inheritdoc />

@@ -12,7 +12,7 @@ public interface IFileSystem
     string GetDirectoryPath(string? path);
 
     /// <summary>The name with every character the file system refuses in a name replaced by an underscore.</summary>
-    string GetInvalidFileName(string name);
+    string GetValidFileName(string name);
 
     /// <summary>Creates a new, empty folder for temporary files, under a name no folder holds yet.</summary>
     string CreateTempDirectory();

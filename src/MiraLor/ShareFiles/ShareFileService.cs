@@ -17,19 +17,19 @@ namespace MiraLor.ShareFiles;
 public sealed class ShareFileService : IShareFileService
 {
     private readonly IHttpFileTransfer fileTransfer;
-    private readonly IUserProvider session;
+    private readonly IUserProvider userProvider;
     private readonly IDataShareService mailClient;
     private readonly IFileSystem fileSystem;
 
-    /// <summary>Downloads through <paramref name="fileTransfer"/> for the user of <paramref name="session"/> and mails through <paramref name="mailClient"/>.</summary>
-    public ShareFileService(IHttpFileTransfer fileTransfer, IUserProvider session, IDataShareService mailClient, IFileSystem fileSystem)
+    /// <summary>Downloads through <paramref name="fileTransfer"/> for the user of <paramref name="userProvider"/> and mails through <paramref name="mailClient"/>.</summary>
+    public ShareFileService(IHttpFileTransfer fileTransfer, IUserProvider userProvider, IDataShareService mailClient, IFileSystem fileSystem)
     {
         ArgumentNullException.ThrowIfNull(fileTransfer);
-        ArgumentNullException.ThrowIfNull(session);
+        ArgumentNullException.ThrowIfNull(userProvider);
         ArgumentNullException.ThrowIfNull(mailClient);
         ArgumentNullException.ThrowIfNull(fileSystem);
         this.fileTransfer = fileTransfer;
-        this.session = session;
+        this.userProvider = userProvider;
         this.mailClient = mailClient;
         this.fileSystem = fileSystem;
     }
@@ -75,9 +75,9 @@ public sealed class ShareFileService : IShareFileService
     private async Task<string> Download(User? user, FileId fileId, string name, string folder)
     {
         ArgumentNullException.ThrowIfNull(fileId);
-        var path = fileSystem.Combine(folder, fileSystem.GetInvalidFileName(name));
+        var path = fileSystem.Combine(folder, fileSystem.GetValidFileName(name));
         // The file id carries its own account; without a user, the session's signed-in one asks for it.
-        user ??= session.User is { IsLogged: true } signedIn ? signedIn : null;
+        user ??= userProvider.User is { IsLogged: true } signedIn ? signedIn : null;
         await fileTransfer.DownloadAsync(fileId, user, path, CancellationToken.None);
         return path;
     }
@@ -85,7 +85,7 @@ public sealed class ShareFileService : IShareFileService
     private Task MailZipped(string path, string name, string folder)
     {
         // The zip is named after the document and holds it under its own name.
-        var zipPath = fileSystem.Combine(folder, fileSystem.GetInvalidFileName(Path.GetFileNameWithoutExtension(name)) + ".zip");
+        var zipPath = fileSystem.Combine(folder, fileSystem.GetValidFileName(Path.GetFileNameWithoutExtension(name)) + ".zip");
         using (var zip = ZipFile.Open(zipPath, ZipArchiveMode.Create))
             zip.CreateEntryFromFile(path, Path.GetFileName(path));
         return mailClient.ShareFileAsync(zipPath, name);

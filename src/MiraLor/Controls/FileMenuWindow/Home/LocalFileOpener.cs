@@ -19,21 +19,21 @@ public sealed class LocalFileOpener : ILocalFileOpener
     private readonly IDockDestination windows;
     private readonly CloudFilesStore cloudFiles;
     private readonly RecentFilesStore recentFiles;
-    private readonly IUserProvider users;
+    private readonly IUserProvider userProvider;
     private readonly TimeProvider timeProvider;
 
-    /// <summary>Opens documents in <paramref name="windows"/>, recording them in <paramref name="recentFiles"/> for the user of <paramref name="users"/>.</summary>
-    public LocalFileOpener(IDockDestination windows, CloudFilesStore cloudFiles, RecentFilesStore recentFiles, IUserProvider users, TimeProvider timeProvider)
+    /// <summary>Opens documents in <paramref name="windows"/>, recording them in <paramref name="recentFiles"/> for the user of <paramref name="userProvider"/>.</summary>
+    public LocalFileOpener(IDockDestination windows, CloudFilesStore cloudFiles, RecentFilesStore recentFiles, IUserProvider userProvider, TimeProvider timeProvider)
     {
         ArgumentNullException.ThrowIfNull(windows);
         ArgumentNullException.ThrowIfNull(cloudFiles);
         ArgumentNullException.ThrowIfNull(recentFiles);
-        ArgumentNullException.ThrowIfNull(users);
+        ArgumentNullException.ThrowIfNull(userProvider);
         ArgumentNullException.ThrowIfNull(timeProvider);
         this.windows = windows;
         this.cloudFiles = cloudFiles;
         this.recentFiles = recentFiles;
-        this.users = users;
+        this.userProvider = userProvider;
         this.timeProvider = timeProvider;
     }
 
@@ -43,7 +43,7 @@ public sealed class LocalFileOpener : ILocalFileOpener
         ArgumentException.ThrowIfNullOrEmpty(path);
         var opened = await Open(ArgumentsBuilder.GetOpenLocalFileArguments(path), Path.GetFileName(path));
         if (opened)
-            recentFiles.RecordLocalFile(users.User.Account, path, timeProvider.GetUtcNow().UtcDateTime);
+            recentFiles.RecordLocalFile(userProvider.User.Account, path, timeProvider.GetUtcNow().UtcDateTime);
         return opened;
     }
 
@@ -64,7 +64,7 @@ public sealed class LocalFileOpener : ILocalFileOpener
         cloudFiles.Add(new SharedLinkKey(new CloudFileId(account, fileKey)), name, null);
         var opened = await Open(ArgumentsBuilder.GetOpenSharedLinkArguments(account, fileKey, name), name);
         if (opened)
-            recentFiles.RecordSharedLink(users.User.Account, account, fileKey, name, ownerName, access, timeProvider.GetUtcNow().UtcDateTime);
+            recentFiles.RecordSharedLink(userProvider.User.Account, account, fileKey, name, ownerName, access, timeProvider.GetUtcNow().UtcDateTime);
         return opened;
     }
 

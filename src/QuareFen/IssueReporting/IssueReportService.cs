@@ -256,7 +256,7 @@ public sealed class IssueReportService : IIssueReportService
     }
 
     /// <summary>Copies in chunks, telling the fraction copied after each.</summary>
-    private static async Task CopyAsync(Stream source, Stream destination, Action<double> report, CancellationToken cancellationToken)
+    private static async Task CopyAsync(Stream source, Stream destination, Action<double> reportFraction, CancellationToken cancellationToken)
     {
         byte[] buffer = new byte[ChunkSize];
         long length = source.Length;
@@ -266,7 +266,7 @@ public sealed class IssueReportService : IIssueReportService
         {
             await destination.WriteAsync(buffer.AsMemory(0, read), cancellationToken).ConfigureAwait(false);
             done += read;
-            report((double)done / length);
+            reportFraction((double)done / length);
         }
     }
 
@@ -276,12 +276,12 @@ public sealed class IssueReportService : IIssueReportService
     private sealed class PackageContent : HttpContent
     {
         private readonly string path;
-        private readonly Action<double> report;
+        private readonly Action<double> reportFraction;
 
-        public PackageContent(string path, Action<double> report)
+        public PackageContent(string path, Action<double> reportFraction)
         {
             this.path = path;
-            this.report = report;
+            this.reportFraction = reportFraction;
             Headers.ContentType = new MediaTypeHeaderValue("application/zip");
         }
 
@@ -291,7 +291,7 @@ public sealed class IssueReportService : IIssueReportService
         protected override async Task SerializeToStreamAsync(Stream stream, TransportContext? context, CancellationToken cancellationToken)
         {
             await using FileStream source = File.OpenRead(path);
-            await CopyAsync(source, stream, report, cancellationToken).ConfigureAwait(false);
+            await CopyAsync(source, stream, reportFraction, cancellationToken).ConfigureAwait(false);
         }
 
         protected override bool TryComputeLength(out long length)

@@ -32,9 +32,9 @@ public static class ArgumentsBuilder
             : $"{arguments} {Switch(PreviousVersionSwitch, previousVersion)}";
     }
 
-    /// <summary>Opens the drive file <paramref name="fileKey"/> that <paramref name="account"/> shares by link.</summary>
-    public static string GetOpenSharedLinkArguments(string account, string fileKey, string name) =>
-        $"{Switch(SharedLinkSwitch, fileKey)} {Switch(FileAccountSwitch, account)} {Switch(NameSwitch, name)}";
+    /// <summary>Opens the drive file <paramref name="fileKey"/> that <paramref name="fileAccount"/> shares by link.</summary>
+    public static string GetOpenSharedLinkArguments(string fileAccount, string fileKey, string name) =>
+        $"{Switch(SharedLinkSwitch, fileKey)} {Switch(FileAccountSwitch, fileAccount)} {Switch(NameSwitch, name)}";
 
     private static string Switch(string name, string value)
     {

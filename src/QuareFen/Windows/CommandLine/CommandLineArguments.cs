@@ -3,7 +3,7 @@ using System.Text;
 namespace QuareFen.Windows.CommandLine;
 
 /// <summary>
-/// Splits a command line into its arguments, and quotes a value for one: arguments are apart by
+/// Splits a command line into its arguments, and quotes a value for one: arguments are separated by
 /// spaces, a quoted part may hold spaces, and a doubled quote inside it stands for a quote.
 /// </summary>
 public static class CommandLineArguments

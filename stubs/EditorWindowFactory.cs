@@ -23,7 +23,7 @@ public sealed class EditorWindowFactory : IDockableWindowFactory
     private readonly ICommandLineFileKeyExtractor fileKeyExtractor = new CommandLineFileKeyExtractor();
     private readonly string crashReportsFolder;
     private readonly TimeProvider timeProvider;
-    private int nextProcessId = 4100;
+    private int lastProcessId = 4100;
 
     /// <summary>Keeps the editors' records in <paramref name="recoveryFiles"/> and their crash reports in <paramref name="crashReportsFolder"/>.</summary>
     public EditorWindowFactory(RecoveryFilesManager recoveryFiles, string crashReportsFolder, TimeProvider timeProvider)
@@ -48,7 +48,7 @@ public sealed class EditorWindowFactory : IDockableWindowFactory
     /// <inheritdoc />
     public Task<IDockableWindow?> LaunchAsync(Guid token, string commandLine, TabLoadPhase phase)
     {
-        var window = new EditorWindow(++nextProcessId, commandLine, phase);
+        var window = new EditorWindow(++lastProcessId, commandLine, phase);
         launched.Add(window);
         if (fileKeyExtractor.TryExtract(CommandLineArguments.Split(commandLine), out var fileKey))
         {

@@ -52,8 +52,7 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
     public void AddAccount(string account, string name, string alias)
     {
         ArgumentException.ThrowIfNullOrEmpty(account);
-        var now = timeProvider.GetUtcNow();
-        var root = new Item(RootKey, string.Empty, null, true, now, Link(account, RootKey));
+        var root = new Item(RootKey, string.Empty, null, true, timeProvider.GetUtcNow(), Link(account, RootKey));
         accounts.Add(account, new DriveAccount(name, alias) { Items = { [RootKey] = root } });
     }
 
@@ -190,7 +189,7 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
         cancellationToken.ThrowIfCancellationRequested();
         Authorize(account, token);
         var owner = accounts.TryGetValue(fileAccount, out var found) ? found : throw new ServerCodeErrorException(ApiErrorCode.FileNotFound);
-        var folder = Listed(owner, key);
+        var folder = ListedFolder(owner, key);
 
         // Another account's folder is listed only inside an item shared with the caller.
         if (fileAccount != account && SharedRoot(owner, folder, account) is null)
@@ -418,7 +417,7 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
     }
 
     /// <summary>The folder a listing asks for.</summary>
-    private static Item Listed(DriveAccount owner, string key) =>
+    private static Item ListedFolder(DriveAccount owner, string key) =>
         owner.Items.TryGetValue(key, out var folder) && folder.IsFolder ? folder : throw new ServerCodeErrorException(ApiErrorCode.FileNotFound);
 
     /// <summary>An item of the caller's drive other than its root.</summary>

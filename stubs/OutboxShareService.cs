@@ -11,14 +11,14 @@ namespace QuareFen.Stubs;
 public sealed class OutboxShareService(string outbox) : IDataShareService
 {
     /// <summary>The folder the messages are written in.</summary>
-    public string Outbox { get; } = outbox;
+    public string Folder { get; } = outbox;
 
     /// <inheritdoc />
     public Task ShareUriAsync(Uri uri, string title)
     {
         ArgumentNullException.ThrowIfNull(uri);
-        Directory.CreateDirectory(Outbox);
-        var message = Path.Combine(Outbox, Guid.NewGuid().ToString("N") + ".txt");
+        Directory.CreateDirectory(Folder);
+        var message = Path.Combine(Folder, Guid.NewGuid().ToString("N") + ".txt");
         return File.WriteAllTextAsync(message, $"Subject: {title}{Environment.NewLine}{Environment.NewLine}{uri}{Environment.NewLine}");
     }
 
@@ -27,8 +27,8 @@ public sealed class OutboxShareService(string outbox) : IDataShareService
     {
         ArgumentException.ThrowIfNullOrEmpty(path);
         var id = Guid.NewGuid().ToString("N");
-        var attachments = Directory.CreateDirectory(Path.Combine(Outbox, id)).FullName;
+        var attachments = Directory.CreateDirectory(Path.Combine(Folder, id)).FullName;
         File.Copy(path, Path.Combine(attachments, Path.GetFileName(path)));
-        return File.WriteAllTextAsync(Path.Combine(Outbox, id + ".txt"), $"Subject: {title}{Environment.NewLine}Attachment: {Path.GetFileName(path)}{Environment.NewLine}");
+        return File.WriteAllTextAsync(Path.Combine(Folder, id + ".txt"), $"Subject: {title}{Environment.NewLine}Attachment: {Path.GetFileName(path)}{Environment.NewLine}");
     }
 }

@@ -115,7 +115,7 @@ public sealed class RecentFilesTests : IDisposable
             Assert.Equal(2, loads);
             Assert.False(panel.IsCloudFilesUpdating);
             Assert.Equal([new GenericError()], host.Shown);
-            Assert.False(Directory.Exists(host.Outbox.Outbox));
+            Assert.False(Directory.Exists(host.Outbox.Folder));
         });
 
     [Fact]
@@ -387,8 +387,8 @@ public sealed class RecentFilesTests : IDisposable
         host.Drive.ListFavorites(Ann, host.Session.User.Token, new ListOptions { Size = 5 }, [], null, default);
 
     /// <summary>The attachments in the outbox, by name.</summary>
-    Dictionary<string, byte[]> Mailed() => Directory.Exists(host.Outbox.Outbox)
-        ? Directory.GetFiles(host.Outbox.Outbox).Select(message => Path.ChangeExtension(message, null))
+    Dictionary<string, byte[]> Mailed() => Directory.Exists(host.Outbox.Folder)
+        ? Directory.GetFiles(host.Outbox.Folder).Select(message => Path.ChangeExtension(message, null))
             .SelectMany(Directory.GetFiles).ToDictionary(path => Path.GetFileName(path), File.ReadAllBytes)
         : [];
 

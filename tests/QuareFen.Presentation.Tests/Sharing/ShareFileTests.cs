@@ -117,7 +117,7 @@ public sealed class ShareFileTests : IDisposable
 
         await dialog.SendEmailCommand.ExecuteAsync(null);
 
-        var message = File.ReadAllText(Assert.Single(Directory.GetFiles(cloud.Outbox.Outbox)));
+        var message = File.ReadAllText(Assert.Single(Directory.GetFiles(cloud.Outbox.Folder)));
         Assert.Contains(dialog.Link, message);
         Assert.Contains("Plan.docx", message);
     }
@@ -145,7 +145,7 @@ public sealed class ShareFileTests : IDisposable
         Assert.False(dialog.IsSaving);
 
         await dialog.SendEmailCommand.ExecuteAsync(null);
-        Assert.Contains(dialog.Link, File.ReadAllText(Assert.Single(Directory.GetFiles(cloud.Outbox.Outbox))));
+        Assert.Contains(dialog.Link, File.ReadAllText(Assert.Single(Directory.GetFiles(cloud.Outbox.Folder))));
         Assert.True(host.IsClosed);
         Assert.Equal(ShareFileAnswer.None, host.Result);
     }

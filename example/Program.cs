@@ -1,4 +1,4 @@
-// The host's part for one job, on the console: a DialogService composed with the smallest
+// The host's part, on the console: a DialogService composed with the smallest
 // presenter, view, scope and wording, asking one yes-or-no question in a message box.
 using QuareFen.Core.Contracts;
 using QuareFen.Presentation.Dialogs;

@@ -280,7 +280,7 @@ public sealed class CloudFilesTests : IDisposable
         Assert.Contains("could not tell whether to offer the TelreZo app", Log());
         File.Delete(Path.Combine(host.Folder, "settings.json"));
 
-        host.Installed.Installed.Add(QuareFen.Modules.Modules.TelreZo);
+        host.InstalledProducts.Installed.Add(QuareFen.Modules.Modules.TelreZo);
         host.TelreZo.IsInstalled = true;
         cards.RefreshDownloadCard();
         cards.RefreshSetupCard(accountSynced: false);

@@ -76,7 +76,7 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
     public MSConnectService Session { get; }
     public DriveAccountSignIn SignIn { get; }
     public TelreZoApp TelreZo { get; }
-    public InstalledProducts Installed { get; } = new();
+    public InstalledProducts InstalledProducts { get; } = new();
     public RecoveryFilesManager Records { get; }
     public EditorWindowFactory Editors { get; }
     public RecentFilesStore RecentFiles { get; }
@@ -116,7 +116,7 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
 
     public OpenCloudMyFilesViewModel MyFiles() => Factory.CreateMyFiles(Kinds, Opener, FileDialogs);
 
-    public TelreZoCardsViewModel Cards() => new(Installed, TelreZo, Settings, Urls, Browser,
+    public TelreZoCardsViewModel Cards() => new(InstalledProducts, TelreZo, Settings, Urls, Browser,
         new AnsweringDialog<TelreZoSetupTipViewModel, TelreZoSetupTipAnswer>(dialogs, tipKey), this, Time, Logger, "pane");
 
     public TelreZoPaneViewModel Pane() => new(Session, SignIn, Dispatcher, Factory, Kinds, Opener, FileDialogs, TelreZo, Cards(), Logger);
@@ -151,8 +151,7 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
         registrations.Add(new DialogRegistration<ShareFileViewModel, View<ShareFileViewModel>, ShareCloudItemRequest>(shareKey, request =>
         {
             Shown.Add(request);
-            var viewModel = new ShareFileViewModel(request, Session, Outbox, new MemoryClipboard(), this, Time, Logger);
-            return new Owned<ShareFileViewModel>(viewModel, new DialogSession(host));
+            return new Owned<ShareFileViewModel>(new(request, Session, Outbox, new MemoryClipboard(), this, Time, Logger), new DialogSession(host));
         }, () => new()));
         registrations.Add(new DialogRegistration<RenameCloudItemViewModel, View<RenameCloudItemViewModel>, RenameCloudItemRequest>(renameKey, request =>
         {

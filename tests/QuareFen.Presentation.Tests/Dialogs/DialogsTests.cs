@@ -89,7 +89,7 @@ public sealed class DialogsTests
         var word = new FileType("Word", ["*.docx"]);
         MessageBoxText<YesNo>[] texts = [text with { Buttons = [] }, text with { Buttons = [yes, yes, yes, yes] },
             text with { Buttons = [yes with { Label = default }] }, text with { Buttons = [yes, yes], DefaultButtonIndex = 2 }];
-        FileWording[] wordings = [new([]), new([word, new FileType("Text", ["*.txt", " "])]), new([word], DefaultFileType: 1)];
+        FileWording[] wordings = [new([]), new([word, new FileType("Text", ["*.txt", " "])]), new([word], defaultFileType: 1)];
 
         foreach (var unanswerable in texts)
             await Assert.ThrowsAsync<InvalidOperationException>(() => new MessageBoxQuestion<string, YesNo>(composition.MessageBoxDialog(), new Wording<YesNo>(unanswerable)).AskAsync("q"));
@@ -118,10 +118,10 @@ public sealed class DialogsTests
         public MessageBoxText Word(string notice) => MessageBoxText.Ok("Saved", notice, MessageBoxSeverity.Information);
     }
 
-    private sealed class FileWording(IReadOnlyList<FileType> types, int DefaultFileType = 0)
+    private sealed class FileWording(IReadOnlyList<FileType> types, int defaultFileType = 0)
         : IOpenFileWording<string>, ISaveFileWording<string>
     {
-        OpenFileText IOpenFileWording<string>.Word(string request) => new(request, types, DefaultFileType);
+        OpenFileText IOpenFileWording<string>.Word(string request) => new(request, types, defaultFileType);
         SaveFileText ISaveFileWording<string>.Word(string request) => new(request, types, request, ".docx");
     }
 }

@@ -28,16 +28,16 @@ public sealed class CancelAndRestartOperationViewModelTests
     public void AnOperationThatEndsAsItIsCancelledLeavesTheNewOneSyncing()
     {
         var viewModel = new CancelAndRestartOperationViewModel();
-        var alice = viewModel.BeginOperation();
-        // Alice's work ends in a finally that runs inline with the cancel.
-        alice.Token.Register(() => viewModel.EndOperation(alice));
+        var first = viewModel.BeginOperation();
+        // The first operation's work ends in a finally that runs inline with the cancel.
+        first.Token.Register(() => viewModel.EndOperation(first));
         var changes = new List<bool>();
         viewModel.PropertyChanged += (_, e) => changes.Add(viewModel.Syncing);
 
-        var bob = viewModel.BeginOperation();
-        Assert.True(alice.IsCancellationRequested);
+        var second = viewModel.BeginOperation();
+        Assert.True(first.IsCancellationRequested);
         Assert.True(viewModel.Syncing);
-        viewModel.EndOperation(bob);
+        viewModel.EndOperation(second);
 
         Assert.Equal([false], changes);
     }

@@ -22,9 +22,9 @@ namespace QuareFen.Presentation.Tests.RecentFiles;
 /// </summary>
 public sealed class RecentFilesTests : IDisposable
 {
-    const string Docs = "documents";
+    const string Category = "documents";
     readonly CloudHost host = new();
-    readonly RecentFileFilter filter = new(Docs, [".docx"]);
+    readonly RecentFileFilter filter = new(Category, [".docx"]);
 
     public void Dispose() => host.Dispose();
 
@@ -222,7 +222,7 @@ public sealed class RecentFilesTests : IDisposable
 
         panel.RemoveDriveFileCommand.Execute(recent);
         Assert.Empty(panel.Items);
-        Assert.Empty((await host.Drive.ListRecentsOpt(Ann, host.Session.User.Token, Docs, new ListOptions { Size = 5 }, null, default)).Items!);
+        Assert.Empty((await host.Drive.ListRecentsOpt(Ann, host.Session.User.Token, Category, new ListOptions { Size = 5 }, null, default)).Items!);
         Assert.Empty(host.RecentFiles.Read(Ann).CloudRecentFiles.Files);
     }
 
@@ -241,9 +241,7 @@ public sealed class RecentFilesTests : IDisposable
         host.RecentFiles.RecordSharedLink(Ann, Bob, "k1", "Link.docx", "Bob", "read", Now.AddDays(-1));
         var panel = Panel();
         await panel.LoadAsync();
-        var items = panel.Items.ToList();
-
-        foreach (var item in items)
+        foreach (var item in panel.Items.ToList())
             panel.OpenRecentItemCommand.Execute(item);
 
         Assert.Equal(
@@ -378,7 +376,7 @@ public sealed class RecentFilesTests : IDisposable
         var file = host.Drive.AddFile(owner, Root, name, [4, 5]);
         if (owner != Ann)
             host.Drive.ShareWith(owner, file.Key, Ann);
-        host.Drive.RecordOpened(Ann, file, Docs);
+        host.Drive.RecordOpened(Ann, file, Category);
         host.Time.Advance(TimeSpan.FromMinutes(1));
         return file;
     }

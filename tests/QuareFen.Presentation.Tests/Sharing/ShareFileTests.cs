@@ -249,7 +249,7 @@ public sealed class ShareFileTests : IDisposable
     [Fact]
     public void ASaveWhoseTransferEndsOnAPoolThreadTellsTheViewOnItsOwnThread()
     {
-        var window = Environment.CurrentManagedThreadId;
+        var windowThread = Environment.CurrentManagedThreadId;
         List<int> told = [];
         var transfer = new PoolTransfer(cloud.Drive);
         IssueReportTests.OnOneThread(async () =>
@@ -265,7 +265,7 @@ public sealed class ShareFileTests : IDisposable
             Assert.True(dialog.IsShared);
         });
 
-        Assert.All(told, thread => Assert.Equal(window, thread));
+        Assert.All(told, thread => Assert.Equal(windowThread, thread));
     }
 
     [Theory]

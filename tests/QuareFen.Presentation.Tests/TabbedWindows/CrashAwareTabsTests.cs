@@ -145,7 +145,7 @@ public sealed class CrashAwareTabsTests : IDisposable
     }
 
     [Fact]
-    public async Task The_locator_finds_the_process_that_has_a_launchs_document_open()
+    public async Task The_locator_finds_the_process_that_has_a_launched_document_open()
     {
         var tab = await host.OpenAsync("Report.docx");
         var locator = new OpenDocumentLocator(new CommandLineFileKeyExtractor(), host.Records, host.Logger);

@@ -52,8 +52,7 @@ internal sealed class TabsHost : IDisposable
     /// <summary>Opens a local document through the windows list; the tab it opened in.</summary>
     public async Task<CrashAwareTabContentViewModel> OpenAsync(string name)
     {
-        var path = Path.Combine(Folder, name);
-        await Windows.OpenWithCommandLineAsync(ArgumentsBuilder.GetOpenLocalFileArguments(path), name, TabLoadPhase.Open, TabPlacement.NewOrFocusedWindow);
+        await Windows.OpenWithCommandLineAsync(ArgumentsBuilder.GetOpenLocalFileArguments(Path.Combine(Folder, name)), name, TabLoadPhase.Open, TabPlacement.NewOrFocusedWindow);
         return (CrashAwareTabContentViewModel)List.Tabs[^1];
     }
 

@@ -175,13 +175,7 @@ public sealed class InMemoryDrive : IMSConnect, IMSConnectFiles, IHttpFileTransf
     public Task ShareInDefaultAliasAsync(FileId file, User user) => Unreachable
         // The share step goes over the upload's HTTP transfer, so it fails as the upload does.
         ? Task.FromException(new HttpRequestException("The drive cannot be reached."))
-        : Answer(() =>
-    {
-        var owner = Authorize(user.Account, user.Token);
-        var item = OwnItem(owner, user.Account, file);
-        item.Access = ShareAccess.WhenAuthenticated;
-        return true;
-    });
+        : SharePubliclyWithAccess(user.Account, user.Token, file, ShareAccess.WhenAuthenticated);
 
     /// <inheritdoc />
     public Task<IPager<FileResult>> FilesList(string account, string token, string fileAccount, string key, int pageSize, string? cursor, CancellationToken cancellationToken) => Answer(() =>

@@ -16,22 +16,18 @@ public sealed class SupportReportReceiver : IDisposable
     private int received;
 
     /// <summary>
-    /// Starts listening on 127.0.0.1 at <paramref name="port"/>, or at a free port for 0, storing
-    /// into <paramref name="folder"/>.
+    /// Starts listening on a free 127.0.0.1 port, storing into <paramref name="folder"/>.
     /// </summary>
-    public SupportReportReceiver(int port, string folder)
+    public SupportReportReceiver(string folder)
     {
         ArgumentException.ThrowIfNullOrEmpty(folder);
         Directory.CreateDirectory(folder);
         this.folder = folder;
-        if (port == 0)
-        {
-            // The listener needs a port of its own; a loopback socket is handed a free one.
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-        }
+        // The listener needs a port of its own; a loopback socket is handed a free one.
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
 
         Address = new Uri($"http://127.0.0.1:{port}/reports/");
         listener.Prefixes.Add(Address.ToString());

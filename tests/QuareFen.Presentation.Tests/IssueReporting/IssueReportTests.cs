@@ -25,7 +25,7 @@ public sealed class IssueReportTests : IDisposable
     public IssueReportTests()
     {
         new FileLogger(Logs, time).LogInfo("started");
-        receiver = new SupportReportReceiver(0, Inbox);
+        receiver = new SupportReportReceiver(Inbox);
         throttle = new IssueReportThrottle(time);
         picker = new Picker(Path.Combine(root, "copies"));
     }

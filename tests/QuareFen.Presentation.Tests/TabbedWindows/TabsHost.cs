@@ -28,7 +28,7 @@ internal sealed class TabsHost : IDisposable
         Logger = new FileLogger(Path.Combine(Folder, "logs"), Time);
         Records = new RecoveryFilesManager(Path.Combine(Folder, "recovery"), processId => Editors!.IsRunning(processId));
         Editors = new EditorWindowFactory(Records, Path.Combine(Folder, "crashes"), Time);
-        Receiver = new SupportReportReceiver(0, Path.Combine(Folder, "inbox"));
+        Receiver = new SupportReportReceiver(Path.Combine(Folder, "inbox"));
         var reports = new IssueReportService(Path.Combine(Folder, "logs"), Path.Combine(Folder, "work"), Receiver.Address,
             http, new IssueReportTestHooks(TestConfiguration.Off), Time);
         Windows = new CrashAwareWindowsListViewModel(Editors, Logger, new CrashReportSender(reports, Path.Combine(Folder, "crashes"), Logger));

@@ -227,20 +227,7 @@ namespace QuareFen.Presentation.Sharing
             {
                 IsSaving = false;
                 IsCancelling = false;
-
-                // The upload copy is only deleted for a new file, so a file that was not created
-                // here is never removed.
-                if (IsNewFile)
-                {
-                    try
-                    {
-                        await fileSystem.DeleteDirectoryAsync(fileSystem.GetDirectoryPath(tempPath));
-                    }
-                    catch (Exception ex) when (ex is UnauthorizedAccessException or IOException or DirectoryNotFoundException)
-                    {
-                        // nothing to do here
-                    }
-                }
+                await DeleteUploadCopyAsync(tempPath);
 
                 // Closes only when the user pressed Cancel; cancellation from Dispose just ends
                 // the save.
@@ -289,30 +276,19 @@ namespace QuareFen.Presentation.Sharing
 
             // Shared in the default alias, the link lets in signed-in people, as a new link does.
             LoadSharedData(result.ID, result.ID.Name, result.URL, ShareAccess.WhenAuthenticated);
-
-            try
-            {
-                // The share link is already shown at this point, so a failed cleanup is ignored.
-                if (IsNewFile)
-                {
-                    await fileSystem.DeleteDirectoryAsync(fileSystem.GetDirectoryPath(tempPath));
-                }
-            }
-            catch (Exception ex) when (ex is UnauthorizedAccessException or IOException or DirectoryNotFoundException)
-            {
-                // nothing to do here
-            }
+            await DeleteUploadCopyAsync(tempPath);
         }
 
         /// <summary>
-        /// Deletes the upload copy's folder after the drive refused the upload: the notice takes no
-        /// path and each Save makes a new copy, so nothing would use it again.
+        /// Deletes the upload copy's folder once the upload is done, cancelled or refused: each Save
+        /// makes a new copy, so nothing would use it again.
         /// </summary>
         private async Task DeleteUploadCopyAsync(string tempPath)
         {
             try
             {
-                // Only a new file's copy was made here, as on the cancel and success paths.
+                // The upload copy is only deleted for a new file, so a file that was not created
+                // here is never removed.
                 if (IsNewFile)
                 {
                     await fileSystem.DeleteDirectoryAsync(fileSystem.GetDirectoryPath(tempPath));
@@ -320,7 +296,7 @@ namespace QuareFen.Presentation.Sharing
             }
             catch (Exception ex) when (ex is UnauthorizedAccessException or IOException or DirectoryNotFoundException)
             {
-                // The notice still tells what went wrong, so a failed cleanup is ignored.
+                // The link or the notice still tells how the save ended, so a failed cleanup is ignored.
             }
         }
 

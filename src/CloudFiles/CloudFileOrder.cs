@@ -14,10 +14,12 @@ public sealed class CloudFileOrder
     /// </summary>
     private static readonly System.Collections.Generic.IComparer<FileItem> NameAscending = new FoldersFirst(CompareNames);
     /// <summary>
-    /// Descending swaps the arguments of the name comparison only, so folders still come first.
+    /// Descending swaps the arguments of the name comparison only, so folders still come first;
+    /// swapping rather than negating the result avoids overflow when a comparison returns
+    /// int.MinValue.
     /// </summary>
     private static readonly System.Collections.Generic.IComparer<FileItem> NameDescending =
-        new FoldersFirst(new Reversed(System.Collections.Generic.Comparer<FileItem>.Create(CompareNames)).Compare);
+        new FoldersFirst((first, second) => CompareNames(second, first));
     private readonly System.Collections.Generic.IComparer<FileItem> dateAscending;
     private readonly System.Collections.Generic.IComparer<FileItem> dateDescending;
 
@@ -25,7 +27,7 @@ public sealed class CloudFileOrder
     {
         this.dateAscending = new FoldersFirst(compareDates);
         // The reversed date order likewise keeps folders before files.
-        this.dateDescending = new FoldersFirst(new Reversed(System.Collections.Generic.Comparer<FileItem>.Create(compareDates)).Compare);
+        this.dateDescending = new FoldersFirst((first, second) => compareDates(second, first));
     }
 
     /// <summary>
@@ -100,24 +102,6 @@ public sealed class CloudFileOrder
             }
 
             return this.compareSameKind(first, second);
-        }
-    }
-
-    // Runs an ordering backwards by comparing the arguments swapped.
-    private sealed class Reversed : System.Collections.Generic.IComparer<FileItem>
-    {
-        private readonly System.Collections.Generic.IComparer<FileItem> ascending;
-
-        public Reversed(System.Collections.Generic.IComparer<FileItem> ascending)
-        {
-            this.ascending = ascending;
-        }
-
-        public int Compare(FileItem first, FileItem second)
-        {
-            // Swapping the arguments rather than negating the result avoids overflow when an inner
-            // comparer returns int.MinValue.
-            return this.ascending.Compare(second, first);
         }
     }
 }

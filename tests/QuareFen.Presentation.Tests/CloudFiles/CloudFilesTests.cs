@@ -189,7 +189,7 @@ public sealed class CloudFilesTests : IDisposable
     public async Task TheSyncFolderListsTheDiskOpensRenamesDeletesAndSharesItsFiles()
     {
         await host.SignIn.SignInAsync();
-        var root = SyncRoot();
+        var root = host.SyncRoot();
         var docs = host.Drive.CreateFolder(Ann, Root, "Docs");
         var plan = host.Drive.AddFile(Ann, docs.Key, "Plan.docx", [1]);
         Directory.CreateDirectory(Path.Combine(root, "Docs"));
@@ -254,7 +254,7 @@ public sealed class CloudFilesTests : IDisposable
         Assert.Same(web, pane.MyFiles);
         Assert.Single(web.Items);
 
-        File.WriteAllBytes(Path.Combine(SyncRoot(), "Local.docx"), [1]);
+        File.WriteAllBytes(Path.Combine(host.SyncRoot(), "Local.docx"), [1]);
         pane.Show();
         var local = Assert.IsType<OpenLocalMyFilesViewModel>(pane.MyFiles);
         await local.LoadCommand.ExecutionTask!;
@@ -361,14 +361,6 @@ public sealed class CloudFilesTests : IDisposable
         Assert.False(kinds.Offers("Plan.docx.bak", false));
         Assert.True(kinds.Offers("Photos", true));
         Assert.True(CloudFileKinds.Of([]).Offers("photo.png", false));
-    }
-
-    string SyncRoot()
-    {
-        var root = Directory.CreateDirectory(Path.Combine(host.Folder, "TelreZo")).FullName;
-        host.TelreZo.IsInstalled = true;
-        host.TelreZo.Profile = new TelreZoProfile(Ann, root);
-        return root;
     }
 
     string Log() => File.Exists(host.Logger.FilePath) ? File.ReadAllText(host.Logger.FilePath) : "";

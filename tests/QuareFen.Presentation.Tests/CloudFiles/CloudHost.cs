@@ -1,8 +1,11 @@
 using Microsoft.Extensions.Time.Testing;
 using MiraLor;
+using MiraLor.Cloud;
 using MiraLor.Controls.FileMenuWindow.Home;
 using MiraLor.FileSystemIO;
 using MiraLor.OfficeSuiteUrl;
+using OfficeSuite.MSConnect.FileTransfer;
+using QuareFen.Clipboard;
 using QuareFen.Configuration.LocalStorageSettings;
 using QuareFen.Core.Contracts;
 using QuareFen.Core.Contracts.Interfaces;
@@ -14,6 +17,7 @@ using QuareFen.Presentation.MessageBoxes;
 using QuareFen.Presentation.Sharing;
 using QuareFen.RecentFiles;
 using QuareFen.Stubs;
+using QuareFen.Telemetry;
 using QuareFen.Windows.FileSystemInteractions;
 using static QuareFen.Presentation.Tests.Dialogs.DialogComposition;
 
@@ -82,7 +86,8 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
     public RecentFilesStore RecentFiles { get; }
     public ILocalFileOpener Opener { get; }
     public OutboxShareService Outbox => new(Path.Combine(Folder, "outbox"));
-    public FileSystem Temp => new(Path.Combine(Folder, "temp"));
+    public string TempFolder => Path.Combine(Folder, "temp");
+    public FileSystem Temp => new(TempFolder);
     public IAnsweringDialog<ShareFileAdvancedViewModel, ShareFileAnswer, ShareFileRequest> AdvancedShare { get; }
     public OfficeSuiteUrlBuilder Urls { get; } = new(new Uri("http://127.0.0.1/suite/"));
     public ShellBrowserLauncher Browser { get; }
@@ -144,6 +149,23 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
 
     public void Dispose() => Directory.Delete(Folder, recursive: true);
 
+    /// <summary>The share dialog for a drive item, as the registration builds it.</summary>
+    public ShareFileViewModel ShareDialog(ShareCloudItemRequest request, IClipboard clipboard) =>
+        new(request, Session, Outbox, clipboard, this, Time, Logger);
+
+    /// <summary>The share dialog for a local or drive file, as the registration builds it, over the transfer and telemetry given.</summary>
+    public ShareFileAdvancedViewModel AdvancedShareDialog(ShareFileRequest request, DialogSession<ShareFileAnswer> session, IHttpFileTransfer transfer, ITelemetry telemetry) =>
+        new(request, session, Session, SignIn, Temp, transfer, Outbox, new MemoryClipboard(), this, this, Time, Logger, telemetry);
+
+    /// <summary>A sync folder that the installed TelreZo app syncs for Ann.</summary>
+    public string SyncRoot()
+    {
+        var root = Directory.CreateDirectory(Path.Combine(Folder, "TelreZo")).FullName;
+        TelreZo.IsInstalled = true;
+        TelreZo.Profile = new TelreZoProfile(Ann, root);
+        return root;
+    }
+
     DialogHost NewHost()
     {
         var registrations = new List<IDialogRegistration>();
@@ -151,7 +173,7 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
         registrations.Add(new DialogRegistration<ShareFileViewModel, View<ShareFileViewModel>, ShareCloudItemRequest>(shareKey, request =>
         {
             Shown.Add(request);
-            return new Owned<ShareFileViewModel>(new(request, Session, Outbox, new MemoryClipboard(), this, Time, Logger), new DialogSession(host));
+            return new Owned<ShareFileViewModel>(ShareDialog(request, new MemoryClipboard()), new DialogSession(host));
         }, () => new()));
         registrations.Add(new DialogRegistration<RenameCloudItemViewModel, View<RenameCloudItemViewModel>, RenameCloudItemRequest>(renameKey, request =>
         {
@@ -161,8 +183,7 @@ sealed class CloudHost : IDisposable, IDialogPresenter, INotice<object>, IQuesti
         registrations.Add(new DialogRegistration<ShareFileAdvancedViewModel, View<ShareFileAdvancedViewModel>, ShareFileRequest>(advancedKey, request =>
         {
             var session = new DialogSession<ShareFileAnswer>(host);
-            return new Owned<ShareFileAdvancedViewModel>(new(request, session, Session, SignIn, Temp, Drive, Outbox, new MemoryClipboard(),
-                this, this, Time, Logger, new KeptTelemetry()), session);
+            return new Owned<ShareFileAdvancedViewModel>(AdvancedShareDialog(request, session, Drive, new KeptTelemetry()), session);
         }, () => new()));
         registrations.Add(new DialogRegistration<TelreZoSetupTipViewModel, View<TelreZoSetupTipViewModel>>(tipKey, () =>
         {

@@ -233,9 +233,8 @@ public sealed class RecentFilesTests : IDisposable
         var synced = Opened(Ann, "Synced.docx");
         var shared = Opened(Bob, "Shared.docx");
         var plan = Opened(Ann, "Plan.docx");
-        var syncRoot = Directory.CreateDirectory(Path.Combine(host.Folder, "sync")).FullName;
+        var syncRoot = host.SyncRoot();
         File.WriteAllBytes(Path.Combine(syncRoot, "Synced.docx"), [1]);
-        (host.TelreZo.IsInstalled, host.TelreZo.Profile) = (true, new(Ann, syncRoot));
         var notes = host.LocalFile("Notes.docx");
         host.RecentFiles.RecordLocalFile(Ann, notes, Now.AddDays(-1));
         host.RecentFiles.RecordSharedLink(Ann, Bob, "k1", "Link.docx", "Bob", "read", Now.AddDays(-1));
@@ -276,7 +275,7 @@ public sealed class RecentFilesTests : IDisposable
         panel.ShareDriveFileCommand.Execute(Cloud(panel, "Plan.docx"));
         panel.ZipAndEmailSharedLinkCommand.Execute(Item<RecentSharedLinkViewModel>(panel));
 
-        await Eventually(() => Mailed().Count == 3 && Directory.GetFileSystemEntries(Path.Combine(host.Folder, "temp")).Length == 0);
+        await Eventually(() => Mailed().Count == 3 && Directory.GetFileSystemEntries(host.TempFolder).Length == 0);
         var mailed = Mailed();
         Assert.Equal([1, 2, 3], Unzipped(mailed["Notes.zip"]));
         Assert.Equal([4, 5], mailed["Plan.docx"]);

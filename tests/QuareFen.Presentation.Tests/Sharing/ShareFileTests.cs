@@ -24,7 +24,6 @@ public sealed class ShareFileTests : IDisposable
 
     public void Dispose() => cloud.Dispose();
 
-    string TempFolder => Path.Combine(cloud.Folder, "temp");
 
     [Fact]
     public async Task SharingADriveItemGetsChangesAndStopsItsLink()
@@ -136,7 +135,7 @@ public sealed class ShareFileTests : IDisposable
         Assert.Equal([1, 2, 3], cloud.Drive.ReadFile(uploaded));
         // The user's document stays, and the upload copy is gone.
         Assert.True(File.Exists(path));
-        Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
+        Assert.Empty(Directory.GetFileSystemEntries(cloud.TempFolder));
         var details = await Details(uploaded);
         Assert.True(dialog.IsShared);
         Assert.Equal(details.ShareInformation!.PublicShareLink, dialog.Link);
@@ -204,7 +203,7 @@ public sealed class ShareFileTests : IDisposable
         // A refused or failed upload leaves no copy of the document behind, and the document as it was.
         if (failure is "already in the drive" or "session rejected" or "drive unreachable")
         {
-            Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
+            Assert.Empty(Directory.GetFileSystemEntries(cloud.TempFolder));
             Assert.Equal([1, 2, 3], File.ReadAllBytes(path));
         }
     }
@@ -225,7 +224,7 @@ public sealed class ShareFileTests : IDisposable
         Assert.Equal(ShareFileAnswer.None, host.Result);
         Assert.Null(cloud.Drive.Find(Ann, Root, "Report.docx"));
         Assert.True(File.Exists(path));
-        Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
+        Assert.Empty(Directory.GetFileSystemEntries(cloud.TempFolder));
     }
 
     [Fact]
@@ -243,7 +242,7 @@ public sealed class ShareFileTests : IDisposable
 
         // Its session is disposed with it, so a late close would throw.
         Assert.False(host.IsClosed);
-        Assert.Empty(Directory.GetFileSystemEntries(TempFolder));
+        Assert.Empty(Directory.GetFileSystemEntries(cloud.TempFolder));
     }
 
     [Fact]
@@ -325,11 +324,10 @@ public sealed class ShareFileTests : IDisposable
         Assert.Equal(access, ShareAccessFactory.FromMSConnectString(name));
 
     ShareFileViewModel Dialog(FileId file, IClipboard clipboard) =>
-        new(new ShareCloudItemRequest(file, "Plan.docx", false), cloud.Session, cloud.Outbox, clipboard, cloud, cloud.Time, cloud.Logger);
+        cloud.ShareDialog(new ShareCloudItemRequest(file, "Plan.docx", false), clipboard);
 
     ShareFileAdvancedViewModel Advanced(ShareFileRequest request, IHttpFileTransfer? transfer = null) =>
-        new(request, new DialogSession<ShareFileAnswer>(host), cloud.Session, cloud.SignIn, cloud.Temp, transfer ?? cloud.Drive, cloud.Outbox,
-            new MemoryClipboard(), cloud, cloud, cloud.Time, cloud.Logger, telemetry);
+        cloud.AdvancedShareDialog(request, new DialogSession<ShareFileAnswer>(host), transfer ?? cloud.Drive, telemetry);
 
     async Task<ShareFileViewModel> SharedDialogAsync(IClipboard clipboard)
     {
